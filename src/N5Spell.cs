@@ -1,0 +1,52 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary> base spell object </summary>
+public class N5Spell : LsState<N5Spell.fs>
+{
+    public enum fs
+    {
+        READY,
+        ACTIVE,
+        END,
+        DEACTIVE
+    }
+
+    public enum Type
+    {
+        METHO = 0,
+        SPEAR_TRAP,
+        HEAL,
+        FIREBALL,
+        END
+    }
+
+    public float duration = 2.0f;
+    public Type typeSpell;
+    [HideInInspector] public bool onActive = false;
+
+    public void StartSpell()
+    {
+        if (onActive == true)
+        {
+            return;
+        }
+
+        StopAllCoroutines();
+        Goto(fs.READY);
+    }
+
+    public void Cancel()
+    {
+        SetNextState(fs.DEACTIVE);
+    }
+
+    IEnumerator DEACTIVE_STATE()
+    {
+        onActive = false;
+        yield return null;
+    }
+}

@@ -1,0 +1,110 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class N5UnitCannonBase : N5Unit<N5UnitCannonBase.hn>
+{
+	public enum hn
+	{
+		IDLE,
+		SEARCH,
+		LOOKAT,
+		FIRE,
+		END
+	}
+
+	protected const float constRotationLerpRatio = 5f;
+
+	public Text textBallCount;
+
+	public ParticleSystem particleFire;
+
+	public int cannonSlot
+	{
+		get;
+		set;
+	}
+
+	protected Transform targetTransform;
+
+	protected N5UnitBlock targetBlock;
+
+	public float attackSpeed = 2f;
+
+	protected Animator animControl;
+
+	protected N5EnemyForce enemyForce;
+
+	protected List<N5Inven.CannonBall> listCannonBallCopy = new List<N5Inven.CannonBall>();
+
+	protected void Awake()
+	{
+		base.Awake();
+		this.animControl = base.gameObject.GetComponentInChildren<Animator>();
+	}
+
+	private void Start()
+	{
+		this.enemyForce = N5GameMaster.Static.enemyForce;
+		this.attackSpeed = N5Config.Static.cannonAttackSpeed;
+	}
+
+	protected void OnEnable()
+	{
+		base.StopAllCoroutines();
+		this.SetNextState(N5UnitCannonBase.hn.IDLE);
+		this.NextState();
+		N5Inven.Cannon cannonFromSlot = N5Inven.Static.GetCannonFromSlot(this.cannonSlot);
+		if (cannonFromSlot != null)
+		{
+			this.WriteCannonDigit(cannonFromSlot.GetBallList());
+		}
+	}
+
+	protected void WriteCannonDigit(List<N5Inven.CannonBall> listBall)
+	{
+		int num = 0;
+		foreach (N5Inven.CannonBall cannonBall in listBall)
+		{
+			num += N5Config.Static.arrayCannonBallDamageFromLevel[cannonBall.level];
+		}
+		this.textBallCount.text = num.ToString();
+	}
+
+	protected System.Collections.IEnumerator IDLE_STATE()
+	{
+		while (this.m_State == N5UnitCannonBase.hn.IDLE)
+		{
+			Quaternion to = Quaternion.LookRotation(Vector3.forward.normalized, Vector3.up);
+			base.transform.rotation = Quaternion.Slerp(base.transform.rotation, to, Time.deltaTime * 5f);
+			yield return null;
+		}
+		N5Inven.Cannon cannonFromSlot = N5Inven.Static.GetCannonFromSlot(this.cannonSlot);
+		if (cannonFromSlot != null)
+		{
+			this.WriteCannonDigit(cannonFromSlot.GetBallList());
+		}
+		this.NextState();
+		yield break;
+	}
+
+	protected IEnumerator LOOKAT_STATE()
+	{
+		while (this.m_State == N5UnitCannonBase.hn.LOOKAT)
+		{
+			Vector3 vector = this.targetBlock.transform.position - base.transform.position;
+			vector.y = 0f;
+			Quaternion quaternion = Quaternion.LookRotation(vector.normalized, Vector3.up);
+			base.transform.rotation = Quaternion.Slerp(base.transform.rotation, quaternion, Time.deltaTime * 5f);
+			if (quaternion == base.transform.rotation)
+			{
+				this.SetNextState(N5UnitCannonBase.hn.FIRE);
+				break;
+			}
+			yield return null;
+		}
+		this.NextState();
+		yield break;
+	}
+}
