@@ -253,21 +253,21 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.BlockState>
 
 				// 분신 (박사체)
 				if (knightBase.HaveSkill(N5UnitMyBase.SkillType.CLONE) == true
-					&& knightBase.GetState() == N5UnitMyBase.KnightState.FIRE)
+					&& knightBase.GetState() == N5UnitMyBase.STATE.FIRE)
 				{
 					LsEventListener.Broadcast("EVENT_CLONE_KNIGHT", knightBase);
 				}
 
 				// Jump_Over (battle nun)
 				if (knightBase.HaveSkill(N5UnitMyBase.SkillType.JUMP_OVER) == true
-					&& knightBase.GetState() == N5UnitMyBase.KnightState.FIRE)
+					&& knightBase.GetState() == N5UnitMyBase.STATE.FIRE)
 				{
 					knightBase.TryJumpOver(this);
 				}
 
 				// stun
 				if (typeMob != Type.BOSS && knightBase.HaveSkill(N5UnitMyBase.SkillType.STUN) == true
-					&& knightBase.GetState() == N5UnitMyBase.KnightState.FIRE)
+					&& knightBase.GetState() == N5UnitMyBase.STATE.FIRE)
 				{
 					var percent = knightBase.GetSkillValue_1(N5UnitMyBase.SkillType.STUN);
 					if (Random.Range(0, int.MaxValue) % 100 < percent)
@@ -278,7 +278,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.BlockState>
 
 				// Damage_Transfer (thunder)
 				if (knightBase.HaveSkill(N5UnitMyBase.SkillType.TRANSFER) == true
-					&& knightBase.GetState() == N5UnitMyBase.KnightState.FIRE)
+					&& knightBase.GetState() == N5UnitMyBase.STATE.FIRE)
 				{
 					var percent = knightBase.GetSkillValue_1(N5UnitMyBase.SkillType.TRANSFER);
 					if (Random.Range(0, int.MaxValue) % 100 < percent)
@@ -290,7 +290,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.BlockState>
 
 				// fortress
 				if (knightBase.HaveSkill(N5UnitMyBase.SkillType.BUFF_FORTRESS) == true
-					&& knightBase.GetState() == N5UnitMyBase.KnightState.FIRE)
+					&& knightBase.GetState() == N5UnitMyBase.STATE.FIRE)
 				{
 					var percent = Mathf.RoundToInt(knightBase.buffCriticalChance * 100f);
 					var damagePercent = Random.Range(N5Config.Static.criticalDamagePercentMin, N5Config.Static.criticalDamagePercentMax);
@@ -462,7 +462,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.BlockState>
 		var tileZCurrnt = tileZ;
 		JumpStun(10f);
 		yield return new WaitForSeconds(constDemageSkipTime);
-		while (unitBase.GetState() == N5UnitMyBase.KnightState.FIRE)
+		while (unitBase.GetState() == N5UnitMyBase.STATE.FIRE)
 		{
 			tileXCurrnt += propagateDirectionX;
 			tileZCurrnt += propagateDirectionZ;

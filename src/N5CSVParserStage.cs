@@ -162,14 +162,14 @@ public class N5CSVParserStage : LsCSVLoader {
 
 	Dictionary<int, Data> GetDictionaryData ()
 	{
-		if (N5GameMaster.gameMode == N5GameMaster.GameMode.NORMAL) {
+		if (N5GameMaster.gameMode == GameMode.NORMAL) {
 			return dicData;
 		}
 		return dicDataQuick;
 	}
 
 	Dictionary<int, List<int>> GetDictionaryWave () {
-		if (N5GameMaster.gameMode == N5GameMaster.GameMode.NORMAL) {
+		if (N5GameMaster.gameMode == GameMode.NORMAL) {
 			return dicWave;
 		}
 		return dicWaveQuick;

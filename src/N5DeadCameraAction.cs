@@ -70,7 +70,7 @@ public class N5DeadCameraAction : LsState<N5DeadCameraAction.bn>
 
 		Vector3 approachPosition;
 
-		if(damagedBy == N5UnitBlock.DamagedBy.KNIGHT)
+		if(damagedBy == N5UnitBlock.DamagedBy.NORMAL)
 		{
 			lookAtPosition = (inCollideTransfrom.position + inMobTransfrom.position) * 0.5f + Vector3.up * 5f;
 
@@ -158,7 +158,7 @@ public class N5DeadCameraAction : LsState<N5DeadCameraAction.bn>
 		var timeScale = 0.05f;
 		N5UnitMyBase unitBase = null;
 
-		if(damagedBy == N5UnitBlock.DamagedBy.KNIGHT)
+		if(damagedBy == N5UnitBlock.DamagedBy.NORMAL)
 		{
 			unitBase = transformCollide.GetComponent<N5UnitMyBase>();
 
@@ -239,7 +239,7 @@ public class N5DeadCameraAction : LsState<N5DeadCameraAction.bn>
 			unitBase.SetAnimatorSpeed(1f);
 		}
 
-		if(damagedBy == N5UnitBlock.DamagedBy.KNIGHT)
+		if(damagedBy == N5UnitBlock.DamagedBy.NORMAL)
 		{
 			transformCollide.rotation = rotationBackup;
 			transformCollide.gameObject.layer = layerBackupCollide;

@@ -552,15 +552,15 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 		if( exceptBoss && unitMove.typeMob == N5UnitBlock.Type.BOSS ){
 			return false;
 		}
-		if( unitMove.GetState() == N5UnitBlock.gx.STUN ){
+		if( unitMove.GetState() == N5UnitBlock.BlockState.STUN ){
 			return false;
 		}
 		
 		Hashtable args;
 		if( arrayEnemy[ toTileX, toTileZ ] ){									// 타일 스왑이 되는 경우 적분 튕겨<_<
-			args = LsUtiliTween.AddHash_path( null,
+			args = LsUtiliTween.AddHash_path( null, new Vector3[] {
 			                                 GetPositionFromTileCoord(toTileX, toTileZ, unitMove.sizeOfTileX, unitMove.sizeOfTileY ) + (Vector3.forward * 0.75f),			// x, z, y
-			                                 GetPositionFromTileCoord(fromTileX, fromTileZ, unitMove.sizeOfTileX, unitMove.sizeOfTileY ) );							// x, z, y
+			                                 GetPositionFromTileCoord(fromTileX, fromTileZ, unitMove.sizeOfTileX, unitMove.sizeOfTileY ) } );							// x, z, y
 			args = LsUtiliTween.AddHash_time( args, inDuration*1.5f );
 			args = LsUtiliTween.AddHash_easetype( args, iTween.EaseType.easeOutCubic );
 			iTween.MoveTo( unitMove.gameObject, args );
@@ -972,7 +972,7 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 		orbitCamera.enabled = false;
 
 		yield return new WaitForSeconds( 0.2f );
-		unitBlock.SetNextState( N5UnitBlock.gx.CRASH_WALL );
+		unitBlock.SetNextState( N5UnitBlock.BlockState.CRASH_WALL );
 		yield return new WaitForSeconds( 0.8f );					// 컨트롤을 완전히 넘겨 받는다. 
 
 		orbitCamera.enabled = true;
@@ -990,7 +990,7 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 		float moveDuration = GetMonsterMoveInterval();
 
 		while( true ){
-			if ( ( N5GameMaster.Static.playerScript.GetState() >= N5UnitPlayer.jd.FIRE_2 || 						
+			if ( ( N5GameMaster.Static.playerScript.GetState() >= N5UnitPlayer.PlayerState.ATTACK || 						
 			      ( ( m_State != N5EnemyForce.bu.ATTACK ) && ( m_State != N5EnemyForce.bu.B_ATTACK ) ) ) && 
 			    ( N5GameMaster.gameMode == GameMode.STAGE ) ) {
 				spawnTimeAccum = 0.0f;
@@ -1138,8 +1138,8 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 			for( int tileZ = constTileNumberDepth - 1; tileZ >= 0; --tileZ ){
 				for( int tileX = 0; tileX < constTileNumberWidth; ++tileX ){
 					N5UnitBlock unit = arrayEnemy[ tileX, tileZ ];
-					if( unit && (unit.GetState() == N5UnitBlock.gx.STUN) ){
-						unit.SetNextState( N5UnitBlock.gx.ALIVE );
+					if( unit && (unit.GetState() == N5UnitBlock.BlockState.STUN) ){
+						unit.SetNextState( N5UnitBlock.BlockState.ALIVE );
 					}
 				}
 			}
@@ -1164,7 +1164,7 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 		
 		StartCoroutine( "CoroutineSpawnTimeCheck" );
 		while( m_State == bu.ATTACK ){
-			if( IsThereAnyMonster() || ( N5GameMaster.Static.playerScript.GetState() != N5UnitPlayer.jd.IDLE ) ){
+			if( IsThereAnyMonster() || ( N5GameMaster.Static.playerScript.GetState() != N5UnitPlayer.PlayerState.IDLE ) ){
 			} else {
 				SetNextState( N5EnemyForce.bu.SPAWN );
 				break;
@@ -1457,7 +1457,7 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 		float timeAccumulated = 0.0f;
 		
 		while( m_State == bu.B_ATTACK ){
-			if( !IsBossBattleEnd() || ( N5GameMaster.Static.playerScript.GetState() != N5UnitPlayer.jd.IDLE ) ){
+			if( !IsBossBattleEnd() || ( N5GameMaster.Static.playerScript.GetState() != N5UnitPlayer.PlayerState.IDLE ) ){
 			} else {
 				if( currentSummonTurn > 0 ){
 					SetNextState( N5EnemyForce.bu.B_SUMMON_MOVE );

@@ -537,7 +537,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
             if (gameSaveData.guideUseKnightManageDisplay < N5Config.Static.displayKnightManageUseGuideCount)
 			{
-				if (playerScript.GetState () == N5UnitPlayer.jd.IDLE || playerScript.GetState () == N5UnitPlayer.jd.AIM) {
+				if (playerScript.GetState () == N5UnitPlayer.PlayerState.IDLE || playerScript.GetState () == N5UnitPlayer.PlayerState.AIM) {
 					rootGuideKnightManageButton.SetActive (true);
 					playerScript.CancelAim ();
 				} else {
@@ -698,7 +698,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 	void CallbackFlytoAddExp(int inParam)
 	{
 		int level = N5Inven.Static.princessLevel;
-		int exp = N5Inven.Static.princessExp;
+		int exp = (int)N5Inven.Static.princessExp;
 
 		long expCurrent = N5Data.Static.GetExpFromLevelTable (level);		//	해당 레벨의 경험치
 		long expNext = N5Data.Static.GetExpFromLevelTable (level + 1);		//	다음 레벨의 경험치

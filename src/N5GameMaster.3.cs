@@ -221,12 +221,12 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		StartCoroutine(CoroutineMsg(imageMsgNice, 0.5f));
 	}
 
-	void EVENT_PLAYER_STATE(N5UnitPlayer.jd inState)
+	void EVENT_PLAYER_STATE(N5UnitPlayer.PlayerState inState)
 	{
 		if(m_State != N5GameMaster.cu.ON_GAME)
 			return;
 		
-		if(inState == N5UnitPlayer.jd.IDLE)
+		if(inState == N5UnitPlayer.PlayerState.IDLE)
 		{
 			if(gameStarted && enemyForce.IsThereAnyMonster() && 
 				!onMessage && currentWave == 1 && playerShotCount < N5Config.Static.displayTouchDragTipStage && 
@@ -246,7 +246,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 				buttonQuickChallengeRecall.gameObject.SetActive(false);
 		}
 		
-		if(inState == N5UnitPlayer.jd.AIM)
+		if(inState == N5UnitPlayer.PlayerState.AIM)
 		{
 			if(imageWarningMobApproach.gameObject.activeSelf)
 				forceBreakAlert = true;
@@ -255,7 +255,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 				tipShoot.SetActive(false);
 		}
 		
-		if(inState == N5UnitPlayer.jd.ATTACK)
+		if(inState == N5UnitPlayer.PlayerState.ATTACK)
 		{
 			playerShotCount++;
 
@@ -264,7 +264,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		}
 		
 		// 귀환 완료하여 대기
-		if(inState == N5UnitPlayer.jd.RETREAT && gameMode ==  GameMode.CHALLENGE)
+		if(inState == N5UnitPlayer.PlayerState.RETREAT && gameMode ==  GameMode.CHALLENGE)
 			buttonQuickChallengeRecall.gameObject.SetActive(false);
 	}
 	
@@ -540,7 +540,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		Vector3 dragDelta = clickPosition - movePosition;
 		
 		// 대기 캐논 우측으로 재배치 드래그
-		if((playerScript.GetState() == N5UnitPlayer.jd.WAIT || playerScript.GetState() == N5UnitPlayer.jd.ATTACK) &&
+		if((playerScript.GetState() == N5UnitPlayer.PlayerState.WAIT || playerScript.GetState() == N5UnitPlayer.PlayerState.ATTACK) &&
 				dragUp && Mathf.Abs(dragDelta.y) > Mathf.Abs(dragDelta.x) && dragDelta.y > 85.333336f)
 		{
 			if(playerScript.IsHitGround(clickPosition))

@@ -9,7 +9,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 {
 	private IEnumerator BREAK_STATE()
 	{
-        while (playerScript.GetState() != N5UnitPlayer.jd.IDLE || playerScript.IsThereAddUnitInField())
+        while (playerScript.GetState() != N5UnitPlayer.PlayerState.IDLE || playerScript.IsThereAddUnitInField())
         {
             yield return null;
         }
@@ -167,7 +167,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
         LsEventListener.Broadcast("EVENT_PLAY_SOUND_BGM", SOUND_BGM.BGM_1);
 
         enemyForce.SetNextState(N5EnemyForce.bu.SPAWN);
-        playerScript.SetNextState(N5UnitPlayer.jd.IDLE);
+        playerScript.SetNextState(N5UnitPlayer.PlayerState.IDLE);
         SetNextState(cu.ON_GAME);
 
         NextState();
@@ -175,7 +175,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
     private IEnumerator BREAK_ONESHOT_STATE()
     {
-        while (playerScript.GetState() != N5UnitPlayer.jd.IDLE || playerScript.IsThereAddUnitInField())
+        while (playerScript.GetState() != N5UnitPlayer.PlayerState.IDLE || playerScript.IsThereAddUnitInField())
         {
             yield return null;
         }
@@ -191,7 +191,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
         yield return new WaitForSeconds(0.5f);
         enemyForce.SetNextState(N5EnemyForce.bu.SPAWN);
-        playerScript.SetNextState(N5UnitPlayer.jd.IDLE);
+        playerScript.SetNextState(N5UnitPlayer.PlayerState.IDLE);
         SetNextState(cu.ON_GAME);
 
         NextState();
@@ -366,7 +366,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		this.StartCoroutine("CoroutineCheckSkillButton");
 		this.StartCoroutine("CoroutineKnaightManageButton");
 
-		EVENT_PLAYER_STATE(N5UnitPlayer.jd.IDLE);
+		EVENT_PLAYER_STATE(N5UnitPlayer.PlayerState.IDLE);
 
 		while (m_State == cu.ON_GAME)
 		{
@@ -419,7 +419,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		LsUtiliTween.RemoveTweenRecursive(Camera.main.gameObject);
 
 		this.orbitCamera.enabled = true;
-        if (this.gameMode != GameMode.CHALLENGE)
+        if (gameMode != GameMode.CHALLENGE)
 		    ProcessGameResult();
         else
             ProcessGameResultChallenge();
@@ -527,7 +527,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
         if (N5SceneManager.Static.startWave > 1)
         {
-            this.SetDigitWithScaling(N5Inven.Static.haveGold, textGold);
+            SetDigitWithScaling(N5Inven.Static.haveGold, textGold);
             PlayEffectTextScale(originalLocalScaleGold, this.textGold, 1.35f);
         }
 

@@ -450,7 +450,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
         return enemyForce.IsThereAnyMonsterOnSpearTrap(tileX) &&            
             canSkillSpearPerWave &&
             N5Application.Static.CanUseSpear() &&
-            playerScript.GetState() == N5UnitPlayer.jd.IDLE &&
+            playerScript.GetState() == N5UnitPlayer.PlayerState.IDLE &&
             spellManager.CanSpell(N5Spell.Type.SPEAR_TRAP) || rootGuideSkillSpear.activeSelf
             ;
     }
@@ -469,7 +469,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
 
     // KnightManage 가능 여부.
     private bool CanManageKnight() {
-        return playerScript.GetState() == N5UnitPlayer.jd.IDLE &&
+        return playerScript.GetState() == N5UnitPlayer.PlayerState.IDLE &&
             !(gameMode == GameMode.CHALLENGE) &&
             N5Application.Static.CanUseManageKnight() &&
             !tipObject.activeSelf &&

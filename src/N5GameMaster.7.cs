@@ -446,7 +446,7 @@ public partial class N5GameMaster
 				bool levelOverKnight = (N5Inven.Static.princessLevel >= N5Data.Static.GetReqLevelFromKnightTable(knightID));
 				bool levelOverKnight2 = (N5Inven.Static.princessLevel >= N5Data.Static.GetReqLevelFromKnightTable2(knightID));
 
-				bool priceTypeGold = N5Data.Static.GetPriceTypeGoldFromKnightTable(knightID);
+				bool priceTypeGold = N5Data.Static.GetPriceTypeGoldFromKnightTable(knightID) == 0;
 				long buyPrice = levelOverKnight2 == false ? N5Data.Static.GetPriceGemFromKnightTable(knightID) : N5Data.Static.GetPriceGoldFromKnightTable(knightID);
 
 				string textDisplay = null;
@@ -518,7 +518,7 @@ public partial class N5GameMaster
 				bool levelOverKnight = (N5Inven.Static.princessLevel >= N5Data.Static.GetReqLevelFromKnightTable(knightID));
 				bool levelOverKnight2 = (N5Inven.Static.princessLevel >= N5Data.Static.GetReqLevelFromKnightTable2(knightID));
 
-				bool priceTypeGold = N5Data.Static.GetPriceTypeGoldFromKnightTable(knightID);
+				bool priceTypeGold = N5Data.Static.GetPriceTypeGoldFromKnightTable(knightID) == 0;
 				long buyPrice = levelOverKnight2 == false ? N5Data.Static.GetPriceGemFromKnightTable(knightID) : N5Data.Static.GetPriceGoldFromKnightTable(knightID);
 
 				string textDisplay = null;
@@ -592,7 +592,7 @@ public partial class N5GameMaster
 				bool levelOverKnight = (N5Inven.Static.princessLevel >= N5Data.Static.GetReqLevelFromKnightTable(knightID));
 				bool levelOverKnight2 = (N5Inven.Static.princessLevel >= N5Data.Static.GetReqLevelFromKnightTable2(knightID));
 
-				bool priceTypeGold = N5Data.Static.GetPriceTypeGoldFromKnightTable(knightID);
+				bool priceTypeGold = N5Data.Static.GetPriceTypeGoldFromKnightTable(knightID) == 0;
 				long buyPrice = levelOverKnight2 == false ? N5Data.Static.GetPriceGemFromKnightTable(knightID) : N5Data.Static.GetPriceGoldFromKnightTable(knightID);
 
 				string textDisplay = null;
@@ -660,7 +660,7 @@ public partial class N5GameMaster
 				bool levelOverKnight = (N5Inven.Static.princessLevel >= N5Data.Static.GetReqLevelFromKnightTable(knightID));
 				bool levelOverKnight2 = (N5Inven.Static.princessLevel >= N5Data.Static.GetReqLevelFromKnightTable2(knightID));
 
-				bool priceTypeGold = N5Data.Static.GetPriceTypeGoldFromKnightTable(knightID);
+				bool priceTypeGold = N5Data.Static.GetPriceTypeGoldFromKnightTable(knightID) == 0;
 				long buyPrice = levelOverKnight2 == false ? N5Data.Static.GetPriceGemFromKnightTable(knightID) : N5Data.Static.GetPriceGoldFromKnightTable(knightID);
 
 				string textDisplay = null;

@@ -129,13 +129,24 @@ public class N5Inven : MonoBehaviour {
 
         public List<N5Inven.CannonBall> GetBallList()
         {
+            // Numbers each ball by its place in the list, which equipedSlot reports.
+            for (int i = 0; i < listCannonBall.Count; ++i)
+            {
+                listCannonBall[i].equipedSlot = i;
+            }
             return listCannonBall;
+        }
+
+        public bool IsEquiped(N5Inven.CannonBall inBall)
+        {
+            return listCannonBall.Contains(inBall);
         }
     }
 
     public class CannonBall
     {
         private PelvovelGuard.CSecureVar<int> secureLevelBall = new PelvovelGuard.CSecureVar<int>();
+        public int equipedSlot;
 
         public CannonBall(int inLevel)
         {

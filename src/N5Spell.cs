@@ -21,6 +21,7 @@ public class N5Spell : LsState<N5Spell.fs>
         SPEAR_TRAP,
         HEAL,
         FIREBALL,
+        SPELL_HISSYS_ACTIVE,
         END
     }
 

@@ -74,7 +74,7 @@ public class N5UIAnimationPrincess : MonoBehaviour {
 		LsEventListener.Broadcast("EVENT_PRINCESS_SKILL", true, inSpell);
 
 		// Disable Level Model
-		if(inSpell == N5Spell.Type.THUNDER) {
+		if(inSpell == N5Spell.Type.METHO) {
 			Camera.main.cullingMask &= ~(1 << LayerMask.NameToLayer("level"));
 		}
 

@@ -22,23 +22,23 @@ public class N5UnitCannon : N5UnitCannonBase
 
 	private bool IsDeadBlock()
 	{
-		return targetBlock.GetState() == N5UnitBlock.gx.DEAD || !targetBlock.gameObject.activeSelf;
+		return targetBlock.GetState() == N5UnitBlock.BlockState.DEAD || !targetBlock.gameObject.activeSelf;
 	}
 
-	private void EVENT_PLAYER_STATE(N5UnitPlayer.jd inState)
+	private void EVENT_PLAYER_STATE(N5UnitPlayer.PlayerState inState)
 	{
 		if (!base.gameObject.activeSelf)
 		{
 			return;
 		}
-		if (inState == N5UnitPlayer.jd.ATTACK)
+		if (inState == N5UnitPlayer.PlayerState.ATTACK)
 		{
 			SetNextState(N5UnitCannonBase.hn.SEARCH);
 			N5Inven.Cannon cannon = N5Inven.Static.GetCannonFromSlot(cannonSlot);
 			this.listCannonBallCopy = (cannon != null) ? new List<N5Inven.CannonBall>(cannon.GetBallList()) : new List<N5Inven.CannonBall>();
 			this.activeCannon = true;
 		}
-		if (inState == N5UnitPlayer.jd.STAGE_END)
+		if (inState == N5UnitPlayer.PlayerState.STAGE_END)
 		{
 			SetNextState(N5UnitCannonBase.hn.IDLE);
 			this.activeCannon = false;
@@ -127,7 +127,7 @@ public class N5UnitCannon : N5UnitCannonBase
 				}
 				if (this.targetBlock)
 				{
-					if (this.targetBlock.GetState() != N5UnitBlock.gx.DEAD)
+					if (this.targetBlock.GetState() != N5UnitBlock.BlockState.DEAD)
 					{
 						break;
 					}
@@ -141,7 +141,7 @@ public class N5UnitCannon : N5UnitCannonBase
 					this.targetBlock = arrayEnemyForce[l, j];
 					if (this.targetBlock)
 					{
-						if (this.targetBlock.GetState() != N5UnitBlock.gx.DEAD)
+						if (this.targetBlock.GetState() != N5UnitBlock.BlockState.DEAD)
 						{
 							listBlock.Add(this.targetBlock);
 						}

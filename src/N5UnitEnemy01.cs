@@ -61,7 +61,7 @@ public class N5UnitEnemy01 : N5UnitBlock
 
 	private IEnumerator READY_STATE()
 	{
-		while (this.m_State == N5UnitBlock.gx.READY)
+		while (this.m_State == N5UnitBlock.BlockState.READY)
 		{
 			yield return null;
 		}
@@ -71,7 +71,7 @@ public class N5UnitEnemy01 : N5UnitBlock
 
 	private IEnumerator ALIVE_STATE()
 	{
-		while (this.m_State == N5UnitBlock.gx.ALIVE)
+		while (this.m_State == N5UnitBlock.BlockState.ALIVE)
 		{
 			yield return null;
 		}
@@ -103,7 +103,7 @@ public class N5UnitEnemy01 : N5UnitBlock
 		{
 			n5FxControl.Stop();
 		}
-		while (this.m_State == N5UnitBlock.gx.DEAD)
+		while (this.m_State == N5UnitBlock.BlockState.DEAD)
 		{
 			yield return null;
 		}

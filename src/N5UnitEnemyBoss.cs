@@ -47,7 +47,7 @@ public class N5UnitEnemyBoss : N5UnitBlock
 
 	private IEnumerator READY_STATE()
 	{
-		while (this.m_State == N5UnitBlock.gx.READY)
+		while (this.m_State == N5UnitBlock.BlockState.READY)
 		{
 			yield return null;
 		}
@@ -57,7 +57,7 @@ public class N5UnitEnemyBoss : N5UnitBlock
 
 	private IEnumerator ALIVE_STATE()
 	{
-		while (this.m_State == N5UnitBlock.gx.ALIVE)
+		while (this.m_State == N5UnitBlock.BlockState.ALIVE)
 		{
 			yield return null;
 		}
@@ -104,7 +104,7 @@ public class N5UnitEnemyBoss : N5UnitBlock
 		{
 			n5FxControl.Stop();
 		}
-		while (this.m_State == N5UnitBlock.gx.DEAD)
+		while (this.m_State == N5UnitBlock.BlockState.DEAD)
 		{
 			yield return null;
 		}

@@ -35,7 +35,7 @@ public class N5UnitEnemyLeader : N5UnitBlock
 
 	private IEnumerator READY_STATE()
 	{
-		while (this.m_State == N5UnitBlock.gx.READY)
+		while (this.m_State == N5UnitBlock.BlockState.READY)
 		{
 			yield return null;
 		}
@@ -45,7 +45,7 @@ public class N5UnitEnemyLeader : N5UnitBlock
 
 	private IEnumerator ALIVE_STATE()
 	{
-		while (this.m_State == N5UnitBlock.gx.ALIVE)
+		while (this.m_State == N5UnitBlock.BlockState.ALIVE)
 		{
 			yield return null;
 		}
@@ -77,7 +77,7 @@ public class N5UnitEnemyLeader : N5UnitBlock
 		{
 			n5FxControl.Stop();
 		}
-		while (this.m_State == N5UnitBlock.gx.DEAD)
+		while (this.m_State == N5UnitBlock.BlockState.DEAD)
 		{
 			yield return null;
 		}

@@ -114,7 +114,7 @@ public class N5UnitKnightJail : N5UnitBlock
 
 	private IEnumerator READY_STATE()
 	{
-		while (this.m_State == N5UnitBlock.gx.READY)
+		while (this.m_State == N5UnitBlock.BlockState.READY)
 		{
 			yield return null;
 		}
@@ -124,7 +124,7 @@ public class N5UnitKnightJail : N5UnitBlock
 
 	private IEnumerator ALIVE_STATE()
 	{
-		while (this.m_State == N5UnitBlock.gx.ALIVE)
+		while (this.m_State == N5UnitBlock.BlockState.ALIVE)
 		{
 			yield return null;
 		}
@@ -156,7 +156,7 @@ public class N5UnitKnightJail : N5UnitBlock
 		{
 			n5FxControl.Stop();
 		}
-		while (this.m_State == N5UnitBlock.gx.DEAD)
+		while (this.m_State == N5UnitBlock.BlockState.DEAD)
 		{
 			yield return null;
 		}

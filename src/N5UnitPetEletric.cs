@@ -18,14 +18,14 @@ public class N5UnitPetEletric : N5UnitPetBase
 		LsEventListener.RemoveListener (this);
 	}
 
-	private void EVENT_PLAYER_STATE(N5UnitPlayer.STATE inState)
+	private void EVENT_PLAYER_STATE(N5UnitPlayer.PlayerState inState)
 	{
-		if (inState == N5UnitPlayer.STATE.ATTACK)
+		if (inState == N5UnitPlayer.PlayerState.ATTACK)
 		{
 			SetNextState (STATE.SEARCH);
 		}
 
-		if (inState == N5UnitPlayer.STATE.STAGE_END)
+		if (inState == N5UnitPlayer.PlayerState.STAGE_END)
 		{
 			SetNextState (STATE.IDLE);
 		}

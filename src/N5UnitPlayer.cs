@@ -496,7 +496,7 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.PlayerState>
   {
     if (enableSkill)
     {
-      if (inSpell == N5Spell.Type.THUNDER)
+      if (inSpell == N5Spell.Type.METHO)
       {
         onSkillThunder = true;
         if (m_State == PlayerState.ATTACK || m_State == PlayerState.WAIT)

@@ -67,7 +67,7 @@ public class N5UnitRedirector : N5UnitBlock
 	private IEnumerator READY_STATE()
 	{
 		// Polls each frame until another state is set, then hands over through NextState.
-		while (m_State == N5UnitBlock.gx.READY)
+		while (m_State == N5UnitBlock.BlockState.READY)
 		{
 			yield return null;
 		}
@@ -76,7 +76,7 @@ public class N5UnitRedirector : N5UnitBlock
 
 	private IEnumerator ALIVE_STATE()
 	{
-		while (m_State == N5UnitBlock.gx.ALIVE)
+		while (m_State == N5UnitBlock.BlockState.ALIVE)
 		{
 			yield return null;
 		}

@@ -1,0 +1,304 @@
+// Stand-in for the Google Play Games plugin (GooglePlayGames, .BasicApi, .BasicApi.SavedGame): a local player, in-memory scores and achievements, saved games as files under persistentDataPath/savedgames.
+using System;
+using System.IO;
+using GooglePlayGames.BasicApi;
+using GooglePlayGames.BasicApi.SavedGame;
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+
+namespace GooglePlayGames.BasicApi.Multiplayer
+{
+    internal sealed class MultiplayerPlaceholder
+    {
+    }
+}
+
+namespace GooglePlayGames.BasicApi
+{
+    public enum DataSource
+    {
+        ReadCacheOrNetwork
+    }
+
+    public struct PlayGamesClientConfiguration
+    {
+        internal bool savedGamesEnabled;
+
+        public class Builder
+        {
+            private bool enableSavedGames;
+
+            public Builder EnableSavedGames()
+            {
+                enableSavedGames = true;
+                return this;
+            }
+
+            public PlayGamesClientConfiguration Build()
+            {
+                PlayGamesClientConfiguration config = new PlayGamesClientConfiguration();
+                config.savedGamesEnabled = enableSavedGames;
+                return config;
+            }
+        }
+    }
+}
+
+namespace GooglePlayGames.BasicApi.SavedGame
+{
+    public enum SavedGameRequestStatus
+    {
+        Success = 1,
+        InternalError = -2,
+        AuthenticationError = -3,
+        BadInputError = -4
+    }
+
+    public enum ConflictResolutionStrategy
+    {
+        UseLongestPlaytime
+    }
+
+    public interface ISavedGameMetadata
+    {
+    }
+
+    public struct SavedGameMetadataUpdate
+    {
+        internal string description;
+        internal TimeSpan? playedTime;
+
+        public struct Builder
+        {
+            private string description;
+            private TimeSpan? playedTime;
+
+            public Builder WithUpdatedDescription(string description)
+            {
+                this.description = description;
+                return this;
+            }
+
+            public Builder WithUpdatedPlayedTime(TimeSpan newPlayedTime)
+            {
+                playedTime = newPlayedTime;
+                return this;
+            }
+
+            public SavedGameMetadataUpdate Build()
+            {
+                SavedGameMetadataUpdate update = new SavedGameMetadataUpdate();
+                update.description = description;
+                update.playedTime = playedTime;
+                return update;
+            }
+        }
+    }
+
+    internal sealed class SavedGameMetadata : ISavedGameMetadata
+    {
+        internal SavedGameMetadata(string filename, string path)
+        {
+            Filename = filename;
+            Path = path;
+        }
+
+        internal string Filename { get; private set; }
+        internal string Path { get; private set; }
+        internal string Description { get; set; }
+        internal TimeSpan TotalTimePlayed { get; set; }
+    }
+
+    public interface ISavedGameClient
+    {
+        void OpenWithAutomaticConflictResolution(string filename, DataSource source, ConflictResolutionStrategy resolutionStrategy, Action<SavedGameRequestStatus, ISavedGameMetadata> callback);
+        void CommitUpdate(ISavedGameMetadata metadata, SavedGameMetadataUpdate updateForMetadata, byte[] updatedBinaryData, Action<SavedGameRequestStatus, ISavedGameMetadata> callback);
+        void ReadBinaryData(ISavedGameMetadata metadata, Action<SavedGameRequestStatus, byte[]> completedCallback);
+    }
+
+    // Saved games are files named after the game, in a folder under persistentDataPath.
+    internal sealed class FileSavedGameClient : ISavedGameClient
+    {
+        private readonly PlayGamesPlatform platform;
+
+        internal FileSavedGameClient(PlayGamesPlatform platform)
+        {
+            this.platform = platform;
+        }
+
+        private static string Folder
+        {
+            get { return System.IO.Path.Combine(Application.persistentDataPath, "savedgames"); }
+        }
+
+        public void OpenWithAutomaticConflictResolution(string filename, DataSource source, ConflictResolutionStrategy resolutionStrategy, Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
+        {
+            if (!platform.localUser.authenticated)
+            {
+                callback(SavedGameRequestStatus.AuthenticationError, null);
+                return;
+            }
+            if (!platform.savedGamesEnabled)
+            {
+                Debug.LogError("[play games] saved games are not enabled in the configuration");
+                callback(SavedGameRequestStatus.InternalError, null);
+                return;
+            }
+            if (string.IsNullOrEmpty(filename) || filename.IndexOfAny(System.IO.Path.GetInvalidFileNameChars()) >= 0)
+            {
+                callback(SavedGameRequestStatus.BadInputError, null);
+                return;
+            }
+            callback(SavedGameRequestStatus.Success, new SavedGameMetadata(filename, System.IO.Path.Combine(Folder, filename)));
+        }
+
+        public void CommitUpdate(ISavedGameMetadata metadata, SavedGameMetadataUpdate updateForMetadata, byte[] updatedBinaryData, Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
+        {
+            SavedGameMetadata game = metadata as SavedGameMetadata;
+            if (game == null || updatedBinaryData == null)
+            {
+                callback(SavedGameRequestStatus.BadInputError, metadata);
+                return;
+            }
+            if (!platform.localUser.authenticated)
+            {
+                callback(SavedGameRequestStatus.AuthenticationError, metadata);
+                return;
+            }
+            try
+            {
+                Directory.CreateDirectory(Folder);
+                File.WriteAllBytes(game.Path, updatedBinaryData);
+            }
+            catch (IOException e)
+            {
+                Debug.LogError("[play games] commit failed: " + e.Message);
+                callback(SavedGameRequestStatus.InternalError, metadata);
+                return;
+            }
+            if (updateForMetadata.description != null)
+            {
+                game.Description = updateForMetadata.description;
+            }
+            if (updateForMetadata.playedTime.HasValue)
+            {
+                game.TotalTimePlayed = updateForMetadata.playedTime.Value;
+            }
+            callback(SavedGameRequestStatus.Success, game);
+        }
+
+        public void ReadBinaryData(ISavedGameMetadata metadata, Action<SavedGameRequestStatus, byte[]> completedCallback)
+        {
+            SavedGameMetadata game = metadata as SavedGameMetadata;
+            if (game == null)
+            {
+                completedCallback(SavedGameRequestStatus.BadInputError, null);
+                return;
+            }
+            if (!platform.localUser.authenticated)
+            {
+                completedCallback(SavedGameRequestStatus.AuthenticationError, null);
+                return;
+            }
+            byte[] data;
+            try
+            {
+                data = File.Exists(game.Path) ? File.ReadAllBytes(game.Path) : new byte[0];
+            }
+            catch (IOException e)
+            {
+                Debug.LogError("[play games] read failed: " + e.Message);
+                completedCallback(SavedGameRequestStatus.InternalError, null);
+                return;
+            }
+            completedCallback(SavedGameRequestStatus.Success, data);
+        }
+    }
+}
+
+namespace GooglePlayGames
+{
+    public class PlayGamesPlatform : ISocialPlatform
+    {
+        private static PlayGamesPlatform instance;
+        private static PlayGamesClientConfiguration configuration;
+
+        private readonly LocalSocialService service = new LocalSocialService("play games");
+        private readonly ISavedGameClient savedGameClient;
+
+        private PlayGamesPlatform()
+        {
+            savedGameClient = new FileSavedGameClient(this);
+        }
+
+        public static bool DebugLogEnabled { get; set; }
+
+        public static PlayGamesPlatform Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    instance = new PlayGamesPlatform();
+                }
+                return instance;
+            }
+        }
+
+        internal bool savedGamesEnabled
+        {
+            get { return configuration.savedGamesEnabled; }
+        }
+
+        public static void InitializeInstance(PlayGamesClientConfiguration configuration)
+        {
+            PlayGamesPlatform.configuration = configuration;
+        }
+
+        public static PlayGamesPlatform Activate()
+        {
+            Social.Active = Instance;
+            return Instance;
+        }
+
+        public ISavedGameClient SavedGame
+        {
+            get { return savedGameClient; }
+        }
+
+        public ILocalUser localUser
+        {
+            get { return service.player; }
+        }
+
+        public void SignOut()
+        {
+            service.player.authenticated = false;
+        }
+
+        public void ReportProgress(string achievementID, double progress, Action<bool> callback)
+        {
+            service.ReportProgress(achievementID, progress, callback);
+        }
+
+        public void ReportScore(long score, string board, Action<bool> callback)
+        {
+            service.ReportScore(score, board, callback);
+        }
+
+        public void LoadAchievements(Action<IAchievement[]> callback)
+        {
+            service.LoadAchievements(callback);
+        }
+
+        public void ShowAchievementsUI()
+        {
+            service.ShowAchievementsUI();
+        }
+
+        public void ShowLeaderboardUI()
+        {
+            service.ShowLeaderboardUI();
+        }
+    }
+}

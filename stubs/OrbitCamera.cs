@@ -1,0 +1,38 @@
+// Stand-in for the OrbitCamera camera controller: keeps the camera on an orbit around a centre point (elevation _y, yaw _x, distance _distance) looking at it.
+using System;
+using UnityEngine;
+
+public class OrbitCamera : MonoBehaviour
+{
+    public float _x = 0f;
+    public float _y = 30f;
+    public float _distance = 200f;
+    public Vector3 center = Vector3.zero;
+    public bool pauseUpdate = false;
+
+    // The zoom is the orbit distance: the game zooms in by setting it below the current
+    // distance and back out by raising it again (N5GameMaster.5.cs CoroutineBossAlert).
+    public float GetZoom()
+    {
+        return _distance;
+    }
+
+    public void SetZoom(float zoom)
+    {
+        _distance = zoom;
+    }
+
+    private void Update()
+    {
+        if (pauseUpdate)
+        {
+            return;
+        }
+        double pitch = _y * Math.PI / 180.0;
+        double yaw = _x * Math.PI / 180.0;
+        float flat = (float)Math.Cos(pitch) * _distance;
+        Vector3 offset = new Vector3(-(float)Math.Sin(yaw) * flat, (float)Math.Sin(pitch) * _distance, -(float)Math.Cos(yaw) * flat);
+        transform.position = center + offset;
+        transform.LookAt(center);
+    }
+}

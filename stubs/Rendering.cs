@@ -1,0 +1,340 @@
+// Stand-in for UnityEngine's rendering holders (Renderer and kin, Material, Shader, Texture, Texture2D, Sprite, Font, Light): they keep what is set; nothing is drawn.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+using UnityEngine.Rendering;
+
+namespace UnityEngine
+{
+    public class Renderer : Component
+    {
+        private bool m_Enabled = true;
+        private Material m_Material;
+        private Material[] m_Materials;
+        private ShadowCastingMode m_ShadowCastingMode = ShadowCastingMode.On;
+        private bool m_ReceiveShadows = true;
+        private bool m_UseLightProbes = true;
+        private int m_SortingOrder;
+
+        public bool enabled
+        {
+            get { return m_Enabled; }
+            set { m_Enabled = value; }
+        }
+
+        // This renderer's own material, created on first read and kept.
+        public Material material
+        {
+            get
+            {
+                if (m_Material == null)
+                {
+                    m_Material = new Material(Shader.Find("Standard"));
+                    m_Material.name = name + " (Instance)";
+                }
+                return m_Material;
+            }
+            set
+            {
+                m_Material = value;
+                m_Materials = null;
+            }
+        }
+
+        public Material[] materials
+        {
+            get
+            {
+                if (m_Materials == null)
+                {
+                    m_Materials = new Material[] { material };
+                }
+                return m_Materials;
+            }
+            set
+            {
+                m_Materials = value;
+                m_Material = value != null && value.Length > 0 ? value[0] : null;
+            }
+        }
+
+        public ShadowCastingMode shadowCastingMode
+        {
+            get { return m_ShadowCastingMode; }
+            set { m_ShadowCastingMode = value; }
+        }
+
+        public bool receiveShadows
+        {
+            get { return m_ReceiveShadows; }
+            set { m_ReceiveShadows = value; }
+        }
+
+        public bool useLightProbes
+        {
+            get { return m_UseLightProbes; }
+            set { m_UseLightProbes = value; }
+        }
+
+        public int sortingOrder
+        {
+            get { return m_SortingOrder; }
+            set { m_SortingOrder = value; }
+        }
+    }
+
+    public class MeshRenderer : Renderer
+    {
+    }
+
+    public class SkinnedMeshRenderer : Renderer
+    {
+    }
+
+    public sealed class SpriteRenderer : Renderer
+    {
+    }
+
+    public sealed class LineRenderer : Renderer
+    {
+        private readonly List<Vector3> m_Positions = new List<Vector3>();
+
+        // Keeps the point; the line grows to hold the index.
+        public void SetPosition(int index, Vector3 position)
+        {
+            if (index < 0)
+            {
+                Debug.LogError("LineRenderer.SetPosition index out of bounds: " + index);
+                return;
+            }
+            while (m_Positions.Count <= index)
+            {
+                m_Positions.Add(Vector3.zero);
+            }
+            m_Positions[index] = position;
+        }
+
+        public Vector3 GetPosition(int index)
+        {
+            return index >= 0 && index < m_Positions.Count ? m_Positions[index] : Vector3.zero;
+        }
+    }
+
+    public class Material : Object
+    {
+        private Shader m_Shader;
+        private Color m_Color = Color.white;
+        private readonly Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
+
+        public Material(Shader shader)
+        {
+            m_Shader = shader;
+            name = shader != null ? shader.name : "Material";
+        }
+
+        public Shader shader
+        {
+            get { return m_Shader; }
+            set { m_Shader = value; }
+        }
+
+        public Color color
+        {
+            get { return m_Color; }
+            set { m_Color = value; }
+        }
+
+        public Texture mainTexture
+        {
+            get
+            {
+                Texture texture;
+                return m_Textures.TryGetValue("_MainTex", out texture) ? texture : null;
+            }
+            set { m_Textures["_MainTex"] = value; }
+        }
+
+        public void SetTexture(string propertyName, Texture texture)
+        {
+            m_Textures[propertyName] = texture;
+        }
+    }
+
+    public sealed class Shader : Object
+    {
+        private Shader(string name)
+        {
+            this.name = name;
+        }
+
+        public static Shader Find(string name)
+        {
+            return new Shader(name);
+        }
+    }
+
+    public class Texture : Object
+    {
+        public Texture()
+        {
+        }
+
+        public Texture(string name)
+        {
+            this.name = name;
+        }
+    }
+
+    public sealed class Texture2D : Texture
+    {
+        private readonly int m_Width;
+        private readonly int m_Height;
+        private readonly TextureFormat m_Format;
+
+        public Texture2D(int width, int height)
+            : this(width, height, TextureFormat.RGBA32, true)
+        {
+        }
+
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+        {
+            m_Width = Math.Max(1, width);
+            m_Height = Math.Max(1, height);
+            m_Format = textureFormat;
+        }
+
+        internal int width
+        {
+            get { return m_Width; }
+        }
+
+        internal int height
+        {
+            get { return m_Height; }
+        }
+
+        // Nothing is drawn, so the screen read is blank.
+        public void ReadPixels(Rect source, int destX, int destY)
+        {
+        }
+
+        public void Apply()
+        {
+        }
+
+        // A real PNG of the texture's size with blank (all-zero) pixels.
+        public byte[] EncodeToPNG()
+        {
+            bool rgb = m_Format == TextureFormat.RGB24;
+            int bytesPerPixel = rgb ? 3 : 4;
+            byte[] raw = new byte[(long)m_Height * (1 + (long)m_Width * bytesPerPixel)];
+            byte[] idat;
+            using (MemoryStream compressed = new MemoryStream())
+            {
+                using (ZLibStream z = new ZLibStream(compressed, CompressionLevel.Optimal, true))
+                {
+                    z.Write(raw, 0, raw.Length);
+                }
+                idat = compressed.ToArray();
+            }
+            byte[] header = new byte[13];
+            WriteInt(header, 0, m_Width);
+            WriteInt(header, 4, m_Height);
+            header[8] = 8;
+            header[9] = (byte)(rgb ? 2 : 6);
+            using (MemoryStream png = new MemoryStream())
+            {
+                png.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A }, 0, 8);
+                WriteChunk(png, "IHDR", header);
+                WriteChunk(png, "IDAT", idat);
+                WriteChunk(png, "IEND", new byte[0]);
+                return png.ToArray();
+            }
+        }
+
+        private static void WriteInt(byte[] buffer, int offset, int value)
+        {
+            buffer[offset] = (byte)(value >> 24);
+            buffer[offset + 1] = (byte)(value >> 16);
+            buffer[offset + 2] = (byte)(value >> 8);
+            buffer[offset + 3] = (byte)value;
+        }
+
+        private static void WriteChunk(Stream stream, string type, byte[] data)
+        {
+            byte[] length = new byte[4];
+            WriteInt(length, 0, data.Length);
+            stream.Write(length, 0, 4);
+            byte[] typeBytes = Encoding.ASCII.GetBytes(type);
+            stream.Write(typeBytes, 0, 4);
+            stream.Write(data, 0, data.Length);
+            uint crc = Crc32(0xFFFFFFFFu, typeBytes);
+            crc = Crc32(crc, data) ^ 0xFFFFFFFFu;
+            byte[] crcBytes = new byte[4];
+            WriteInt(crcBytes, 0, (int)crc);
+            stream.Write(crcBytes, 0, 4);
+        }
+
+        private static uint[] crcTable;
+
+        private static uint Crc32(uint crc, byte[] data)
+        {
+            if (crcTable == null)
+            {
+                uint[] table = new uint[256];
+                for (uint n = 0; n < 256; n++)
+                {
+                    uint c = n;
+                    for (int k = 0; k < 8; k++)
+                    {
+                        c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1;
+                    }
+                    table[n] = c;
+                }
+                crcTable = table;
+            }
+            foreach (byte b in data)
+            {
+                crc = crcTable[(crc ^ b) & 0xFF] ^ (crc >> 8);
+            }
+            return crc;
+        }
+    }
+
+    public sealed class Sprite : Object
+    {
+        public Sprite()
+        {
+        }
+
+        public Sprite(string name)
+        {
+            this.name = name;
+        }
+    }
+
+    public sealed class Font : Object
+    {
+        public Font()
+        {
+        }
+
+        public Font(string name)
+        {
+            this.name = name;
+        }
+    }
+
+    public sealed class Light : Behaviour
+    {
+        private LightShadows m_Shadows = LightShadows.None;
+
+        public LightShadows shadows
+        {
+            get { return m_Shadows; }
+            set { m_Shadows = value; }
+        }
+    }
+}

@@ -1,0 +1,242 @@
+// Stand-in for Unity's Social API (UnityEngine.Social, UnityEngine.SocialPlatforms): a local player, scores and achievements kept in memory.
+using System;
+using System.Collections.Generic;
+using UnityEngine.SocialPlatforms;
+
+namespace UnityEngine.SocialPlatforms
+{
+    public interface IUserProfile
+    {
+        string userName { get; }
+        string id { get; }
+        Texture2D image { get; }
+    }
+
+    public interface ILocalUser : IUserProfile
+    {
+        void Authenticate(Action<bool> callback);
+        bool authenticated { get; }
+    }
+
+    public interface IAchievement
+    {
+        string id { get; }
+        bool completed { get; }
+    }
+
+    public interface ISocialPlatform
+    {
+        ILocalUser localUser { get; }
+        void ReportProgress(string achievementID, double progress, Action<bool> callback);
+        void ReportScore(long score, string board, Action<bool> callback);
+        void LoadAchievements(Action<IAchievement[]> callback);
+        void ShowAchievementsUI();
+        void ShowLeaderboardUI();
+    }
+
+    // The stand-in player: signing in succeeds whenever the network is reachable.
+    internal sealed class LocalPlayer : ILocalUser
+    {
+        public string userName
+        {
+            get { return "LocalPlayer"; }
+        }
+
+        public string id
+        {
+            get { return "g00000000000000000001"; }
+        }
+
+        public Texture2D image
+        {
+            get { return null; }
+        }
+
+        public bool authenticated { get; internal set; }
+
+        public void Authenticate(Action<bool> callback)
+        {
+            authenticated = Application.internetReachability != NetworkReachability.NotReachable;
+            if (callback != null)
+            {
+                callback(authenticated);
+            }
+        }
+    }
+
+    internal sealed class LocalAchievement : IAchievement
+    {
+        internal LocalAchievement(string id, double percentCompleted)
+        {
+            this.id = id;
+            this.percentCompleted = percentCompleted;
+        }
+
+        public string id { get; private set; }
+        internal double percentCompleted { get; private set; }
+
+        public bool completed
+        {
+            get { return percentCompleted >= 100.0; }
+        }
+    }
+
+    // The sign-in service's records: best score per leaderboard, progress per achievement.
+    internal sealed class LocalSocialService
+    {
+        internal readonly LocalPlayer player = new LocalPlayer();
+        internal readonly Dictionary<string, long> bestScores = new Dictionary<string, long>();
+        private readonly Dictionary<string, double> progress = new Dictionary<string, double>();
+        private readonly string label;
+
+        internal LocalSocialService(string label)
+        {
+            this.label = label;
+        }
+
+        internal void ReportProgress(string achievementID, double percent, Action<bool> callback)
+        {
+            bool ok = player.authenticated && !string.IsNullOrEmpty(achievementID);
+            if (ok)
+            {
+                double old;
+                progress.TryGetValue(achievementID, out old);
+                progress[achievementID] = Math.Max(old, percent);
+            }
+            if (callback != null)
+            {
+                callback(ok);
+            }
+        }
+
+        internal void ReportScore(long score, string board, Action<bool> callback)
+        {
+            bool ok = player.authenticated && !string.IsNullOrEmpty(board);
+            if (ok)
+            {
+                long old;
+                if (!bestScores.TryGetValue(board, out old) || score > old)
+                {
+                    bestScores[board] = score;
+                }
+            }
+            if (callback != null)
+            {
+                callback(ok);
+            }
+        }
+
+        internal void LoadAchievements(Action<IAchievement[]> callback)
+        {
+            List<IAchievement> list = new List<IAchievement>();
+            if (player.authenticated)
+            {
+                foreach (KeyValuePair<string, double> entry in progress)
+                {
+                    list.Add(new LocalAchievement(entry.Key, entry.Value));
+                }
+            }
+            if (callback != null)
+            {
+                callback(list.ToArray());
+            }
+        }
+
+        internal void ShowAchievementsUI()
+        {
+            Debug.Log("[" + label + "] achievements UI: " + progress.Count + " achievement(s)");
+        }
+
+        internal void ShowLeaderboardUI()
+        {
+            Debug.Log("[" + label + "] leaderboard UI: " + bestScores.Count + " board(s)");
+        }
+    }
+
+    // The platform Social uses when no other one was activated.
+    internal sealed class LocalPlatform : ISocialPlatform
+    {
+        private readonly LocalSocialService service = new LocalSocialService("social");
+
+        public ILocalUser localUser
+        {
+            get { return service.player; }
+        }
+
+        public void ReportProgress(string achievementID, double progress, Action<bool> callback)
+        {
+            service.ReportProgress(achievementID, progress, callback);
+        }
+
+        public void ReportScore(long score, string board, Action<bool> callback)
+        {
+            service.ReportScore(score, board, callback);
+        }
+
+        public void LoadAchievements(Action<IAchievement[]> callback)
+        {
+            service.LoadAchievements(callback);
+        }
+
+        public void ShowAchievementsUI()
+        {
+            service.ShowAchievementsUI();
+        }
+
+        public void ShowLeaderboardUI()
+        {
+            service.ShowLeaderboardUI();
+        }
+    }
+}
+
+namespace UnityEngine
+{
+    public static class Social
+    {
+        private static ISocialPlatform active;
+
+        public static ISocialPlatform Active
+        {
+            get
+            {
+                if (active == null)
+                {
+                    active = new LocalPlatform();
+                }
+                return active;
+            }
+            set { active = value; }
+        }
+
+        public static ILocalUser localUser
+        {
+            get { return Active.localUser; }
+        }
+
+        public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
+        {
+            Active.ReportProgress(achievementID, progress, callback);
+        }
+
+        public static void ReportScore(long score, string board, Action<bool> callback)
+        {
+            Active.ReportScore(score, board, callback);
+        }
+
+        public static void LoadAchievements(Action<IAchievement[]> callback)
+        {
+            Active.LoadAchievements(callback);
+        }
+
+        public static void ShowAchievementsUI()
+        {
+            Active.ShowAchievementsUI();
+        }
+
+        public static void ShowLeaderboardUI()
+        {
+            Active.ShowLeaderboardUI();
+        }
+    }
+}
