@@ -53,16 +53,17 @@ public class ADCallback : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Keeps any callback a previous request stored.
+	/// Stores no callback, so the reply repeats no earlier reward.
 	/// </summary>
 	public void playInterstitial()
 	{
-		mAndroidJavaObject.Call("ShowInterstitialVideo");
+		playInterstitial(null);
 	}
 
 	public void HandleOtherInterstitialClosed()
 	{
-		callbackPlayAds(true);
+		if (callbackPlayAds != null)
+			callbackPlayAds(true);
 	}
 
 	public void HandleOtherRewardClosed()

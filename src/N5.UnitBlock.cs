@@ -148,7 +148,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.BlockState>
 		Goto(BlockState.READY);
 
 		LsEventListener.AddListener("EVENT_END_OF_DEAD_CAMERA", this);
-		LsEventListener.AddListener("EVENT_CHANGED_RTSHADOW_OPTION", this);
+		LsEventListener.AddListener("EVENT_ENABLE_RT_SHADOW", this);
 		if (N5LightControl.Static != null)
 		{
 			footHoldShadow.SetActive(!N5LightControl.Static.IsEnableRTShadow());
@@ -389,7 +389,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.BlockState>
 		SetNextState(BlockState.DEAD);
 	}
 
-	private void EVENT_CHANGED_RTSHADOW_OPTION(bool rtShadowEnabled)
+	private void EVENT_ENABLE_RT_SHADOW(bool rtShadowEnabled)
 	{
 		if (gameObject.activeSelf == true)
 		{

@@ -1394,7 +1394,7 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 			}
 		}
 		
-		if( m_State != bu.B_END ){
+		if( m_State != bu.B_END && m_State != bu.END ){
 			SetNextState( N5EnemyForce.bu.B_SUMMON );
 			LsEventListener.Broadcast( "EVENT_MONSTER_APPROACH_WARNING", CheckEnemyAlert() );
 		}
@@ -1435,7 +1435,7 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 			}
 		}
 		
-		if( m_State != bu.B_END ){
+		if( m_State != bu.B_END && m_State != bu.END ){
 			SetNextState( N5EnemyForce.bu.B_ATTACK );
 			LsEventListener.Broadcast( "EVENT_MONSTER_APPROACH_WARNING", CheckEnemyAlert() );
 		}

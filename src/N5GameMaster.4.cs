@@ -390,7 +390,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
             N5Inven.Static.waveRecent = currentWave;
 		N5Application.Static.SaveGameRecent();
 
-		this.StopCoroutine("CoroutineCheckAlert");
+		this.StopCoroutine("CoroutineAlert");
 		StopCoroutine("CoroutineCheckSkillButton");
 		StopCoroutine("CoroutineKnaightManageButton");
 

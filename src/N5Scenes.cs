@@ -14,6 +14,13 @@ public static class N5Scenes
         string[] layers = { "enemy", "wall", "wall_far", "unit", "level", "ground_touch", "effect", "cam_action" };
         foreach (string layer in layers)
             LayerMask.NameToLayer(layer);
+        // The project's collision matrix: knights pass through each other, and a retreating
+        // knight (layer 20) through knights and enemies.
+        int unit = LayerMask.NameToLayer("unit");
+        Physics.IgnoreLayerCollision(unit, unit);
+        Physics.IgnoreLayerCollision(20, 20);
+        Physics.IgnoreLayerCollision(20, unit);
+        Physics.IgnoreLayerCollision(20, LayerMask.NameToLayer("enemy"));
         Host.RegisterScene("S1_Load", Load);
         Host.RegisterScene("S2_Play", N5ScenePlay.Build);
         Host.RegisterScene("S0_Lobby", Lobby);
@@ -37,8 +44,7 @@ public static class N5Scenes
 
     private static void Load()
     {
-        N5SceneStarter starter = Add<N5SceneStarter>("SceneStarter");
-        starter.prefabGlobal = Host.Asset(Global);
+        Add<N5SceneStarter>("SceneStarter").prefabGlobal = Host.Asset(Global);
         N5Loading loading = Add<N5Loading>("Loading");
         loading.canvasUpdate = new GameObject("canvasUpdate");
         loading.canvasUpdate.SetActive(false);
@@ -67,6 +73,7 @@ public static class N5Scenes
 
     private static void Lobby()
     {
+        Add<N5SceneStarter>("SceneStarter").prefabGlobal = Host.Asset(Global);
         N5Lobby lobby = Add<N5Lobby>("Lobby");
         lobby.canvasSetting = new GameObject("canvasSetting");
         lobby.canvasSetting.SetActive(false);

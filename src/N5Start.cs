@@ -150,7 +150,11 @@ public static class N5Start
                 Console.WriteLine(text.name + ": " + text.text.Replace("\n", " / "));
     }
 
-    /// <summary>Gives each null public object field of the new objects' project components a blank object named after the field.</summary>
+    /// <summary>
+    /// Gives each null public object field of the new objects' project components a blank object
+    /// named after the field; a field of a project component type gets that component where the
+    /// new objects hold one.
+    /// </summary>
     private static void FillBlanks(List<GameObject> created)
     {
         for (int i = 0; i < created.Count && i < 5000; i++)
@@ -162,7 +166,7 @@ public static class N5Start
                     continue;
                 foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
                 {
-                    if (f.GetValue(c) != null || f.IsDefined(typeof(HideInInspector), true) || f.IsNotSerialized)
+                    if (f.GetValue(c) != null || f.IsDefined(typeof(HideInInspector), true) || f.IsDefined(typeof(NonSerializedAttribute), false))
                         continue;
                     object blank = Blank(f.FieldType, f.Name, go, created);
                     if (blank != null)
@@ -182,15 +186,18 @@ public static class N5Start
             go.transform.SetParent(owner.transform, false);
             return go;
         }
+        if (type.Assembly == typeof(N5Start).Assembly)
+        {
+            foreach (GameObject other in created)
+            {
+                Component existing = FindComponent(other, type);
+                if (existing != null)
+                    return existing;
+            }
+            return null;
+        }
         if (typeof(Component).IsAssignableFrom(type))
         {
-            if (type.Assembly == typeof(N5Start).Assembly)
-                foreach (GameObject other in created)
-                {
-                    Component existing = other.GetComponent<Component>() == null ? null : FindComponent(other, type);
-                    if (existing != null)
-                        return existing;
-                }
             GameObject go = new GameObject(name);
             go.transform.SetParent(owner.transform, false);
             return type == typeof(Transform) || type == typeof(RectTransform) ? go.transform : go.AddComponent(type);

@@ -710,7 +710,7 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.PlayerState>
         N5Inven.Static.AddUnitInGame(unitMyBase.GetTableId());
         LsObjectPool.Static.Return(unitMyBase.gameObject);
         bool firstGet = !N5Inven.Static.HaveAlreadyKnight(unitMyBase.GetTableId());
-        LsEventListener.Broadcast("EVENT_SPAWN_KNIGHT_ARRIVE", firstGet);
+        LsEventListener.Broadcast("EVENT_SPAWN_KNIGHT_ARRIVE", unitMyBase.GetTableId(), firstGet);
       }
       listUnitField.Clear();
     }

@@ -223,6 +223,12 @@ namespace GooglePlayGames
         private static PlayGamesPlatform instance;
         private static PlayGamesClientConfiguration configuration;
 
+        internal static void Forget()
+        {
+            instance = null;
+            configuration = default(PlayGamesClientConfiguration);
+        }
+
         private readonly LocalSocialService service = new LocalSocialService("play games");
         private readonly ISavedGameClient savedGameClient;
 

@@ -251,7 +251,7 @@ namespace UnityEngine
             return found;
         }
 
-        // One fixed step: gravity, moves in sub-steps, new overlaps (enter), push-out and bounce, then touching pairs (stay).
+        // One fixed step: gravity, moves in sub-steps, new overlaps (enter, and stay for the touch itself), push-out and bounce, then touching pairs (stay).
         internal static void Step(float dt)
         {
             Dictionary<Collider, Entry> entries = Gather();
@@ -359,6 +359,10 @@ namespace UnityEngine
                         s_Touching.Add(key);
                         entered.Add(key);
                         events.Add(new Pending { trigger = trigger, a = s, b = o, point = p, normal = n, va = Velocity(s.body), vb = Velocity(o.body) });
+                        if (!trigger)
+                        {
+                            events.Add(new Pending { stay = true, a = s, b = o, point = p, normal = n, va = Velocity(s.body), vb = Velocity(o.body) });
+                        }
                     }
                     if (trigger)
                     {

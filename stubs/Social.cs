@@ -196,6 +196,12 @@ namespace UnityEngine
     {
         private static ISocialPlatform active;
 
+        internal static void Forget()
+        {
+            active = null;
+            GooglePlayGames.PlayGamesPlatform.Forget();
+        }
+
         public static ISocialPlatform Active
         {
             get

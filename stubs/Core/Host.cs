@@ -77,6 +77,7 @@ namespace UnityEngine
             PlayerPrefs.Reload();
             LayerMask.ResetLayers();
             SceneManagement.SceneManager.ResetLoads();
+            Social.Forget();
         }
 
         public static void RegisterScene(string name, Action build)
@@ -649,7 +650,7 @@ namespace UnityEngine
                 {
                     if (f.IsInitOnly && !engine)
                         continue;
-                    if (!engine && (!f.IsPublic || f.IsNotSerialized || typeof(Delegate).IsAssignableFrom(f.FieldType)
+                    if (!engine && (!f.IsPublic || f.IsDefined(typeof(NonSerializedAttribute), false) || typeof(Delegate).IsAssignableFrom(f.FieldType)
                         || (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() != typeof(List<>))))
                         continue;
                     if (f.IsInitOnly)

@@ -1,0 +1,31 @@
+using UnityEngine;
+using Xunit;
+
+public class BootTests : GameTest
+{
+    [Fact]
+    public void BootReachesTheTitleAndASecondStartKeepsTheLanguage()
+    {
+        Boot("S1_Load", 12f);
+        Assert.Empty(Host.Exceptions);
+        Assert.Equal("S2_Play", Host.CurrentScene);
+        Assert.Equal(N5GameMaster.cu.IDLE, N5GameMaster.Static.GetState());
+        Assert.Equal(SystemLanguage.Chinese, N5Data.Static.languageSelected);
+        Assert.Single(GameObject.FindObjectsOfType(typeof(N5Application)));
+
+        PlayerPrefs.SetInt("LANGUAGE", (int)SystemLanguage.English);
+        Run("quit");
+        Boot("S1_Load", 12f);
+        Assert.Equal(SystemLanguage.English, N5Data.Static.languageSelected);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void TheLobbyStartsByNameAndSignsIn()
+    {
+        Boot("S0_Lobby", 3f);
+        Assert.NotNull(N5Application.Static);
+        Assert.True(LsGPGS.Static.isLogined);
+        Assert.Empty(Host.Exceptions);
+    }
+}
