@@ -101,14 +101,6 @@ public static class N5Prefabs
         return body;
     }
 
-    /// <summary>Builds with the start's blank filling, then clears the fields that the code sets at run time.</summary>
-    private static GameObject Built(Func<GameObject> build, Action<GameObject> clear)
-    {
-        GameObject go = Host.Asset(build);
-        clear(go);
-        return go;
-    }
-
     // ---- units ----
 
     private static GameObject Player()
@@ -211,25 +203,15 @@ public static class N5Prefabs
     /// <summary>A ball thrown on a ballistic arc: a trigger sphere under gravity that damages the block it enters.</summary>
     private static GameObject CannonBall()
     {
-        return Built(() =>
-        {
-            GameObject go = new GameObject("CannonBall");
-            go.layer = LayerEffect;
-            go.AddComponent<N5UnitCannonBall>();
-            go.AddComponent<Rigidbody>();
-            SphereCollider sphere = go.AddComponent<SphereCollider>();
-            sphere.radius = 0.5f;
-            sphere.isTrigger = true;
-            Child("Model", go.transform, Vector3.zero).AddComponent<MeshRenderer>();
-            return go;
-        }, ball =>
-        {
-            // The target comes with Fire; a blank block left here would wake in each ball as a live enemy.
-            N5UnitCannonBall component = ball.GetComponent<N5UnitCannonBall>();
-            if (component.targetBlock != null)
-                component.targetBlock.transform.SetParent(null);
-            component.targetBlock = null;
-        });
+        GameObject go = new GameObject("CannonBall");
+        go.layer = LayerEffect;
+        go.AddComponent<N5UnitCannonBall>();
+        go.AddComponent<Rigidbody>();
+        SphereCollider sphere = go.AddComponent<SphereCollider>();
+        sphere.radius = 0.5f;
+        sphere.isTrigger = true;
+        Child("Model", go.transform, Vector3.zero).AddComponent<MeshRenderer>();
+        return go;
     }
 
     /// <summary>The pieces of a broken tile, thrown up along the impact.</summary>

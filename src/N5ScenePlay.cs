@@ -3,7 +3,8 @@
  * spells, the camera, the field (ground, walls, cannon places, player spawn), the pet and the UI
  * that the code drives. World layout: the enemy field is 6 x 10 tiles of 4 units, x -12..12 and
  * z 0..40 (N5EnemyForce.leftTop at its far left corner), the player stands behind it at z -8, the
- * walls close the left, right and far sides, and the ground under it all is what touches hit.
+ * walls close the left, right and far sides, the ground under it all is what touches hit, and the
+ * yard behind the player is where the knights come home.
  */
 using System;
 using System.Reflection;
@@ -64,21 +65,13 @@ public static class N5ScenePlay
         gm.objectSpearMark = Hidden("objectSpearMark", field);
         gm.objectSmokeRoot = Hidden("objectSmokeRoot", field);
 
-        N5GuideLine guide = N5Scenes.Add<N5GuideLine>("GuideLine", field);
-        guide.transformArrow = gm.transformSpawnPlayer;
-        guide.prefabDot = Host.Asset(() => new GameObject("dot"));
-        guide.prefabDotEnd = Host.Asset(() => new GameObject("dotEnd"));
-
         N5UnitPetEletric pet = N5Scenes.Add<N5UnitPetEletric>("Pet", field);
         pet.transform.position = new Vector3(-6f, 0f, -10f);
         pet.eletricBolt = N5Scenes.Add<N5UnitEletricBolt>("EletricBolt", pet.transform);
         pet.eletricBolt.gameObject.AddComponent<ParticleSystem>();
         pet.eletricBolt.gameObject.SetActive(false);
-        // The pet's target is found at run time; an asset keeps the start from filling in a blank enemy.
-        pet.targetBlock = Host.Asset(() => N5Scenes.Add<N5UnitBlock>("noTarget").gameObject).GetComponent<N5UnitBlock>();
 
         BuildUI(gm);
-        master.AddComponent<PlaySceneProbe>();
     }
 
     private static void BuildUI(N5GameMaster gm)
@@ -99,13 +92,14 @@ public static class N5ScenePlay
         UI(gm, start.transform, "buttonContinue", "textBest", "textPrincessLevelStart", "textVersion", "buttonAppLink", "imageAppLink",
             "imageAppLinkKorean", "imageGameLogo", "imageGameLogoChinese", "imageGameLogoKorean", "imageGameLogoJapan");
         GameObject game = UI(gm, ui, "gameRoot")[0];
-        UI(gm, game.transform, "textWave", "textLine", "textWaveLineCurrent", "textWaveLineEnd", "textStageQMode", "textTimeLineRemain",
+        UI(gm, game.transform, "textWave", "textLine", "textWaveLineCurrent", "textWaveLineEnd", "textTimeLineRemain",
             "rootTimeLineText", "rootWaveNormal", "rootWaveQuick", "textPricessHP", "textPricessHPMax", "imagePricessHP",
             "imageMobMoveTimer", "imageTimerMark", "buttonPause", "textHaveGemInGame", "textHaveGoldInGame", "textWatchAdRewardInGame",
             "buttonQuickChallengeRecall", "scoreRoot", "princessRoot");
         HideAll(UI(gm, game.transform, "imageTimerMarkRed", "objectTimerHurryUp", "imageReady", "imageGameStart", "imageGameOver",
             "imageMsgGood", "imageMsgNice", "imageWarningMobApproach", "tipShoot", "tipRecall", "tipSkill1", "tipSkill2", "tipSkill3",
             "tipKnightManage", "tipKnightUpgrade", "tipKnightUpgrade1", "textKnightNew", "tipObject"));
+        UI(gm, gm.rootWaveQuick.transform, "textStageQMode");
         gm.imageGameStart.gameObject.AddComponent<LsUIFadein>();
         UI(gm, gm.tipObject.transform, "imagetipFinger", "imagetipTouch", "imagetipDrag", "imagetipFire");
 
@@ -248,31 +242,5 @@ public static class N5ScenePlay
     {
         foreach (GameObject go in objects)
             go.SetActive(false);
-    }
-}
-
-public class PlaySceneProbe : MonoBehaviour
-{
-    float next;
-    string last;
-    void Update()
-    {
-        N5GameMaster gm = N5GameMaster.Static;
-        if (gm == null) return;
-        string key = gm.GetState() + "/" + (gm.playerScript ? gm.playerScript.GetState().ToString() : "");
-        if (Time.realtimeSinceStartup < next && key == last) return;
-        last = key;
-        next = Time.realtimeSinceStartup + 5f;
-        string s = "PROBE t=" + Time.realtimeSinceStartup.ToString("F1") + " gm=" + gm.GetState();
-        if (gm.playerScript) s += " player=" + gm.playerScript.GetState() + "@" + gm.playerScript.transform.position;
-        foreach (N5UnitMyBase k in (N5UnitMyBase[])UnityEngine.Object.FindObjectsOfType(typeof(N5UnitMyBase)))
-            if (k.gameObject.activeInHierarchy) s += " K[" + k.GetState() + " " + k.transform.position + " L" + k.gameObject.layer + "]";
-        int enemies = 0;
-        foreach (N5UnitBlock b in (N5UnitBlock[])UnityEngine.Object.FindObjectsOfType(typeof(N5UnitBlock)))
-            if (b.gameObject.activeInHierarchy) { enemies++; if (enemies < 4) s += " E" + b.name + b.transform.position; }
-        s += " enemies=" + enemies;
-        System.Console.WriteLine(s);
-        Camera c = Camera.main;
-        if (false) System.Console.WriteLine("CAM " + c.transform.position + " far-left " + c.WorldToScreenPoint(new Vector3(-12, 0, 40)) + " far-right " + c.WorldToScreenPoint(new Vector3(12, 0, 40)) + " near-left " + c.WorldToScreenPoint(new Vector3(-12, 0, 0)) + " player " + c.WorldToScreenPoint(new Vector3(0, 0, -8)) + " yard " + c.WorldToScreenPoint(new Vector3(0, 1, -12)));
     }
 }
