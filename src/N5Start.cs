@@ -22,7 +22,7 @@ public static class N5Start
             if (!Command(line))
                 break;
         }
-        PlayerPrefs.Save();
+        Host.Shutdown();
     }
 
     /// <summary>Resets the engine, registers the scenes and prefabs and loads the given scene.</summary>

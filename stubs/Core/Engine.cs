@@ -216,6 +216,7 @@ namespace UnityEngine
             StringBuilder sb = new StringBuilder();
             foreach (KeyValuePair<string, string> pair in values)
                 sb.Append(Escape(pair.Key)).Append('\t').Append(Escape(pair.Value)).Append('\n');
+            Directory.CreateDirectory(Application.persistentDataPath);
             File.WriteAllText(FilePath, sb.ToString());
         }
 

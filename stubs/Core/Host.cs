@@ -49,10 +49,20 @@ namespace UnityEngine
         internal static bool BuildingAsset { get { return assetDepth > 0; } }
         internal static bool InFixedStep { get { return inFixedStep; } }
 
-        public static void Reset(string dataPath)
+        /// <summary>What the player does when the app ends: every object gets OnDisable and OnDestroy, then PlayerPrefs are written.</summary>
+        public static void Shutdown()
         {
             foreach (GameObject go in new List<GameObject>(live))
-                DestroyNow(go, false);
+                if (go && go.transform.parent == null)
+                    DestroyNow(go, true);
+            if (Application.persistentDataPath != null)
+                PlayerPrefs.Save();
+        }
+
+        /// <summary>Ends the running game, if any, and starts a fresh engine saving under dataPath.</summary>
+        public static void Reset(string dataPath)
+        {
+            Shutdown();
             live.Clear();
             behaviours.Clear();
             coroutines.Clear();
