@@ -186,7 +186,7 @@ public class N5CSVParserStage : LsCSVLoader {
 	public int GetFinalWaveNumber ()
 	{
 		int sum = -1;
-		foreach (int no in dicWave.Keys) {
+		foreach (int no in GetDictionaryWave ().Keys) {
 			if (no > sum)
 				sum = no;
 		}

@@ -85,7 +85,7 @@ public static class N5GameSaveXML
     {
         MemoryStream memoryStream = new MemoryStream();
         XmlSerializer xs = new XmlSerializer(toSerialize.GetType());
-        XmlTextWriter xmlTextWriter = new XmlTextWriter(memoryStream, Encoding.Unicode);
+        XmlTextWriter xmlTextWriter = new XmlTextWriter(memoryStream, Encoding.UTF8);
         xs.Serialize(xmlTextWriter, toSerialize);
         return UTF8Encoding.UTF8.GetString(memoryStream.ToArray());
     }

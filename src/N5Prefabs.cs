@@ -74,12 +74,14 @@ public static class N5Prefabs
         return go.AddComponent<ParticleSystem>();
     }
 
-    /// <summary>An effect played through N5FxControl.PlayOnce or by a unit: a particle system and its control.</summary>
+    /// <summary>An effect played through N5FxControl.PlayOnce or by a unit: a particle system and its control, and its sound (N5SoundControl).</summary>
     private static GameObject Effect()
     {
         GameObject go = new GameObject("Effect");
         Particle(go);
         go.AddComponent<N5FxControl>();
+        go.AddComponent<AudioSource>().clip = new AudioClip { name = "effect" };
+        go.AddComponent<N5SoundControl>();
         return go;
     }
 

@@ -91,6 +91,20 @@ public static class N5ScenePlay
         GameObject start = UI(gm, ui, "startRoot")[0];
         UI(gm, start.transform, "buttonContinue", "textBest", "textPrincessLevelStart", "textVersion", "buttonAppLink", "imageAppLink",
             "imageAppLinkKorean", "imageGameLogo", "imageGameLogoChinese", "imageGameLogoKorean", "imageGameLogoJapan");
+        gm.buttonContinue.gameObject.AddComponent<N5UiSound>();
+        // The title's localized pieces: the start-wave label (Data/string 10011) in the language's
+        // font, and the start button's label sprite per language.
+        Text labelStartWave = N5Scenes.Add<Text>("textStartWaveLabel", start.transform);
+        labelStartWave.gameObject.AddComponent<N5UITextFromTable>().tableId = 10011;
+        labelStartWave.gameObject.AddComponent<N5UISetFont>();
+        SystemLanguage[] labelLanguages = { SystemLanguage.Korean, SystemLanguage.English, SystemLanguage.Japanese, SystemLanguage.Chinese };
+        N5UISpriteLocalize labelContinue = N5Scenes.Add<Image>("imageContinueLabel", gm.buttonContinue.transform).gameObject.AddComponent<N5UISpriteLocalize>();
+        labelContinue.listSprite = new System.Collections.Generic.List<N5UISpriteLocalize.SpriteData>();
+        foreach (SystemLanguage language in labelLanguages)
+            labelContinue.listSprite.Add(new N5UISpriteLocalize.SpriteData { language = language, spriteApply = new Sprite("continue_" + language) });
+        N5UILangauageSprite labelBest = N5Scenes.Add<Image>("imageBestLabel", gm.textBest.transform).gameObject.AddComponent<N5UILangauageSprite>();
+        labelBest.listLanguage = new System.Collections.Generic.List<SystemLanguage>(labelLanguages);
+        labelBest.listSprite = new System.Collections.Generic.List<Sprite>(N5Scenes.Blanks<Sprite>("best_", labelLanguages.Length + 1));
         GameObject game = UI(gm, ui, "gameRoot")[0];
         UI(gm, game.transform, "textWave", "textLine", "textWaveLineCurrent", "textWaveLineEnd", "textTimeLineRemain",
             "rootTimeLineText", "rootWaveNormal", "rootWaveQuick", "textPricessHP", "textPricessHPMax", "imagePricessHP",
@@ -100,6 +114,8 @@ public static class N5ScenePlay
             "imageMsgGood", "imageMsgNice", "imageWarningMobApproach", "tipShoot", "tipRecall", "tipSkill1", "tipSkill2", "tipSkill3",
             "tipKnightManage", "tipKnightUpgrade", "tipKnightUpgrade1", "textKnightNew", "tipObject"));
         UI(gm, gm.rootWaveQuick.transform, "textStageQMode");
+        gm.tipShoot.AddComponent<N5UITipShoot>();
+        gm.tipRecall.AddComponent<N5UITipRecall>();
         gm.imageGameStart.gameObject.AddComponent<LsUIFadein>();
         UI(gm, gm.tipObject.transform, "imagetipFinger", "imagetipTouch", "imagetipDrag", "imagetipFire");
 
@@ -132,6 +148,7 @@ public static class N5ScenePlay
         Group(gm, gm.rootChallenge, "Quick", "Challenge");
         Group(gm, gm.canvasSetting, "Setting", "toggleBGM", "toggleFxSound", "toggleQuality", "dropDownLanguage", "Backup", "Restore",
             "LeaderBoard", "Achievement", "Logout");
+        gm.rootSettingASMessage.SetActive(false);
         Group(gm, gm.storeGemRoot, "StoreGem");
         Group(gm, gm.storeGoldRoot, "StoreGold");
         Group(gm, gm.clearRoot, "Clear");
@@ -171,10 +188,21 @@ public static class N5ScenePlay
             gm.arrayObjectMonthlySaleAdd[i].SetActive(false);
         }
 
-        gm.knightTemplate = Host.Asset(() => N5Scenes.Add<N5UIListItemKnight>("knightTemplate").gameObject);
-        gm.knightTemplateSpecial = Host.Asset(() => N5Scenes.Add<N5UIListItemKnight>("knightTemplateSpecial").gameObject);
+        gm.knightTemplate = Host.Asset(() => KnightItem("knightTemplate"));
+        gm.knightTemplateSpecial = Host.Asset(() => KnightItem("knightTemplateSpecial"));
+        gm.dialogUpgrade = N5Scenes.Add<N5UIDialogUpgrade>("dialogUpgrade", gm.knightObject.transform);
+        gm.dialogUpgrade.gameObject.SetActive(false);
         gm.cannonBallTemplate = Host.Asset(() => N5Scenes.Add<N5UIListItemCannonball>("cannonBallTemplate").gameObject);
-        gm.prefabCanvasPlay = Host.Asset(() => new GameObject("CanvasPlay"));
+        gm.prefabCanvasPlay = Host.Asset(() => N5Scenes.Add<N5UIDialogPlay>("CanvasPlay").gameObject);
+    }
+
+    /// <summary>A knight list item: the copy of its icon scales with its tween when a knight is added.</summary>
+    private static GameObject KnightItem(string name)
+    {
+        N5UIListItemKnight item = N5Scenes.Add<N5UIListItemKnight>(name);
+        item.knightIconTemp = N5Scenes.Add<Image>("knightIconTemp", item.transform);
+        item.knightIconTemp.gameObject.AddComponent<TweenScale>();
+        return item.gameObject;
     }
 
     /// <summary>A box collider on the named layer, its centre and size in world units.</summary>

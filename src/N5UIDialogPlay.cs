@@ -76,6 +76,7 @@ public class N5UIDialogPlay : MonoBehaviour {
 	}
 	public void CallbackAdsFinished(bool isComplete) {
 		if(isComplete == true) {
+			N5SceneManager.Static.startWave = CalculateStartStage();
 			Play();
 		}
 	}

@@ -1,6 +1,9 @@
 // Stand-in for the Google Play Games plugin (GooglePlayGames, .BasicApi, .BasicApi.SavedGame): a local player, in-memory scores and achievements, saved games as files under persistentDataPath/savedgames.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Xml.Linq;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.SavedGame;
 using UnityEngine;
@@ -229,8 +232,23 @@ namespace GooglePlayGames
             configuration = default(PlayGamesClientConfiguration);
         }
 
-        private readonly LocalSocialService service = new LocalSocialService("play games");
+        private readonly LocalSocialService service = new LocalSocialService("play games", DefinedAchievements());
         private readonly ISavedGameClient savedGameClient;
+
+        // The achievements defined for the game: the achievement_* ids of the game's games-ids
+        // resource (res/values/games-ids.xml, which the plugin's setup writes from the Play Console).
+        private static IEnumerable<string> DefinedAchievements()
+        {
+            TextAsset ids = Resources.Load<TextAsset>("GooglePlayGames/games-ids");
+            if (ids == null)
+            {
+                return new string[0];
+            }
+            return XDocument.Parse(ids.text).Root.Elements("string")
+                .Where(e => ((string)e.Attribute("name") ?? "").StartsWith("achievement_"))
+                .Select(e => e.Value.Trim())
+                .ToList();
+        }
 
         private PlayGamesPlatform()
         {

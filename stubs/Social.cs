@@ -54,13 +54,17 @@ namespace UnityEngine.SocialPlatforms
 
         public bool authenticated { get; internal set; }
 
+        // The service answers on a later frame, as the plugin's sign-in does, never inside the call.
         public void Authenticate(Action<bool> callback)
         {
-            authenticated = Application.internetReachability != NetworkReachability.NotReachable;
-            if (callback != null)
+            Host.NextFrame(() =>
             {
-                callback(authenticated);
-            }
+                authenticated = Application.internetReachability != NetworkReachability.NotReachable;
+                if (callback != null)
+                {
+                    callback(authenticated);
+                }
+            });
         }
     }
 
@@ -81,7 +85,8 @@ namespace UnityEngine.SocialPlatforms
         }
     }
 
-    // The sign-in service's records: best score per leaderboard, progress per achievement.
+    // The sign-in service's records: best score per leaderboard, progress per achievement (every
+    // achievement defined for the game starts at 0).
     internal sealed class LocalSocialService
     {
         internal readonly LocalPlayer player = new LocalPlayer();
@@ -89,9 +94,13 @@ namespace UnityEngine.SocialPlatforms
         private readonly Dictionary<string, double> progress = new Dictionary<string, double>();
         private readonly string label;
 
-        internal LocalSocialService(string label)
+        internal LocalSocialService(string label, IEnumerable<string> definedAchievements = null)
         {
             this.label = label;
+            foreach (string id in definedAchievements ?? new string[0])
+            {
+                progress[id] = 0.0;
+            }
         }
 
         internal void ReportProgress(string achievementID, double percent, Action<bool> callback)

@@ -49,9 +49,12 @@ namespace UnityEngine
         internal static bool BuildingAsset { get { return assetDepth > 0; } }
         internal static bool InFixedStep { get { return inFixedStep; } }
 
-        /// <summary>What the player does when the app ends: every object gets OnDisable and OnDestroy, then PlayerPrefs are written.</summary>
+        /// <summary>What the player does when the app ends: every object gets OnDisable and OnDestroy (the loaded scene's first, those kept on load last), then PlayerPrefs are written.</summary>
         public static void Shutdown()
         {
+            foreach (GameObject go in new List<GameObject>(live))
+                if (go && go.transform.parent == null && !go.keepOnLoad)
+                    DestroyNow(go, true);
             foreach (GameObject go in new List<GameObject>(live))
                 if (go && go.transform.parent == null)
                     DestroyNow(go, true);
@@ -59,10 +62,14 @@ namespace UnityEngine
                 PlayerPrefs.Save();
         }
 
+        /// <summary>When set, each reset seeds Random with it, so that a run repeats.</summary>
+        public static int? Seed;
+
         /// <summary>Ends the running game, if any, and starts a fresh engine saving under dataPath.</summary>
         public static void Reset(string dataPath)
         {
             Shutdown();
+            Random.Seed(Seed ?? Environment.TickCount);
             live.Clear();
             behaviours.Clear();
             coroutines.Clear();
@@ -677,6 +684,9 @@ namespace UnityEngine
             object mapped;
             if (value is Object && map.TryGetValue(value, out mapped))
                 return mapped;
+            // Listeners added at run time are not serialized: a clone's event starts without them.
+            if (value is UnityEngine.Events.UnityEventBase)
+                return Activator.CreateInstance(value.GetType(), true);
             if (value is Array array && !array.GetType().GetElementType().IsValueType)
             {
                 Array copy = Array.CreateInstance(array.GetType().GetElementType(), array.Length);

@@ -12,6 +12,7 @@ public abstract class GameTest : IDisposable
 
     protected GameTest()
     {
+        Host.Seed = 1;
         Host.Reset(dataPath);
     }
 
