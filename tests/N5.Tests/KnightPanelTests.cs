@@ -166,12 +166,9 @@ public class KnightPanelTests : GameTest
         Assert.False(spells.OnSpell());
 
         // Spear trap: 5 gems, skill_2_Power (7) on the enemies of the player's column.
+        // The button opens once a block stands in the player's column.
         for (int turn = 0; turn < 8 && !gm.buttonSkill2.interactable; turn++)
-        {
             Run("drag 360 500 300 700", "wait 8");
-            Console.WriteLine("turn " + turn + " player " + gm.playerScript.GetState() + " x " + gm.playerScript.transform.position.x + " gm " + gm.GetState() + " cols " + string.Join(",", Blocks().Keys.Select(b => b.tileX + ":" + b.tileZ)));
-        }
-        Console.WriteLine("interactable " + gm.buttonSkill2.interactable);
         int column = (int)Mathf.Floor((gm.playerScript.transform.position.x - gm.enemyForce.leftTop.position.x) / 4f);
         before = Blocks();
         Run("click N5GameMaster.ON_CLICK_Skill2", "wait 5");
