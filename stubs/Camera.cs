@@ -5,7 +5,7 @@ namespace UnityEngine
     {
         public float fieldOfView { get; set; } = 60f;
         public int cullingMask { get; set; } = -1;
-        public float nearClipPlane { get; set; } = 0.3f;
+        private const float nearClipPlane = 0.3f;
 
         // The first enabled camera named "Main Camera", else the first enabled camera.
         public static Camera main

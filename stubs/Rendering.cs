@@ -115,11 +115,6 @@ namespace UnityEngine
             }
             m_Positions[index] = position;
         }
-
-        public Vector3 GetPosition(int index)
-        {
-            return index >= 0 && index < m_Positions.Count ? m_Positions[index] : Vector3.zero;
-        }
     }
 
     public class Material : Object

@@ -46,7 +46,7 @@ public class SkeletonAnimation : SkeletonRenderer
 // Durations per animation name; a name not listed lasts 1 s.
 public class SkeletonDataAsset : Object
 {
-    public Dictionary<string, float> animationDurations = new Dictionary<string, float>();
+    internal Dictionary<string, float> animationDurations = new Dictionary<string, float>();
 
     private Spine.SkeletonData data;
 

@@ -202,41 +202,7 @@ namespace UnityEngine.UI
 
     public class Dropdown : Selectable
     {
-        public class OptionData
-        {
-            private string m_Text;
-
-            public OptionData()
-            {
-            }
-
-            public OptionData(string text)
-            {
-                m_Text = text;
-            }
-
-            public string text
-            {
-                get { return m_Text; }
-                set { m_Text = value; }
-            }
-        }
-
-        private List<OptionData> m_Options = new List<OptionData>();
-        private int m_Value;
-
-        public List<OptionData> options
-        {
-            get { return m_Options; }
-            set { m_Options = value ?? new List<OptionData>(); }
-        }
-
-        // Kept inside the options when there are any.
-        public int value
-        {
-            get { return m_Value; }
-            set { m_Value = m_Options.Count > 0 ? Mathf.Clamp(value, 0, m_Options.Count - 1) : value; }
-        }
+        public int value { get; set; }
     }
 
     public class ScrollRect : UIBehaviour

@@ -145,11 +145,6 @@ namespace UnityEngine
             return prefabBuilders.Keys;
         }
 
-        public static bool HasScene(string name)
-        {
-            return scenes.ContainsKey(name);
-        }
-
         /// <summary>Destroys the current scene's objects (not those kept on load) and builds the named scene.</summary>
         public static void LoadScene(string name)
         {
