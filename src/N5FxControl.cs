@@ -4,7 +4,6 @@
  * effects already run, the oldest is ended early. Units keep N5FxControl components on their
  * effect children and start or stop them by typeEffect (N5UnitBlock.PlayFx/StopFx).
  */
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -13,8 +12,7 @@ public class N5FxControl : MonoBehaviour
     public enum Type
     {
         NONE,
-        MOVE,
-        END
+        MOVE
     }
 
     public delegate void delegateFxControlEnd();
@@ -22,17 +20,10 @@ public class N5FxControl : MonoBehaviour
     public static List<N5EffectAutoDestruct> listAutoDestruct = new List<N5EffectAutoDestruct>();
 
     public Type typeEffect;
-    public float duration = 1.0f;   // time from Play to the end delegate
 
     public static void PlayOnce(string poolName, Vector3 position, float duration)
     {
-        // Effects are only looks: without the pool or the effect, nothing is shown.
-        if (!LsObjectPool.Static || LsObjectPool.Static.IsTherePrefab(poolName) == false)
-        {
-            return;
-        }
-
-        if (N5Config.Static && listAutoDestruct.Count >= N5Config.Static.maxPlayOnceEffect)
+        if (listAutoDestruct.Count >= N5Config.Static.maxPlayOnceEffect)
         {
             listAutoDestruct[0].DestructQucikly();
             listAutoDestruct.RemoveAt(0);
@@ -53,26 +44,13 @@ public class N5FxControl : MonoBehaviour
         {
             particle.Play(true);
         }
-
-        StopCoroutine("CoroutinePlay");
-        if (inDelegate != null)
-        {
-            StartCoroutine("CoroutinePlay", inDelegate);
-        }
     }
 
     public void Stop()
     {
-        StopCoroutine("CoroutinePlay");
         foreach (ParticleSystem particle in GetComponentsInChildren<ParticleSystem>())
         {
             particle.Stop();
         }
-    }
-
-    IEnumerator CoroutinePlay(delegateFxControlEnd inDelegate)
-    {
-        yield return new WaitForSeconds(duration);
-        inDelegate();
     }
 }

@@ -10,6 +10,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
     // UI
     public void ON_CLICK_START()
     {
+        gameMode = GameMode.NORMAL;
         Instantiate(prefabCanvasPlay);
         startRoot.SetActive(false);
     }

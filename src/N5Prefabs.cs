@@ -37,8 +37,8 @@ public static class N5Prefabs
         Host.RegisterPrefab("P_Stun", () => Particle(new GameObject("P_Stun")).gameObject);
         Host.RegisterPrefab("tile_over", TileOver);
         Host.RegisterPrefab("SCORE_N", Score);
-        Host.RegisterPrefab("ADD_UNIT", () => Flyto(false));
-        Host.RegisterPrefab("AD_DIGIT", () => Flyto(true));
+        Host.RegisterPrefab("ADD_UNIT", Flyto);
+        Host.RegisterPrefab("AD_DIGIT", Flyto);
         Host.RegisterPrefab("DIGIT_EFFECT_RED", () => Digit(Color.red));
         Host.RegisterPrefab("DIGIT_EFFECT_YELLOW_NORMAL", () => Digit(new Color(1f, 0.92f, 0.016f)));
         Host.RegisterPrefab("DIGIT_EFFECT_YELLOW", () => Digit(new Color(1f, 0.92f, 0.016f)));
@@ -94,15 +94,6 @@ public static class N5Prefabs
         return go;
     }
 
-    /// <summary>The plain rigid body of a unit: moved by the code, not by gravity.</summary>
-    private static Rigidbody Body(GameObject go, bool kinematic)
-    {
-        Rigidbody body = go.AddComponent<Rigidbody>();
-        body.useGravity = false;
-        body.isKinematic = kinematic;
-        return body;
-    }
-
     // ---- units ----
 
     private static GameObject Player()
@@ -112,10 +103,6 @@ public static class N5Prefabs
         Child<Animator>("Model", go.transform, Vector3.zero).gameObject.AddComponent<MeshRenderer>();
         player.arrowMark = Child("arrowMark", go.transform, new Vector3(0f, 2f, 2f)).transform;
         player.retreatPoint = Child("retreatPoint", go.transform, new Vector3(0f, 2f, -14f)).transform;
-        player.lineRenderer = Child<LineRenderer>("lineRenderer", go.transform, Vector3.zero);
-        player.lineRendererOffset = Child<LineRenderer>("lineRendererOffset", go.transform, Vector3.zero);
-        player.particleLevelup = Particle(Child("particleLevelup", go.transform, Vector3.zero));
-        player.particleLevelup.gameObject.SetActive(false);
 
         N5GuideLine guide = Child<N5GuideLine>("guideLine", go.transform, Vector3.zero);
         guide.transformArrow = player.arrowMark;
@@ -136,11 +123,12 @@ public static class N5Prefabs
         go.layer = LayerUnit;
         N5UnitMyBase knight = go.AddComponent<N5UnitMyBase>();
         knight.fireSpeed = 30f;
-        Rigidbody body = Body(go, false);
+        // Moved by the code, not by gravity.
+        Rigidbody body = go.AddComponent<Rigidbody>();
+        body.useGravity = false;
         body.constraints = RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationZ;
-        go.AddComponent<SphereCollider>().radius = 1f;
+        go.AddComponent<SphereCollider>();
         Child<Animator>("Model", go.transform, Vector3.zero);
-        knight.skMeshBody = Child<SkinnedMeshRenderer>("Body", go.transform, Vector3.zero);
         knight.arrayKnightTexture = N5Scenes.Blanks<Texture>("knight_color", 3);
         return go;
     }
@@ -155,7 +143,7 @@ public static class N5Prefabs
         block.sizeOfTileX = sizeX;
         block.sizeOfTileY = sizeZ;
         block.listShield = new List<N5UnitBlock.ShieldDirection>();
-        Body(go, true);
+        go.AddComponent<Rigidbody>();
         BoxCollider box = go.AddComponent<BoxCollider>();
         box.size = new Vector3(sizeX * 4f - 0.2f, 4f, sizeZ * 4f - 0.2f);
         box.center = new Vector3(0f, 2f, 0f);
@@ -165,7 +153,6 @@ public static class N5Prefabs
         block.graphicRoot.AddComponent<MeshRenderer>();
         block.footHold = Child("footHold", go.transform, Vector3.zero);
         block.footHold.AddComponent<MeshRenderer>();
-        block.footHoldShadow = Child("footHoldShadow", go.transform, Vector3.zero);
         N5FxControl move = Particle(Child("fxMove", go.transform, Vector3.zero)).gameObject.AddComponent<N5FxControl>();
         move.typeEffect = N5FxControl.Type.MOVE;
 
@@ -196,7 +183,6 @@ public static class N5Prefabs
         GameObject go = new GameObject("Cannon");
         N5UnitCannon cannon = go.AddComponent<N5UnitCannon>();
         Child<Animator>("Model", go.transform, Vector3.zero).gameObject.AddComponent<MeshRenderer>();
-        cannon.particleFire = Particle(Child("particleFire", go.transform, new Vector3(0f, 5f, 1f)));
         Transform canvas = Child("Canvas", go.transform, new Vector3(0f, 6f, 0f)).transform;
         cannon.textBallCount = Child<Text>("textBallCount", canvas, Vector3.zero);
         return go;
@@ -253,20 +239,14 @@ public static class N5Prefabs
     private static GameObject Score()
     {
         GameObject go = new GameObject("Score");
-        N5UIScore score = go.AddComponent<N5UIScore>();
-        score.textScore = Child<Text>("textScore", go.transform, Vector3.zero);
-        score.textCombo = Child<Text>("textCombo", go.transform, Vector3.zero);
-        score.imageGold = Child<Image>("imageGold", go.transform, new Vector3(-40f, 0f, 0f));
+        go.AddComponent<N5UIScore>();
         return go;
     }
 
-    private static GameObject Flyto(bool withText)
+    private static GameObject Flyto()
     {
         GameObject go = new GameObject("Flyto");
-        N5UIFlyto fly = go.AddComponent<N5UIFlyto>();
-        fly.imageFly = Child<Image>("imageFly", go.transform, Vector3.zero);
-        if (withText)
-            fly.textFly = Child<Text>("textFly", go.transform, Vector3.zero);
+        go.AddComponent<N5UIFlyto>();
         return go;
     }
 
@@ -278,12 +258,9 @@ public static class N5Prefabs
         TweenAlpha alpha = go.AddComponent<TweenAlpha>();
         alpha.from = 1f;
         alpha.to = 0f;
-        alpha.duration = 1f;
         alpha.enabled = false;
         TweenPosition position = go.AddComponent<TweenPosition>();
-        position.from = Vector3.zero;
         position.to = new Vector3(0f, 60f, 0f);
-        position.duration = 1f;
         position.enabled = false;
         go.AddComponent<N5UIDigitEffect>();
         return go;

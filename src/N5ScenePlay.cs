@@ -40,11 +40,9 @@ public static class N5ScenePlay
         master.AddComponent<N5SpellThunder>().typeSpell = N5Spell.Type.METHO;
         master.AddComponent<N5SpellSpearTrap>().typeSpell = N5Spell.Type.SPEAR_TRAP;
         master.AddComponent<N5SpellHeal>().typeSpell = N5Spell.Type.HEAL;
-        master.AddComponent<N5SpellFireball>().typeSpell = N5Spell.Type.FIREBALL;
         master.AddComponent<N5SpellManager>();
         master.GetComponent<N5SpellThunder>().fireMeteor = Host.Asset(() => new GameObject("fireMeteor"));
         master.GetComponent<N5SpellThunder>().fireMeteorSub = Host.Asset(() => new GameObject("fireMeteorSub"));
-        master.GetComponent<N5SpellSpearTrap>().objectTrap = Hidden("objectTrap", field);
 
         gm.transformSpawnPlayer = Place("SpawnPlayer", field, new Vector3(0f, 0f, -8f));
         gm.arrayTransformCannon = new Transform[6];
@@ -63,7 +61,6 @@ public static class N5ScenePlay
             gm.arrayLevelFoothold[i] = new Texture2D(1, 1) { name = "foothold" + i };
         }
         gm.objectSpearMark = Hidden("objectSpearMark", field);
-        gm.objectSmokeRoot = Hidden("objectSmokeRoot", field);
 
         N5UnitPetEletric pet = N5Scenes.Add<N5UnitPetEletric>("Pet", field);
         pet.transform.position = new Vector3(-6f, 0f, -10f);

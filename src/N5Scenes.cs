@@ -74,12 +74,6 @@ public static class N5Scenes
     private static void Lobby()
     {
         Add<N5SceneStarter>("SceneStarter").prefabGlobal = Host.Asset(Global);
-        N5Lobby lobby = Add<N5Lobby>("Lobby");
-        lobby.canvasSetting = new GameObject("canvasSetting");
-        lobby.canvasSetting.SetActive(false);
-        lobby.canvasLanguage = new GameObject("canvasLanguage");
-        lobby.canvasLanguage.SetActive(false);
-        lobby.canvasPromotion = new GameObject("canvasPromotion");
-        lobby.canvasPromotion.SetActive(false);
+        Add<N5Lobby>("Lobby");
     }
 }

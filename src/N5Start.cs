@@ -157,7 +157,7 @@ public static class N5Start
     /// </summary>
     private static void FillBlanks(List<GameObject> created)
     {
-        for (int i = 0; i < created.Count && i < 5000; i++)
+        for (int i = 0; i < created.Count; i++)
         {
             GameObject go = created[i];
             foreach (Component c in go.GetComponents<Component>())
@@ -166,7 +166,7 @@ public static class N5Start
                     continue;
                 foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
                 {
-                    if (f.GetValue(c) != null || f.IsDefined(typeof(HideInInspector), true) || f.IsDefined(typeof(NonSerializedAttribute), false))
+                    if (f.GetValue(c) != null || f.IsDefined(typeof(HideInInspector), true))
                         continue;
                     object blank = Blank(f.FieldType, f.Name, go, created);
                     if (blank != null)

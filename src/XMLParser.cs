@@ -40,7 +40,7 @@ public class XMLParser
         IXMLNode current = null;
         try
         {
-            using (XmlReader reader = XmlReader.Create(new StringReader(xmlString ?? string.Empty)))
+            using (XmlReader reader = XmlReader.Create(new StringReader(xmlString)))
             {
                 while (reader.Read())
                 {

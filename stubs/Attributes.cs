@@ -11,11 +11,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
     public sealed class AddComponentMenu : Attribute
     {
-        private readonly string m_AddComponentMenu;
-
         public AddComponentMenu(string menuName)
         {
-            m_AddComponentMenu = menuName;
         }
     }
 

@@ -66,50 +66,36 @@ namespace GooglePlayGames.BasicApi.SavedGame
     {
     }
 
+    // The description and played time are shown in the phone's saved-game list only; nothing here reads them.
     public struct SavedGameMetadataUpdate
     {
-        internal string description;
-        internal TimeSpan? playedTime;
-
         public struct Builder
         {
-            private string description;
-            private TimeSpan? playedTime;
-
             public Builder WithUpdatedDescription(string description)
             {
-                this.description = description;
                 return this;
             }
 
             public Builder WithUpdatedPlayedTime(TimeSpan newPlayedTime)
             {
-                playedTime = newPlayedTime;
                 return this;
             }
 
             public SavedGameMetadataUpdate Build()
             {
-                SavedGameMetadataUpdate update = new SavedGameMetadataUpdate();
-                update.description = description;
-                update.playedTime = playedTime;
-                return update;
+                return new SavedGameMetadataUpdate();
             }
         }
     }
 
     internal sealed class SavedGameMetadata : ISavedGameMetadata
     {
-        internal SavedGameMetadata(string filename, string path)
+        internal SavedGameMetadata(string path)
         {
-            Filename = filename;
             Path = path;
         }
 
-        internal string Filename { get; private set; }
         internal string Path { get; private set; }
-        internal string Description { get; set; }
-        internal TimeSpan TotalTimePlayed { get; set; }
     }
 
     public interface ISavedGameClient
@@ -136,7 +122,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
 
         public void OpenWithAutomaticConflictResolution(string filename, DataSource source, ConflictResolutionStrategy resolutionStrategy, Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
         {
-            if (!platform.localUser.authenticated)
+            if (!platform.authenticated)
             {
                 callback(SavedGameRequestStatus.AuthenticationError, null);
                 return;
@@ -152,7 +138,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
                 callback(SavedGameRequestStatus.BadInputError, null);
                 return;
             }
-            callback(SavedGameRequestStatus.Success, new SavedGameMetadata(filename, System.IO.Path.Combine(Folder, filename)));
+            callback(SavedGameRequestStatus.Success, new SavedGameMetadata(System.IO.Path.Combine(Folder, filename)));
         }
 
         public void CommitUpdate(ISavedGameMetadata metadata, SavedGameMetadataUpdate updateForMetadata, byte[] updatedBinaryData, Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
@@ -163,7 +149,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
                 callback(SavedGameRequestStatus.BadInputError, metadata);
                 return;
             }
-            if (!platform.localUser.authenticated)
+            if (!platform.authenticated)
             {
                 callback(SavedGameRequestStatus.AuthenticationError, metadata);
                 return;
@@ -179,14 +165,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
                 callback(SavedGameRequestStatus.InternalError, metadata);
                 return;
             }
-            if (updateForMetadata.description != null)
-            {
-                game.Description = updateForMetadata.description;
-            }
-            if (updateForMetadata.playedTime.HasValue)
-            {
-                game.TotalTimePlayed = updateForMetadata.playedTime.Value;
-            }
             callback(SavedGameRequestStatus.Success, game);
         }
 
@@ -198,7 +176,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
                 completedCallback(SavedGameRequestStatus.BadInputError, null);
                 return;
             }
-            if (!platform.localUser.authenticated)
+            if (!platform.authenticated)
             {
                 completedCallback(SavedGameRequestStatus.AuthenticationError, null);
                 return;
@@ -274,6 +252,11 @@ namespace GooglePlayGames
             get { return configuration.savedGamesEnabled; }
         }
 
+        internal bool authenticated
+        {
+            get { return service.player.authenticated; }
+        }
+
         public static void InitializeInstance(PlayGamesClientConfiguration configuration)
         {
             PlayGamesPlatform.configuration = configuration;
@@ -290,37 +273,38 @@ namespace GooglePlayGames
             get { return savedGameClient; }
         }
 
-        public ILocalUser localUser
-        {
-            get { return service.player; }
-        }
-
         public void SignOut()
         {
             service.player.authenticated = false;
         }
 
-        public void ReportProgress(string achievementID, double progress, Action<bool> callback)
+        // The Social API reaches the platform through ISocialPlatform only.
+        ILocalUser ISocialPlatform.localUser
+        {
+            get { return service.player; }
+        }
+
+        void ISocialPlatform.ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
             service.ReportProgress(achievementID, progress, callback);
         }
 
-        public void ReportScore(long score, string board, Action<bool> callback)
+        void ISocialPlatform.ReportScore(long score, string board, Action<bool> callback)
         {
             service.ReportScore(score, board, callback);
         }
 
-        public void LoadAchievements(Action<IAchievement[]> callback)
+        void ISocialPlatform.LoadAchievements(Action<IAchievement[]> callback)
         {
             service.LoadAchievements(callback);
         }
 
-        public void ShowAchievementsUI()
+        void ISocialPlatform.ShowAchievementsUI()
         {
             service.ShowAchievementsUI();
         }
 
-        public void ShowLeaderboardUI()
+        void ISocialPlatform.ShowLeaderboardUI()
         {
             service.ShowLeaderboardUI();
         }

@@ -11,7 +11,7 @@ namespace UnityEngine
     {
         private float m_Length;
 
-        public AnimationClip()
+        internal AnimationClip()
         {
         }
 
@@ -53,12 +53,6 @@ namespace UnityEngine
             set { m_Speed = value; }
         }
 
-        // The trigger names set since the last Rebind, oldest first.
-        internal List<string> triggers
-        {
-            get { return m_Triggers; }
-        }
-
         public void SetTrigger(string name)
         {
             m_Triggers.Add(name);
@@ -83,14 +77,6 @@ namespace UnityEngine
 
     public sealed class AudioClip : Object
     {
-        public AudioClip()
-        {
-        }
-
-        public AudioClip(string name)
-        {
-            this.name = name;
-        }
     }
 
     public sealed class AudioListener : Behaviour
@@ -106,7 +92,6 @@ namespace UnityEngine
         private int m_Priority = 128;
         private bool m_Started;
         private bool m_Paused;
-        private int m_OneShots;
 
         public AudioClip clip
         {
@@ -144,12 +129,6 @@ namespace UnityEngine
             get { return m_Started && !m_Paused; }
         }
 
-        // How many one-shot sounds this source has been asked to play.
-        internal int oneShots
-        {
-            get { return m_OneShots; }
-        }
-
         // Unity starts a playOnAwake source with a clip when it becomes active.
         private void OnEnable()
         {
@@ -184,12 +163,9 @@ namespace UnityEngine
             m_Paused = false;
         }
 
+        // A one-shot plays over the source's own clip and leaves its state alone.
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {
-            if (clip != null)
-            {
-                m_OneShots++;
-            }
         }
     }
 
@@ -197,11 +173,6 @@ namespace UnityEngine
     {
         private bool m_Playing;
         private float m_Time;
-
-        public bool isPlaying
-        {
-            get { return m_Playing; }
-        }
 
         public void Play()
         {

@@ -19,7 +19,6 @@ public abstract class UITweener : MonoBehaviour
     public enum Style
     {
         Once,
-        Loop,
         PingPong,
     }
 
@@ -65,14 +64,7 @@ public abstract class UITweener : MonoBehaviour
 
         factor += AmountPerDelta * Time.unscaledDeltaTime;
 
-        if (style == Style.Loop)
-        {
-            if (factor > 1f)
-            {
-                factor -= (float)Math.Floor(factor);
-            }
-        }
-        else if (style == Style.PingPong)
+        if (style == Style.PingPong)
         {
             if (factor > 1f)
             {
@@ -264,7 +256,7 @@ public class TweenPosition : UITweener
 public class TweenRotation : UITweener
 {
     public Vector3 from;
-    public Vector3 to;
+    internal Vector3 to;
 
     protected override void OnUpdate(float f, bool isFinished)
     {
@@ -335,7 +327,7 @@ public class TweenAlpha : UITweener
 // Colour of every Graphic on the object and its children.
 public class TweenColor : UITweener
 {
-    public Color from = Color.white;
+    internal Color from = Color.white;
     public Color to = Color.white;
 
     internal Color Value

@@ -1,10 +1,9 @@
-// Stand-in for the OrbitCamera camera controller: keeps the camera on an orbit around a centre point (elevation _y, yaw _x, distance _distance) looking at it.
+// Stand-in for the OrbitCamera camera controller: keeps the camera on an orbit around a centre point (elevation _y, distance _distance; the yaw is 0) looking at it.
 using System;
 using UnityEngine;
 
 public class OrbitCamera : MonoBehaviour
 {
-    public float _x = 0f;
     public float _y = 30f;
     public float _distance = 200f;
     public Vector3 center = Vector3.zero;
@@ -29,9 +28,7 @@ public class OrbitCamera : MonoBehaviour
             return;
         }
         double pitch = _y * Math.PI / 180.0;
-        double yaw = _x * Math.PI / 180.0;
-        float flat = (float)Math.Cos(pitch) * _distance;
-        Vector3 offset = new Vector3(-(float)Math.Sin(yaw) * flat, (float)Math.Sin(pitch) * _distance, -(float)Math.Cos(yaw) * flat);
+        Vector3 offset = new Vector3(0f, (float)Math.Sin(pitch) * _distance, -(float)Math.Cos(pitch) * _distance);
         transform.position = center + offset;
         transform.LookAt(center);
     }

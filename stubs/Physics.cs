@@ -5,7 +5,6 @@ namespace UnityEngine
 {
     public class Collider : Component
     {
-        public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
         public Vector3 center { get; set; }
     }
@@ -40,7 +39,6 @@ namespace UnityEngine
         public Vector3 position
         {
             get { return transform.position; }
-            set { transform.position = value; }
         }
 
         public bool isKinematic { get; set; }
@@ -77,22 +75,15 @@ namespace UnityEngine
     public struct ContactPoint
     {
         private Vector3 m_Point;
-        private Vector3 m_Normal;
 
-        internal ContactPoint(Vector3 point, Vector3 normal)
+        internal ContactPoint(Vector3 point)
         {
             m_Point = point;
-            m_Normal = normal;
         }
 
         public Vector3 point
         {
             get { return m_Point; }
-        }
-
-        public Vector3 normal
-        {
-            get { return m_Normal; }
         }
     }
 
@@ -101,7 +92,6 @@ namespace UnityEngine
         public ContactPoint[] contacts { get; internal set; }
         public GameObject gameObject { get; internal set; }
         public Rigidbody rigidbody { get; internal set; }
-        public Collider collider { get; internal set; }
         public Vector3 relativeVelocity { get; internal set; }
     }
 
@@ -110,12 +100,6 @@ namespace UnityEngine
         public Vector3 point { get; internal set; }
         public Vector3 normal { get; internal set; }
         public float distance { get; internal set; }
-        public Collider collider { get; internal set; }
-
-        public Transform transform
-        {
-            get { return collider != null ? collider.transform : null; }
-        }
     }
 
     public struct LayerMask
@@ -181,7 +165,7 @@ namespace UnityEngine
         private static readonly bool[,] s_Ignored = new bool[32, 32];
         private static readonly HashSet<Pair> s_Touching = new HashSet<Pair>(new PairComparer());
 
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+        public static Vector3 gravity { get; } = new Vector3(0f, -9.81f, 0f);
 
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
         {
@@ -220,7 +204,7 @@ namespace UnityEngine
                 }
                 best = t;
                 found = true;
-                hitInfo = new RaycastHit { point = o + d * t, normal = n, distance = t, collider = e.col };
+                hitInfo = new RaycastHit { point = o + d * t, normal = n, distance = t };
             }
             return found;
         }
@@ -246,7 +230,7 @@ namespace UnityEngine
                 }
                 best = t;
                 found = true;
-                hitInfo = new RaycastHit { point = p, normal = n, distance = t, collider = e.col };
+                hitInfo = new RaycastHit { point = p, normal = n, distance = t };
             }
             return found;
         }
@@ -326,7 +310,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                events.Add(new Pending { stay = true, a = a, b = b, point = p, normal = n, va = Velocity(a.body), vb = Velocity(b.body) });
+                events.Add(new Pending { stay = true, a = a, b = b, point = p, va = Velocity(a.body), vb = Velocity(b.body) });
             }
 
             foreach (Pending ev in events)
@@ -358,10 +342,10 @@ namespace UnityEngine
                     {
                         s_Touching.Add(key);
                         entered.Add(key);
-                        events.Add(new Pending { trigger = trigger, a = s, b = o, point = p, normal = n, va = Velocity(s.body), vb = Velocity(o.body) });
+                        events.Add(new Pending { trigger = trigger, a = s, b = o, point = p, va = Velocity(s.body), vb = Velocity(o.body) });
                         if (!trigger)
                         {
-                            events.Add(new Pending { stay = true, a = s, b = o, point = p, normal = n, va = Velocity(s.body), vb = Velocity(o.body) });
+                            events.Add(new Pending { stay = true, a = s, b = o, point = p, va = Velocity(s.body), vb = Velocity(o.body) });
                         }
                     }
                     if (trigger)
@@ -393,15 +377,14 @@ namespace UnityEngine
                 return;
             }
             string message = ev.stay ? "OnCollisionStay" : "OnCollisionEnter";
-            Send(ev.a, message, MakeCollision(ev.b, ev.point, ev.normal, ev.vb - ev.va));
-            Send(ev.b, message, MakeCollision(ev.a, ev.point, -ev.normal, ev.va - ev.vb));
+            Send(ev.a, message, MakeCollision(ev.b, ev.point, ev.vb - ev.va));
+            Send(ev.b, message, MakeCollision(ev.a, ev.point, ev.va - ev.vb));
         }
 
-        private static Collision MakeCollision(Entry other, Vector3 point, Vector3 normal, Vector3 relative)
+        private static Collision MakeCollision(Entry other, Vector3 point, Vector3 relative)
         {
             Collision c = new Collision();
-            c.contacts = new ContactPoint[] { new ContactPoint(point, normal) };
-            c.collider = other.col;
+            c.contacts = new ContactPoint[] { new ContactPoint(point) };
             c.rigidbody = other.body;
             c.gameObject = other.body != null ? other.body.gameObject : other.col.gameObject;
             c.relativeVelocity = relative;
@@ -473,7 +456,7 @@ namespace UnityEngine
             foreach (Object obj in Object.FindObjectsOfType(typeof(Collider)))
             {
                 Collider col = obj as Collider;
-                if (col == null || !col.enabled || !(col is BoxCollider || col is SphereCollider))
+                if (col == null || !(col is BoxCollider || col is SphereCollider))
                 {
                     continue;
                 }
@@ -807,7 +790,6 @@ namespace UnityEngine
             public Entry a;
             public Entry b;
             public Vector3 point;
-            public Vector3 normal;
             public Vector3 va;
             public Vector3 vb;
         }

@@ -98,15 +98,6 @@ namespace NorionGuard
     {
         private T value;
 
-        public CSecureVar()
-        {
-        }
-
-        public CSecureVar(T value)
-        {
-            this.value = value;
-        }
-
         public T Get()
         {
             return value;

@@ -26,8 +26,7 @@ namespace UnityEngine.Purchasing
 
     public enum PurchaseProcessingResult
     {
-        Complete,
-        Pending
+        Complete
     }
 
     public enum InitializationFailureReason
@@ -74,34 +73,32 @@ namespace UnityEngine.Purchasing
             return storeIds.TryGetValue(store, out id) ? id : fallback;
         }
 
-        public IEnumerator<KeyValuePair<string, string>> GetEnumerator()
+        IEnumerator<KeyValuePair<string, string>> IEnumerable<KeyValuePair<string, string>>.GetEnumerator()
         {
             return storeIds.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return GetEnumerator();
+            return storeIds.GetEnumerator();
         }
     }
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, string storeSpecificId, ProductType type)
+        internal ProductDefinition(string id, string storeSpecificId)
         {
             this.id = id;
             this.storeSpecificId = storeSpecificId;
-            this.type = type;
         }
 
         public string id { get; private set; }
         public string storeSpecificId { get; private set; }
-        internal ProductType type { get; private set; }
     }
 
     public class ProductMetadata
     {
-        public ProductMetadata(string priceString, string currencyCode, decimal price)
+        internal ProductMetadata(string priceString, string currencyCode, decimal price)
         {
             localizedPriceString = priceString;
             isoCurrencyCode = currencyCode;
@@ -216,7 +213,7 @@ namespace UnityEngine.Purchasing
         {
             string storeId = storeIDs == null ? id : storeIDs.ForStore(GooglePlay.Name, id);
             definitions.RemoveAll(d => d.id == id);
-            definitions.Add(new ProductDefinition(id, storeId, type));
+            definitions.Add(new ProductDefinition(id, storeId));
             return this;
         }
     }
@@ -308,7 +305,7 @@ namespace UnityEngine.Purchasing.Security
 
     public class IAPSecurityException : Exception
     {
-        public IAPSecurityException(string message) : base(message)
+        internal IAPSecurityException(string message) : base(message)
         {
         }
     }

@@ -36,11 +36,6 @@ namespace UnityEngine
                 }
                 return m_Material;
             }
-            set
-            {
-                m_Material = value;
-                m_Materials = null;
-            }
         }
 
         public Material[] materials
@@ -52,11 +47,6 @@ namespace UnityEngine
                     m_Materials = new Material[] { material };
                 }
                 return m_Materials;
-            }
-            set
-            {
-                m_Materials = value;
-                m_Material = value != null && value.Length > 0 ? value[0] : null;
             }
         }
 
@@ -123,7 +113,7 @@ namespace UnityEngine
         private Color m_Color = Color.white;
         private readonly Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
 
-        public Material(Shader shader)
+        internal Material(Shader shader)
         {
             m_Shader = shader;
             name = shader != null ? shader.name : "Material";
@@ -175,11 +165,6 @@ namespace UnityEngine
         public Texture()
         {
         }
-
-        public Texture(string name)
-        {
-            this.name = name;
-        }
     }
 
     public sealed class Texture2D : Texture
@@ -198,16 +183,6 @@ namespace UnityEngine
             m_Width = Math.Max(1, width);
             m_Height = Math.Max(1, height);
             m_Format = textureFormat;
-        }
-
-        internal int width
-        {
-            get { return m_Width; }
-        }
-
-        internal int height
-        {
-            get { return m_Height; }
         }
 
         // Nothing is drawn, so the screen read is blank.
@@ -312,14 +287,6 @@ namespace UnityEngine
 
     public sealed class Font : Object
     {
-        public Font()
-        {
-        }
-
-        public Font(string name)
-        {
-            this.name = name;
-        }
     }
 
     public sealed class Light : Behaviour

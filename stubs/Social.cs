@@ -221,7 +221,7 @@ namespace UnityEngine
                 }
                 return active;
             }
-            set { active = value; }
+            internal set { active = value; }
         }
 
         public static ILocalUser localUser

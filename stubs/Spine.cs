@@ -13,33 +13,13 @@ public class SkeletonRenderer : MonoBehaviour
 
 public class SkeletonAnimation : SkeletonRenderer
 {
-    private string animationName;
-    private float animationTime;
+    // Nothing here sets an animation: the name stays unset.
+    public string AnimationName { get; }
 
-    public string AnimationName
-    {
-        get { return animationName; }
-        set
-        {
-            if (animationName == value)
-            {
-                return;
-            }
-            animationName = value;
-            animationTime = 0f;
-        }
-    }
-
-    // Restarts the current animation from its first frame.
+    // Restarts the current animation; nothing plays here.
     public override void Reset()
     {
         base.Reset();
-        animationTime = 0f;
-    }
-
-    private void Update()
-    {
-        animationTime += Time.deltaTime;
     }
 }
 
@@ -83,7 +63,7 @@ namespace Spine
             Animation anim;
             if (!animations.TryGetValue(key, out anim) || anim.duration != duration)
             {
-                anim = new Animation(key, duration);
+                anim = new Animation(duration);
                 animations[key] = anim;
             }
             return anim;
@@ -92,12 +72,10 @@ namespace Spine
 
     public class Animation
     {
-        public readonly string name;
         public float duration;
 
-        public Animation(string name, float duration)
+        internal Animation(float duration)
         {
-            this.name = name;
             this.duration = duration;
         }
     }

@@ -51,7 +51,7 @@ namespace UnityEngine.Events
             listeners.Clear();
         }
 
-        public void Invoke(T0 arg0)
+        internal void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> call in listeners.ToArray())
             {
@@ -170,7 +170,6 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick
         {
             get { return m_OnClick; }
-            set { m_OnClick = value; }
         }
     }
 
@@ -216,10 +215,10 @@ namespace UnityEngine.UI
             set { m_Content = value; }
         }
 
+        // Nothing drags the list here, so it never moves by itself.
         public Vector2 velocity
         {
             get { return m_Velocity; }
-            set { m_Velocity = value; }
         }
     }
 }

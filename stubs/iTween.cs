@@ -24,7 +24,6 @@ public class iTween : MonoBehaviour
     public enum LoopType
     {
         none,
-        loop,
         pingPong,
     }
 
@@ -471,21 +470,8 @@ public class iTween : MonoBehaviour
             return;
         }
 
-        if (loopType == LoopType.loop)
-        {
-            if (type == "rotate" || (type == "move" && method == "by"))
-            {
-                lastEased = 0f;
-            }
-            else
-            {
-                Apply(0f);
-            }
-        }
-        else
-        {
-            reverse = !reverse;
-        }
+        // pingPong: the next round runs back the other way.
+        reverse = !reverse;
         // The next round waits for the delay again.
         running = false;
         runningTime = 0f;
@@ -569,7 +555,7 @@ public class iTween : MonoBehaviour
 
     private static float Shake(float range)
     {
-        return ((float)shakeRandom.NextDouble() * 2f - 1f) * range;
+        return UnityEngine.Random.Range(-range, range);
     }
 
     private void Dispose()

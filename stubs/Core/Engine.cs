@@ -77,7 +77,7 @@ namespace UnityEngine
     {
         private static string s_DataPath;
 
-        public static string persistentDataPath
+        internal static string persistentDataPath
         {
             get { return s_DataPath; }
         }
@@ -382,7 +382,7 @@ namespace UnityEngine
 
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone { get; internal set; }
+        internal bool isDone { get; set; }
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
     }

@@ -331,7 +331,7 @@ namespace UnityEngine
             Console.WriteLine(line);
         }
 
-        public static void SendMessage(GameObject go, string method, object arg)
+        internal static void SendMessage(GameObject go, string method, object arg)
         {
             if (!go)
                 return;
@@ -340,7 +340,7 @@ namespace UnityEngine
                     Call(mb, method, arg);
         }
 
-        public static void SendMessage(string objectName, string method, object arg)
+        internal static void SendMessage(string objectName, string method, object arg)
         {
             GameObject go = GameObject.Find(objectName);
             if (go == null)
@@ -349,7 +349,7 @@ namespace UnityEngine
                 SendMessage(go, method, arg);
         }
 
-        public static void NextFrame(Action action)
+        internal static void NextFrame(Action action)
         {
             nextFrame.Add(action);
         }

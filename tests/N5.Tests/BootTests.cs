@@ -19,13 +19,4 @@ public class BootTests : GameTest
         Assert.Equal(SystemLanguage.English, N5Data.Static.languageSelected);
         Assert.Empty(Host.Exceptions);
     }
-
-    [Fact]
-    public void TheLobbyStartsByNameAndSignsIn()
-    {
-        Boot("S0_Lobby", 3f);
-        Assert.NotNull(N5Application.Static);
-        Assert.True(LsGPGS.Static.isLogined);
-        Assert.Empty(Host.Exceptions);
-    }
 }

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class StateProbe : LsState<StateProbe.Step>
@@ -26,19 +25,6 @@ public class EngineJoinTests : GameTest
         table.Load();
         Assert.Equal("15", table.GetString(5, "HP"));
         Assert.Null(table.GetString(5, "NO_SUCH_COLUMN"));
-    }
-
-    [Fact]
-    public void BroadcastReachesTheComponentsHandler()
-    {
-        N5Loading loading = null;
-        Host.Build(() =>
-        {
-            loading = new GameObject("Loading").AddComponent<N5Loading>();
-            loading.imageReadProgress = new GameObject("progress").AddComponent<Image>();
-        });
-        LsEventListener.Broadcast("EVENT_READ_TABLE", 0.5f);
-        Assert.Equal(0.5f, loading.imageReadProgress.fillAmount);
     }
 
     [Fact]

@@ -1,5 +1,8 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -10,10 +13,30 @@ public abstract class GameTest : IDisposable
 {
     protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "n5-tests", Guid.NewGuid().ToString("N"));
 
+    /// <summary>The game's static fields as a new process holds them, taken before any test runs.</summary>
+    static readonly List<KeyValuePair<FieldInfo, object>> firstStatics = TakeStatics();
+
     protected GameTest()
     {
         Host.Seed = 1;
         Host.Reset(dataPath);
+        foreach (KeyValuePair<FieldInfo, object> pair in firstStatics)
+        {
+            pair.Key.SetValue(null, pair.Value);
+            if (pair.Value is IList list && !(list is Array))
+                list.Clear();
+        }
+    }
+
+    static List<KeyValuePair<FieldInfo, object>> TakeStatics()
+    {
+        List<KeyValuePair<FieldInfo, object>> statics = new List<KeyValuePair<FieldInfo, object>>();
+        foreach (Type type in typeof(N5Start).Assembly.GetTypes())
+            if (!type.ContainsGenericParameters)
+                foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsLiteral && !f.IsInitOnly)
+                        statics.Add(new KeyValuePair<FieldInfo, object>(f, f.GetValue(null)));
+        return statics;
     }
 
     /// <summary>Boots the start's scene and runs the given seconds of frames.</summary>

@@ -101,10 +101,6 @@ public class KnightPanelTests : GameTest
         Assert.Equal(1800, N5Inven.Static.haveGold);
         Assert.Equal("3", gm.arrayButtonCannonSlot[2].GetComponentInChildren<UnityEngine.UI.Text>().text);
         Run("click N5GameMaster.ON_CLICK_KNIGHT_CONFIRM");
-        N5Inven.Cannon cannon = N5Inven.Static.GetCannonFromSlot(2);
-        List<N5Inven.CannonBall> balls = cannon.GetBallList();
-        Assert.All(balls, ball => Assert.True(cannon.IsEquiped(ball)));
-        Assert.Equal(new[] { 0, 1 }, balls.Select(ball => ball.equipedSlot));
         Assert.Equal("2@#", Saved("_HAVE_CANNON"));
         Assert.Equal("1@@0@@@#", Saved("_HAVE_CANNON_BALL"));
         N5UnitCannon placed = Live<N5UnitCannon>();

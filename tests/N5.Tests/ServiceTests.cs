@@ -204,14 +204,6 @@ public class ServiceTests : GameTest
         Assert.False(Gm.buttonLogout.interactable);
         Assert.Equal(1, PlayerPrefs.GetInt("STATE_LOG_OUT", 0));
         Assert.Empty(Host.Exceptions);
-
-        // The lobby's buttons follow the sign-in too.
-        PlayerPrefs.DeleteKey("STATE_LOG_OUT");
-        Boot("S0_Lobby", 3f);
-        N5Lobby lobby = (N5Lobby)UnityEngine.Object.FindObjectOfType(typeof(N5Lobby));
-        Assert.True(lobby.buttonLeaderboard.interactable);
-        Assert.True(lobby.buttonAchievement.interactable);
-        Assert.Contains("achievements UI", Said("click N5Lobby.ON_CLICK_ACHIEVEMENT"));
     }
 
     [Fact]

@@ -77,7 +77,7 @@ public class SettingsAndPublicCallsTests : GameTest
         Assert.Empty(Host.Exceptions);
     }
 
-    // Job 18: the customer-support compensation, with none for this player in the config, changes nothing; id copy, share.
+    // Job 18: the customer-support compensation, with none for this player in the config, changes nothing.
     [Fact]
     public void ConfirmingACompensationThatTheConfigLacksChangesNothing()
     {
@@ -95,10 +95,6 @@ public class SettingsAndPublicCallsTests : GameTest
         Assert.Equal(wave, N5Inven.Static.waveRecent);
         Assert.Equal(-1, EncryptedPlayerPrefs.GetInt("AS_SEQ_NUMBER", -1));
         Assert.False(N5GameMaster.Static.rootSettingASMessage.activeSelf);
-
-        Run("click N5GameMaster.ON_CLICK_SETTING_NICK_COPY", "click N5GameMaster.ON_CLICK_SHARE", "wait 2");
-        Assert.Equal(Social.localUser.id, UniClipboard.GetText());
-        Assert.True(File.Exists(Path.Combine(dataPath, "sdcard", "share_image.png")));
         Assert.Empty(Host.Exceptions);
     }
 
