@@ -23,25 +23,19 @@ namespace GooglePlayGames.BasicApi
         ReadCacheOrNetwork
     }
 
+    // The game always enables saved games, the one setting there is.
     public struct PlayGamesClientConfiguration
     {
-        internal bool savedGamesEnabled;
-
         public class Builder
         {
-            private bool enableSavedGames;
-
             public Builder EnableSavedGames()
             {
-                enableSavedGames = true;
                 return this;
             }
 
             public PlayGamesClientConfiguration Build()
             {
-                PlayGamesClientConfiguration config = new PlayGamesClientConfiguration();
-                config.savedGamesEnabled = enableSavedGames;
-                return config;
+                return new PlayGamesClientConfiguration();
             }
         }
     }
@@ -52,9 +46,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
     public enum SavedGameRequestStatus
     {
         Success = 1,
-        InternalError = -2,
-        AuthenticationError = -3,
-        BadInputError = -4
+        InternalError = -2
     }
 
     public enum ConflictResolutionStrategy
@@ -105,16 +97,10 @@ namespace GooglePlayGames.BasicApi.SavedGame
         void ReadBinaryData(ISavedGameMetadata metadata, Action<SavedGameRequestStatus, byte[]> completedCallback);
     }
 
-    // Saved games are files named after the game, in a folder under persistentDataPath.
+    // Saved games are files named after the game, in a folder under persistentDataPath. The game
+    // opens one only while signed in, and reads or writes only what it opened.
     internal sealed class FileSavedGameClient : ISavedGameClient
     {
-        private readonly PlayGamesPlatform platform;
-
-        internal FileSavedGameClient(PlayGamesPlatform platform)
-        {
-            this.platform = platform;
-        }
-
         private static string Folder
         {
             get { return System.IO.Path.Combine(Application.persistentDataPath, "savedgames"); }
@@ -122,38 +108,12 @@ namespace GooglePlayGames.BasicApi.SavedGame
 
         public void OpenWithAutomaticConflictResolution(string filename, DataSource source, ConflictResolutionStrategy resolutionStrategy, Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
         {
-            if (!platform.authenticated)
-            {
-                callback(SavedGameRequestStatus.AuthenticationError, null);
-                return;
-            }
-            if (!platform.savedGamesEnabled)
-            {
-                Debug.LogError("[play games] saved games are not enabled in the configuration");
-                callback(SavedGameRequestStatus.InternalError, null);
-                return;
-            }
-            if (string.IsNullOrEmpty(filename) || filename.IndexOfAny(System.IO.Path.GetInvalidFileNameChars()) >= 0)
-            {
-                callback(SavedGameRequestStatus.BadInputError, null);
-                return;
-            }
             callback(SavedGameRequestStatus.Success, new SavedGameMetadata(System.IO.Path.Combine(Folder, filename)));
         }
 
         public void CommitUpdate(ISavedGameMetadata metadata, SavedGameMetadataUpdate updateForMetadata, byte[] updatedBinaryData, Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
         {
-            SavedGameMetadata game = metadata as SavedGameMetadata;
-            if (game == null || updatedBinaryData == null)
-            {
-                callback(SavedGameRequestStatus.BadInputError, metadata);
-                return;
-            }
-            if (!platform.authenticated)
-            {
-                callback(SavedGameRequestStatus.AuthenticationError, metadata);
-                return;
-            }
+            SavedGameMetadata game = (SavedGameMetadata)metadata;
             try
             {
                 Directory.CreateDirectory(Folder);
@@ -170,17 +130,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
 
         public void ReadBinaryData(ISavedGameMetadata metadata, Action<SavedGameRequestStatus, byte[]> completedCallback)
         {
-            SavedGameMetadata game = metadata as SavedGameMetadata;
-            if (game == null)
-            {
-                completedCallback(SavedGameRequestStatus.BadInputError, null);
-                return;
-            }
-            if (!platform.authenticated)
-            {
-                completedCallback(SavedGameRequestStatus.AuthenticationError, null);
-                return;
-            }
+            SavedGameMetadata game = (SavedGameMetadata)metadata;
             byte[] data;
             try
             {
@@ -202,26 +152,20 @@ namespace GooglePlayGames
     public class PlayGamesPlatform : ISocialPlatform
     {
         private static PlayGamesPlatform instance;
-        private static PlayGamesClientConfiguration configuration;
 
         internal static void Forget()
         {
             instance = null;
-            configuration = default(PlayGamesClientConfiguration);
         }
 
-        private readonly LocalSocialService service = new LocalSocialService("play games", DefinedAchievements());
-        private readonly ISavedGameClient savedGameClient;
+        private readonly LocalSocialService service = new LocalSocialService(DefinedAchievements());
+        private readonly ISavedGameClient savedGameClient = new FileSavedGameClient();
 
         // The achievements defined for the game: the achievement_* ids of the game's games-ids
         // resource (res/values/games-ids.xml, which the plugin's setup writes from the Play Console).
         private static IEnumerable<string> DefinedAchievements()
         {
             TextAsset ids = Resources.Load<TextAsset>("GooglePlayGames/games-ids");
-            if (ids == null)
-            {
-                return new string[0];
-            }
             return XDocument.Parse(ids.text).Root.Elements("string")
                 .Where(e => ((string)e.Attribute("name") ?? "").StartsWith("achievement_"))
                 .Select(e => e.Value.Trim())
@@ -230,7 +174,6 @@ namespace GooglePlayGames
 
         private PlayGamesPlatform()
         {
-            savedGameClient = new FileSavedGameClient(this);
         }
 
         public static bool DebugLogEnabled { get; set; }
@@ -247,19 +190,8 @@ namespace GooglePlayGames
             }
         }
 
-        internal bool savedGamesEnabled
-        {
-            get { return configuration.savedGamesEnabled; }
-        }
-
-        internal bool authenticated
-        {
-            get { return service.player.authenticated; }
-        }
-
         public static void InitializeInstance(PlayGamesClientConfiguration configuration)
         {
-            PlayGamesPlatform.configuration = configuration;
         }
 
         public static PlayGamesPlatform Activate()

@@ -129,10 +129,15 @@ namespace UnityEngine
             get { return m_Started && !m_Paused; }
         }
 
-        // Unity starts a playOnAwake source with a clip when it becomes active.
-        private void OnEnable()
+        // The engine's part when the source starts or stops running (enabled on an active object):
+        // a play-on-awake source with a clip starts playing, a source that stops running stops.
+        internal void Running(bool running)
         {
-            if (m_PlayOnAwake && m_Clip != null && !m_Started)
+            if (!running)
+            {
+                Stop();
+            }
+            else if (m_PlayOnAwake && m_Clip != null)
             {
                 Play();
             }

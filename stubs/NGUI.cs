@@ -27,121 +27,74 @@ public abstract class UITweener : MonoBehaviour
     public float delay = 0f;
     public float duration = 1f;
 
-    private bool started;
-    private float startTime;
-    private float factor;
-    private float amountPerDelta = 1000f;
-    private float lastDuration = -1f;
+    // How far the tween has gone from `from` (0) to `to` (1), which way it is heading, and the
+    // unscaled seconds it has run since it was last started (the delay counts from there).
+    private float progress;
+    private bool backwards;
+    private float running;
 
-    // Signed progress per second: 1/duration, negative while playing in reverse.
-    private float AmountPerDelta
-    {
-        get
-        {
-            if (lastDuration != duration)
-            {
-                lastDuration = duration;
-                float sign = amountPerDelta < 0f ? -1f : 1f;
-                amountPerDelta = Math.Abs(duration > 0f ? 1f / duration : 1000f) * sign;
-            }
-            return amountPerDelta;
-        }
-    }
-
-    // NGUI's default ignoreTimeScale = true: the tween runs on unscaled time.
     private void Update()
     {
-        float time = Time.realtimeSinceStartup;
-        if (!started)
-        {
-            started = true;
-            startTime = time + delay;
-        }
-        if (time < startTime)
+        float frame = Time.unscaledDeltaTime;
+        running += frame;
+        float moving = Math.Min(frame, running - delay);
+        if (moving <= 0f)
         {
             return;
         }
-
-        factor += AmountPerDelta * Time.unscaledDeltaTime;
-
+        float step = duration > 0f ? moving / duration : 1f;
+        progress += backwards ? -step : step;
         if (style == Style.PingPong)
         {
-            if (factor > 1f)
+            // Past an end it turns round and goes back by what was left of the step.
+            while (progress > 1f || progress < 0f)
             {
-                factor = 1f - (factor - (float)Math.Floor(factor));
-                amountPerDelta = -amountPerDelta;
+                progress = progress > 1f ? 2f - progress : -progress;
+                backwards = !backwards;
             }
-            else if (factor < 0f)
-            {
-                factor = -factor;
-                factor -= (float)Math.Floor(factor);
-                amountPerDelta = -amountPerDelta;
-            }
+            Show();
+            return;
         }
-
-        if (style == Style.Once && (duration == 0f || factor > 1f || factor < 0f))
+        progress = Clamp01(progress);
+        Show();
+        if (progress == (backwards ? 0f : 1f))
         {
-            factor = Clamp01(factor);
-            Sample(factor, true);
             enabled = false;
-        }
-        else
-        {
-            Sample(factor, false);
         }
     }
 
     private void OnDisable()
     {
-        started = false;
+        running = 0f;
     }
 
-    internal void Sample(float f, bool isFinished)
+    // The value at the current progress, eased by the method; the ends are exact.
+    private void Show()
     {
-        float val = Clamp01(f);
+        OnUpdate(progress <= 0f || progress >= 1f ? progress : Eased(progress));
+    }
+
+    // Plain curves from iTween's easing: BounceIn settles on the end with bounces, BounceOut leaves
+    // the start with them.
+    private float Eased(float p)
+    {
         switch (method)
         {
             case Method.EaseIn:
-                val = 1f - (float)Math.Sin(0.5 * Math.PI * (1f - val));
-                break;
+                return iTween.Ease(iTween.EaseType.easeInQuad, p);
             case Method.EaseOut:
-                val = (float)Math.Sin(0.5 * Math.PI * val);
-                break;
+                return iTween.Ease(iTween.EaseType.easeOutQuad, p);
             case Method.EaseInOut:
-                val = val - (float)(Math.Sin(val * 2.0 * Math.PI) / (2.0 * Math.PI));
-                break;
+                return p < 0.5f
+                    ? iTween.Ease(iTween.EaseType.easeInQuad, 2f * p) / 2f
+                    : 0.5f + iTween.Ease(iTween.EaseType.easeOutQuad, 2f * p - 1f) / 2f;
             case Method.BounceIn:
-                val = BounceLogic(val);
-                break;
+                return iTween.Ease(iTween.EaseType.easeOutBounce, p);
             case Method.BounceOut:
-                val = 1f - BounceLogic(1f - val);
-                break;
+                return 1f - iTween.Ease(iTween.EaseType.easeOutBounce, 1f - p);
+            default:
+                return p;
         }
-        OnUpdate(val, isFinished);
-    }
-
-    private static float BounceLogic(float val)
-    {
-        if (val < 0.363636f)
-        {
-            val = 7.5685f * val * val;
-        }
-        else if (val < 0.727272f)
-        {
-            val -= 0.545454f;
-            val = 7.5625f * val * val + 0.75f;
-        }
-        else if (val < 0.909090f)
-        {
-            val -= 0.818181f;
-            val = 7.5625f * val * val + 0.9375f;
-        }
-        else
-        {
-            val -= 0.9545454f;
-            val = 7.5625f * val * val + 0.984375f;
-        }
-        return val;
     }
 
     internal static float Clamp01(float v)
@@ -149,13 +102,11 @@ public abstract class UITweener : MonoBehaviour
         return v < 0f ? 0f : (v > 1f ? 1f : v);
     }
 
+    // Takes this frame's step at once, so that a tween played with a wait of its duration has ended
+    // when the wait does.
     public void Play(bool forward)
     {
-        amountPerDelta = Math.Abs(AmountPerDelta);
-        if (!forward)
-        {
-            amountPerDelta = -amountPerDelta;
-        }
+        backwards = !forward;
         enabled = true;
         Update();
     }
@@ -170,39 +121,36 @@ public abstract class UITweener : MonoBehaviour
         Play(false);
     }
 
+    // Back to the end it starts from in its current way, shown at once; the delay counts again.
     public void ResetToBeginning()
     {
-        started = false;
-        factor = AmountPerDelta < 0f ? 1f : 0f;
-        Sample(factor, false);
+        running = 0f;
+        progress = backwards ? 1f : 0f;
+        Show();
     }
 
-    protected abstract void OnUpdate(float f, bool isFinished);
+    protected abstract void OnUpdate(float f);
 
-    // What NGUI's Begin<T> does: add or reuse, restart forward, Once style, enable.
+    // The component of that type on the object (added if missing), started forward, once, over
+    // duration. The caller then sets from and to; a duration of 0 lands on `to` at once.
     internal static T Begin<T>(GameObject go, float duration) where T : UITweener
     {
-        T found = go.GetComponent<T>();
-        UITweener comp = found;
-        if (comp == null)
-        {
-            found = go.AddComponent<T>();
-            comp = found;
-        }
-        comp.started = false;
-        comp.duration = duration;
-        comp.factor = 0f;
-        comp.amountPerDelta = Math.Abs(comp.AmountPerDelta);
-        comp.style = Style.Once;
-        comp.enabled = true;
-        return found;
+        T tween = go.GetComponent<T>() ?? go.AddComponent<T>();
+        tween.duration = duration;
+        tween.style = Style.Once;
+        tween.progress = 0f;
+        tween.backwards = false;
+        tween.running = 0f;
+        tween.enabled = true;
+        return tween;
     }
 
-    internal void Finish(bool instant)
+    internal void EndIfInstant()
     {
-        if (instant)
+        if (duration <= 0f)
         {
-            Sample(1f, true);
+            progress = 1f;
+            Show();
             enabled = false;
         }
     }
@@ -218,18 +166,18 @@ public class TweenScale : UITweener
     public Vector3 from = Vector3.one;
     public Vector3 to = Vector3.one;
 
-    protected override void OnUpdate(float f, bool isFinished)
+    protected override void OnUpdate(float f)
     {
         transform.localScale = Lerp(from, to, f);
     }
 
     public static TweenScale Begin(GameObject go, float duration, Vector3 scale)
     {
-        TweenScale comp = Begin<TweenScale>(go, duration);
-        comp.from = go.transform.localScale;
-        comp.to = scale;
-        comp.Finish(duration <= 0f);
-        return comp;
+        TweenScale tween = Begin<TweenScale>(go, duration);
+        tween.from = go.transform.localScale;
+        tween.to = scale;
+        tween.EndIfInstant();
+        return tween;
     }
 }
 
@@ -238,18 +186,18 @@ public class TweenPosition : UITweener
     public Vector3 from;
     public Vector3 to;
 
-    protected override void OnUpdate(float f, bool isFinished)
+    protected override void OnUpdate(float f)
     {
         transform.localPosition = Lerp(from, to, f);
     }
 
     public static TweenPosition Begin(GameObject go, float duration, Vector3 pos)
     {
-        TweenPosition comp = Begin<TweenPosition>(go, duration);
-        comp.from = go.transform.localPosition;
-        comp.to = pos;
-        comp.Finish(duration <= 0f);
-        return comp;
+        TweenPosition tween = Begin<TweenPosition>(go, duration);
+        tween.from = go.transform.localPosition;
+        tween.to = pos;
+        tween.EndIfInstant();
+        return tween;
     }
 }
 
@@ -258,7 +206,7 @@ public class TweenRotation : UITweener
     public Vector3 from;
     internal Vector3 to;
 
-    protected override void OnUpdate(float f, bool isFinished)
+    protected override void OnUpdate(float f)
     {
         Vector3 e = Lerp(from, to, f);
         transform.localRotation = Quaternion.Euler(e.x, e.y, e.z);
@@ -266,11 +214,11 @@ public class TweenRotation : UITweener
 
     public static TweenRotation Begin(GameObject go, float duration, Quaternion rot)
     {
-        TweenRotation comp = Begin<TweenRotation>(go, duration);
-        comp.from = go.transform.localRotation.ToEuler();
-        comp.to = rot.ToEuler();
-        comp.Finish(duration <= 0f);
-        return comp;
+        TweenRotation tween = Begin<TweenRotation>(go, duration);
+        tween.from = go.transform.localRotation.ToEuler();
+        tween.to = rot.ToEuler();
+        tween.EndIfInstant();
+        return tween;
     }
 }
 
@@ -309,59 +257,33 @@ public class TweenAlpha : UITweener
         }
     }
 
-    protected override void OnUpdate(float f, bool isFinished)
+    protected override void OnUpdate(float f)
     {
         Value = from + (to - from) * f;
     }
 
     public static TweenAlpha Begin(GameObject go, float duration, float alpha)
     {
-        TweenAlpha comp = Begin<TweenAlpha>(go, duration);
-        comp.from = comp.Value;
-        comp.to = alpha;
-        comp.Finish(duration <= 0f);
-        return comp;
+        TweenAlpha tween = Begin<TweenAlpha>(go, duration);
+        tween.from = tween.Value;
+        tween.to = alpha;
+        tween.EndIfInstant();
+        return tween;
     }
 }
 
-// Colour of every Graphic on the object and its children.
+// Colour of every Graphic on the object and its children, from white to `to`.
 public class TweenColor : UITweener
 {
-    internal Color from = Color.white;
     public Color to = Color.white;
 
-    internal Color Value
+    protected override void OnUpdate(float f)
     {
-        get
+        Color c = new Color(1f + (to.r - 1f) * f, 1f + (to.g - 1f) * f, 1f + (to.b - 1f) * f, 1f + (to.a - 1f) * f);
+        foreach (Graphic g in gameObject.GetComponentsInChildren<Graphic>())
         {
-            Graphic[] graphics = gameObject.GetComponentsInChildren<Graphic>();
-            return graphics.Length > 0 ? graphics[0].color : Color.white;
+            g.color = c;
         }
-        set
-        {
-            foreach (Graphic g in gameObject.GetComponentsInChildren<Graphic>())
-            {
-                g.color = value;
-            }
-        }
-    }
-
-    protected override void OnUpdate(float f, bool isFinished)
-    {
-        Value = new Color(
-            from.r + (to.r - from.r) * f,
-            from.g + (to.g - from.g) * f,
-            from.b + (to.b - from.b) * f,
-            from.a + (to.a - from.a) * f);
-    }
-
-    public static TweenColor Begin(GameObject go, float duration, Color color)
-    {
-        TweenColor comp = Begin<TweenColor>(go, duration);
-        comp.from = comp.Value;
-        comp.to = color;
-        comp.Finish(duration <= 0f);
-        return comp;
     }
 }
 
@@ -369,44 +291,13 @@ public class EventDelegate
 {
     public delegate void Callback();
 
-    private readonly Callback callback;
-
-    private EventDelegate(Callback call)
-    {
-        callback = call;
-    }
+    internal Callback callback;
 
     public static EventDelegate Add(List<EventDelegate> list, Callback callback)
     {
-        if (list == null)
-        {
-            return null;
-        }
-        foreach (EventDelegate d in list)
-        {
-            if (d.callback == callback)
-            {
-                return d;
-            }
-        }
-        EventDelegate ed = new EventDelegate(callback);
-        list.Add(ed);
-        return ed;
-    }
-
-    internal static void Execute(List<EventDelegate> list)
-    {
-        if (list == null)
-        {
-            return;
-        }
-        foreach (EventDelegate d in list.ToArray())
-        {
-            if (d.callback != null)
-            {
-                d.callback();
-            }
-        }
+        EventDelegate d = new EventDelegate { callback = callback };
+        list.Add(d);
+        return d;
     }
 }
 
@@ -419,7 +310,7 @@ public class UIPopupList : MonoBehaviour
 
     private string selected;
 
-    // Setting a new value makes this the current list and raises onChange, as NGUI does.
+    // A new value makes this the current list while onChange runs.
     public string value
     {
         get { return selected; }
@@ -432,14 +323,11 @@ public class UIPopupList : MonoBehaviour
             selected = value;
             UIPopupList old = current;
             current = this;
-            try
+            foreach (EventDelegate d in onChange.ToArray())
             {
-                EventDelegate.Execute(onChange);
+                d.callback();
             }
-            finally
-            {
-                current = old;
-            }
+            current = old;
         }
     }
 
@@ -449,56 +337,15 @@ public class UIPopupList : MonoBehaviour
     }
 }
 
-// Languages are the columns after the first of the header line of the "Localization" text asset;
-// the chosen one is kept in PlayerPrefs under "Language", as NGUI does.
+// No localization data ships with the game, so no language is known; the chosen one is held here.
 public static class Localization
 {
-    private static string[] languages;
-    private static bool loaded;
-
     public static string[] knownLanguages
     {
-        get
-        {
-            if (!loaded)
-            {
-                loaded = true;
-                TextAsset asset = Resources.Load("Localization") as TextAsset;
-                if (asset != null && !string.IsNullOrEmpty(asset.text))
-                {
-                    string header = asset.text.Split('\n')[0].Trim('\r', '\uFEFF');
-                    string[] cols = header.Split(',');
-                    if (cols.Length > 1)
-                    {
-                        languages = new string[cols.Length - 1];
-                        for (int i = 1; i < cols.Length; i++)
-                        {
-                            languages[i - 1] = cols[i].Trim().Trim('"');
-                        }
-                    }
-                }
-            }
-            return languages;
-        }
+        get { return null; }
     }
 
-    public static string language
-    {
-        get
-        {
-            string[] known = knownLanguages;
-            string fallback = known != null && known.Length > 0 ? known[0] : "English";
-            return PlayerPrefs.GetString("Language", fallback);
-        }
-        set
-        {
-            string[] known = knownLanguages;
-            if (known == null || Array.IndexOf(known, value) >= 0)
-            {
-                PlayerPrefs.SetString("Language", value);
-            }
-        }
-    }
+    public static string language { get; set; }
 }
 
 public static class NGUITools

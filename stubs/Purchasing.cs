@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using LitJson;
 
 namespace UnityEngine.Purchasing.Extension
 {
@@ -31,7 +30,6 @@ namespace UnityEngine.Purchasing
 
     public enum InitializationFailureReason
     {
-        NoProductsAvailable
     }
 
     public enum PurchaseFailureReason
@@ -67,10 +65,9 @@ namespace UnityEngine.Purchasing
             }
         }
 
-        internal string ForStore(string store, string fallback)
+        internal string ForStore(string store)
         {
-            string id;
-            return storeIds.TryGetValue(store, out id) ? id : fallback;
+            return storeIds[store];
         }
 
         IEnumerator<KeyValuePair<string, string>> IEnumerable<KeyValuePair<string, string>>.GetEnumerator()
@@ -139,8 +136,7 @@ namespace UnityEngine.Purchasing
 
         public Product WithID(string id)
         {
-            Product found = all.Find(p => p.definition.id == id);
-            return found ?? all.Find(p => p.definition.storeSpecificId == id);
+            return all.Find(p => p.definition.id == id);
         }
     }
 
@@ -211,38 +207,18 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
         {
-            string storeId = storeIDs == null ? id : storeIDs.ForStore(GooglePlay.Name, id);
-            definitions.RemoveAll(d => d.id == id);
-            definitions.Add(new ProductDefinition(id, storeId));
+            definitions.Add(new ProductDefinition(id, storeIDs.ForStore(GooglePlay.Name)));
             return this;
         }
     }
 
     public abstract class UnityPurchasing
     {
+        // The store lists no real prices: each product shows an empty price string.
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
-            List<Product> products = new List<Product>();
-            foreach (ProductDefinition definition in builder.definitions)
-            {
-                products.Add(new Product(definition, new ProductMetadata(LocalizedPrice(0m), "USD", 0m), true, null, null));
-            }
-            Host.NextFrame(() =>
-            {
-                if (products.Count == 0)
-                {
-                    listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
-                    return;
-                }
-                StoreController controller = new StoreController(listener, new ProductCollection(products));
-                listener.OnInitialized(controller, new ExtensionProvider());
-            });
-        }
-
-        // The store lists no real prices: a product without a price shows an empty string.
-        private static string LocalizedPrice(decimal price)
-        {
-            return price > 0m ? "$" + price.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) : "";
+            List<Product> products = builder.definitions.ConvertAll(d => new Product(d, new ProductMetadata("", "USD", 0m), true, null, null));
+            Host.NextFrame(() => listener.OnInitialized(new StoreController(listener, new ProductCollection(products)), new ExtensionProvider()));
         }
     }
 
@@ -261,34 +237,16 @@ namespace UnityEngine.Purchasing
         // The billing stand-in never pays: every purchase is declined one frame later.
         public void InitiatePurchase(Product product)
         {
-            if (product == null)
-            {
-                Debug.LogError("[store] InitiatePurchase: no product");
-                return;
-            }
             Debug.Log("[store] purchase of " + product.definition.storeSpecificId + " declined (no payment)");
             Host.NextFrame(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined));
         }
     }
 
-    internal sealed class AppleExtensions : IAppleExtensions
-    {
-        public void RestoreTransactions(Action<bool> callback)
-        {
-            callback(true);
-        }
-    }
-
+    // The game asks for the Apple extension only on Apple platforms; this player is none, so the store has no extension.
     internal sealed class ExtensionProvider : IExtensionProvider
     {
-        private readonly AppleExtensions apple = new AppleExtensions();
-
         public T GetExtension<T>() where T : IStoreExtension
         {
-            if (apple is T extension)
-            {
-                return extension;
-            }
             return default(T);
         }
     }
@@ -298,9 +256,6 @@ namespace UnityEngine.Purchasing.Security
 {
     public enum GooglePurchaseState
     {
-        Purchased = 0,
-        Cancelled = 1,
-        Refunded = 2
     }
 
     public class IAPSecurityException : Exception
@@ -317,37 +272,33 @@ namespace UnityEngine.Purchasing.Security
         DateTime purchaseDate { get; }
     }
 
+    // No receipt ever validates, so none of the receipts below is made.
     public class GooglePlayReceipt : IPurchaseReceipt
     {
-        internal GooglePlayReceipt(string productID, string transactionID, string purchaseToken, DateTime purchaseDate, GooglePurchaseState purchaseState)
+        private GooglePlayReceipt()
         {
-            this.productID = productID;
-            this.transactionID = transactionID;
-            this.purchaseToken = purchaseToken;
-            this.purchaseDate = purchaseDate;
-            this.purchaseState = purchaseState;
         }
 
-        public string productID { get; private set; }
-        public string transactionID { get; private set; }
-        public string purchaseToken { get; private set; }
-        public DateTime purchaseDate { get; private set; }
-        public GooglePurchaseState purchaseState { get; private set; }
+        public string productID { get; }
+        public string transactionID { get; }
+        public string purchaseToken { get; }
+        public DateTime purchaseDate { get; }
+        public GooglePurchaseState purchaseState { get; }
     }
 
     public class AppleInAppPurchaseReceipt : IPurchaseReceipt
     {
-        internal AppleInAppPurchaseReceipt()
+        private AppleInAppPurchaseReceipt()
         {
         }
 
-        public string productID { get; private set; }
-        public string transactionID { get; private set; }
-        public DateTime purchaseDate { get; private set; }
-        public string originalTransactionIdentifier { get; private set; }
-        public DateTime subscriptionExpirationDate { get; private set; }
-        public DateTime cancellationDate { get; private set; }
-        public int quantity { get; private set; }
+        public string productID { get; }
+        public string transactionID { get; }
+        public DateTime purchaseDate { get; }
+        public string originalTransactionIdentifier { get; }
+        public DateTime subscriptionExpirationDate { get; }
+        public DateTime cancellationDate { get; }
+        public int quantity { get; }
     }
 
     public static class GooglePlayTangle
@@ -366,78 +317,16 @@ namespace UnityEngine.Purchasing.Security
         }
     }
 
+    // The receipt check: this stand-in holds no store key, so it refuses every receipt.
     public class CrossPlatformValidator
     {
         public CrossPlatformValidator(byte[] googlePublicKey, byte[] appleRootCert, string appBundleId)
         {
         }
 
-        // Reads a unified receipt {"Store", "TransactionID", "Payload"}; the payload may be Google's
-        // {"json": "{...purchase data...}"} or the purchase data itself.
         public IPurchaseReceipt[] Validate(string unityIAPReceipt)
         {
-            JsonData receipt = ParseObject(unityIAPReceipt);
-            if (receipt == null || !receipt.ContainsKey("Store") || !receipt.ContainsKey("TransactionID") || !receipt.ContainsKey("Payload"))
-            {
-                throw new IAPSecurityException("Receipt is not a unified receipt");
-            }
-            string store = Text(receipt["Store"]);
-            if (store != UnityEngine.Purchasing.GooglePlay.Name)
-            {
-                throw new IAPSecurityException("Store not supported: " + store);
-            }
-            string transactionID = Text(receipt["TransactionID"]);
-            string payload = Text(receipt["Payload"]);
-
-            JsonData purchase = ParseObject(payload);
-            if (purchase != null && purchase.ContainsKey("json"))
-            {
-                purchase = ParseObject(Text(purchase["json"]));
-            }
-            string productID = Field(purchase, "productId");
-            string token = Field(purchase, "purchaseToken") ?? payload;
-            DateTime date = DateTime.MinValue;
-            long millis;
-            if (long.TryParse(Field(purchase, "purchaseTime"), out millis))
-            {
-                date = DateTimeOffset.FromUnixTimeMilliseconds(millis).UtcDateTime;
-            }
-            int state;
-            GooglePurchaseState purchaseState = int.TryParse(Field(purchase, "purchaseState"), out state)
-                ? (GooglePurchaseState)state
-                : GooglePurchaseState.Purchased;
-            return new IPurchaseReceipt[] { new GooglePlayReceipt(productID, transactionID, token, date, purchaseState) };
-        }
-
-        private static JsonData ParseObject(string text)
-        {
-            if (string.IsNullOrEmpty(text))
-            {
-                return null;
-            }
-            try
-            {
-                JsonData data = JsonMapper.ToObject(text);
-                return data != null && data.IsObject ? data : null;
-            }
-            catch (JsonException)
-            {
-                return null;
-            }
-        }
-
-        private static string Field(JsonData data, string key)
-        {
-            return data != null && data.ContainsKey(key) ? Text(data[key]) : null;
-        }
-
-        private static string Text(JsonData value)
-        {
-            if (value == null)
-            {
-                return null;
-            }
-            return value.IsString ? (string)value : value.ToJson();
+            throw new IAPSecurityException("Receipt not validated: no store key to check its signature");
         }
     }
 }

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.IO.Hashing;
 using System.Text;
 using UnityEngine.Rendering;
 
@@ -240,36 +241,12 @@ namespace UnityEngine
             byte[] typeBytes = Encoding.ASCII.GetBytes(type);
             stream.Write(typeBytes, 0, 4);
             stream.Write(data, 0, data.Length);
-            uint crc = Crc32(0xFFFFFFFFu, typeBytes);
-            crc = Crc32(crc, data) ^ 0xFFFFFFFFu;
+            Crc32 crc = new Crc32();
+            crc.Append(typeBytes);
+            crc.Append(data);
             byte[] crcBytes = new byte[4];
-            WriteInt(crcBytes, 0, (int)crc);
+            WriteInt(crcBytes, 0, (int)crc.GetCurrentHashAsUInt32());
             stream.Write(crcBytes, 0, 4);
-        }
-
-        private static uint[] crcTable;
-
-        private static uint Crc32(uint crc, byte[] data)
-        {
-            if (crcTable == null)
-            {
-                uint[] table = new uint[256];
-                for (uint n = 0; n < 256; n++)
-                {
-                    uint c = n;
-                    for (int k = 0; k < 8; k++)
-                    {
-                        c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1;
-                    }
-                    table[n] = c;
-                }
-                crcTable = table;
-            }
-            foreach (byte b in data)
-            {
-                crc = crcTable[(crc ^ b) & 0xFF] ^ (crc >> 8);
-            }
-            return crc;
         }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Social API (UnityEngine.Social, UnityEngine.SocialPlatforms): a local player, scores and achievements kept in memory.
+// Stand-in for Unity's Social API (UnityEngine.Social, UnityEngine.SocialPlatforms): the platform the game activates (Play Games), and the sign-in service's local player, scores and achievements kept in memory.
 using System;
 using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
@@ -90,14 +90,12 @@ namespace UnityEngine.SocialPlatforms
     internal sealed class LocalSocialService
     {
         internal readonly LocalPlayer player = new LocalPlayer();
-        internal readonly Dictionary<string, long> bestScores = new Dictionary<string, long>();
+        private readonly Dictionary<string, long> bestScores = new Dictionary<string, long>();
         private readonly Dictionary<string, double> progress = new Dictionary<string, double>();
-        private readonly string label;
 
-        internal LocalSocialService(string label, IEnumerable<string> definedAchievements = null)
+        internal LocalSocialService(IEnumerable<string> definedAchievements)
         {
-            this.label = label;
-            foreach (string id in definedAchievements ?? new string[0])
+            foreach (string id in definedAchievements)
             {
                 progress[id] = 0.0;
             }
@@ -151,50 +149,23 @@ namespace UnityEngine.SocialPlatforms
             }
         }
 
+        // The screens list each achievement's progress and each board's best score, one a line.
         internal void ShowAchievementsUI()
         {
-            Debug.Log("[" + label + "] achievements UI: " + progress.Count + " achievement(s)");
+            Debug.Log("[play games] achievements UI");
+            foreach (KeyValuePair<string, double> entry in progress)
+            {
+                Debug.Log("[play games] achievement " + entry.Key + ": " + entry.Value.ToString("0.#") + "%");
+            }
         }
 
         internal void ShowLeaderboardUI()
         {
-            Debug.Log("[" + label + "] leaderboard UI: " + bestScores.Count + " board(s)");
-        }
-    }
-
-    // The platform Social uses when no other one was activated.
-    internal sealed class LocalPlatform : ISocialPlatform
-    {
-        private readonly LocalSocialService service = new LocalSocialService("social");
-
-        public ILocalUser localUser
-        {
-            get { return service.player; }
-        }
-
-        public void ReportProgress(string achievementID, double progress, Action<bool> callback)
-        {
-            service.ReportProgress(achievementID, progress, callback);
-        }
-
-        public void ReportScore(long score, string board, Action<bool> callback)
-        {
-            service.ReportScore(score, board, callback);
-        }
-
-        public void LoadAchievements(Action<IAchievement[]> callback)
-        {
-            service.LoadAchievements(callback);
-        }
-
-        public void ShowAchievementsUI()
-        {
-            service.ShowAchievementsUI();
-        }
-
-        public void ShowLeaderboardUI()
-        {
-            service.ShowLeaderboardUI();
+            Debug.Log("[play games] leaderboard UI");
+            foreach (KeyValuePair<string, long> entry in bestScores)
+            {
+                Debug.Log("[play games] leaderboard " + entry.Key + ": " + entry.Value);
+            }
         }
     }
 }
@@ -211,16 +182,10 @@ namespace UnityEngine
             GooglePlayGames.PlayGamesPlatform.Forget();
         }
 
+        // The game activates Play Games before it calls anything here.
         public static ISocialPlatform Active
         {
-            get
-            {
-                if (active == null)
-                {
-                    active = new LocalPlatform();
-                }
-                return active;
-            }
+            get { return active; }
             internal set { active = value; }
         }
 

@@ -1,5 +1,4 @@
-// Stand-in for spine-unity (SkeletonRenderer, SkeletonAnimation, SkeletonDataAsset) and spine-csharp (Spine.SkeletonData, Spine.Animation): keeps the animation name and each animation's duration.
-using System.Collections.Generic;
+// Stand-in for spine-unity (SkeletonRenderer, SkeletonAnimation, SkeletonDataAsset) and spine-csharp (Spine.SkeletonData, Spine.Animation): keeps the animation name; each animation lasts 1 s.
 using UnityEngine;
 
 public class SkeletonRenderer : MonoBehaviour
@@ -23,20 +22,12 @@ public class SkeletonAnimation : SkeletonRenderer
     }
 }
 
-// Durations per animation name; a name not listed lasts 1 s.
+// No skeleton data ships with the game (blank art), so every animation lasts 1 s.
 public class SkeletonDataAsset : Object
 {
-    internal Dictionary<string, float> animationDurations = new Dictionary<string, float>();
-
-    private Spine.SkeletonData data;
-
     public Spine.SkeletonData GetSkeletonData(bool quiet)
     {
-        if (data == null)
-        {
-            data = new Spine.SkeletonData(this);
-        }
-        return data;
+        return new Spine.SkeletonData();
     }
 }
 
@@ -44,29 +35,13 @@ namespace Spine
 {
     public class SkeletonData
     {
-        private readonly SkeletonDataAsset asset;
-        private readonly Dictionary<string, Animation> animations = new Dictionary<string, Animation>();
-
-        internal SkeletonData(SkeletonDataAsset asset)
+        internal SkeletonData()
         {
-            this.asset = asset;
         }
 
         public Animation FindAnimation(string animationName)
         {
-            string key = animationName ?? "";
-            float duration;
-            if (!asset.animationDurations.TryGetValue(key, out duration))
-            {
-                duration = 1f;
-            }
-            Animation anim;
-            if (!animations.TryGetValue(key, out anim) || anim.duration != duration)
-            {
-                anim = new Animation(duration);
-                animations[key] = anim;
-            }
-            return anim;
+            return new Animation(1f);
         }
     }
 

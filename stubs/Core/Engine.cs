@@ -387,7 +387,7 @@ namespace UnityEngine
         public bool allowSceneActivation { get; set; } = true;
     }
 
-    public sealed class WWW : IDisposable
+    public sealed class WWW
     {
         private readonly string m_Url;
 
@@ -405,10 +405,6 @@ namespace UnityEngine
         public Texture2D texture
         {
             get { return null; }
-        }
-
-        public void Dispose()
-        {
         }
     }
 }

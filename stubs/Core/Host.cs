@@ -221,6 +221,8 @@ namespace UnityEngine
                 go.activeCached = now;
                 foreach (Component c in new List<Component>(go.components))
                 {
+                    if (c is AudioSource source && source.enabled)
+                        source.Running(now);
                     if (!(c is MonoBehaviour mb) || !c)
                         continue;
                     if (now)

@@ -275,6 +275,8 @@ namespace UnityEngine
                 m_Enabled = value;
                 if (this is MonoBehaviour mb)
                     Host.RefreshEnabled(mb);
+                else if (this is AudioSource source && gameObject.activeInHierarchy)
+                    source.Running(value);
             }
         }
     }

@@ -196,7 +196,7 @@ public class ServiceTests : GameTest
         Assert.Contains(achievements, a => a.id == "CggInsP2ykIQAhAC" && !a.completed);
 
         string said = Said("click N5GameMaster.ON_CLICK_LEADERBOARD", "click N5GameMaster.ON_CLICK_ACHIEVEMENT");
-        Assert.Contains("leaderboard UI: 1 board(s)", said);
+        Assert.Contains("leaderboard CggInsP2ykIQAhAB: 2", said);
         Assert.Contains("achievements UI", said);
         Run("click N5GameMaster.ON_CLICK_SETTING", "click N5GameMaster.ON_CLICK_SETTING_LOGOUT");
         Assert.False(LsGPGS.Static.isLogined);
