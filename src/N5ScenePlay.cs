@@ -153,6 +153,16 @@ public static class N5ScenePlay
         Group(gm, gm.levelupRoot, "Levelup");
         Group(gm, gm.knightObject, "KnightManage", "KnightSpecialDetail", "KnightDisplay", "Cannon", "textKnight", "rootKnightView",
             "rootCannonballView", "toggleJoinWar");
+        // The panel's tabs stand in one toggle group: the knights tab is on, and one turned on turns the others off.
+        Toggle[] tabs = { gm.toggleKnightDisplayNormal, gm.toggleKnightDisplaySpecial, gm.toggleKnightDisplayCannon };
+        tabs[0].isOn = true;
+        foreach (Toggle tab in tabs)
+            tab.onValueChanged.AddListener(on =>
+            {
+                foreach (Toggle other in tabs)
+                    if (on && other != tab)
+                        other.isOn = false;
+            });
         Group(gm, gm.rootGC, "GC", "GetSpecial", "UpgradeDone", "StarBefore", "StarAfter", "SecondArrow");
 
         gm.arrayArrivePopup = new GameObject[3];
@@ -189,7 +199,7 @@ public static class N5ScenePlay
         gm.knightTemplateSpecial = Host.Asset(() => KnightItem("knightTemplateSpecial"));
         gm.dialogUpgrade = N5Scenes.Add<N5UIDialogUpgrade>("dialogUpgrade", gm.knightObject.transform);
         gm.dialogUpgrade.gameObject.SetActive(false);
-        gm.cannonBallTemplate = Host.Asset(() => N5Scenes.Add<N5UIListItemCannonball>("cannonBallTemplate").gameObject);
+        gm.cannonBallTemplate = Host.Asset(CannonballItem);
         gm.prefabCanvasPlay = Host.Asset(() => N5Scenes.Add<N5UIDialogPlay>("CanvasPlay").gameObject);
     }
 
@@ -199,6 +209,17 @@ public static class N5ScenePlay
         N5UIListItemKnight item = N5Scenes.Add<N5UIListItemKnight>(name);
         item.knightIconTemp = N5Scenes.Add<Image>("knightIconTemp", item.transform);
         item.knightIconTemp.gameObject.AddComponent<TweenScale>();
+        return item.gameObject;
+    }
+
+    /// <summary>A cannonball list item: its buy and upgrade buttons show with their roots.</summary>
+    private static GameObject CannonballItem()
+    {
+        N5UIListItemCannonball item = N5Scenes.Add<N5UIListItemCannonball>("cannonBallTemplate");
+        item.rootBuy = Place("rootBuy", item.transform, Vector3.zero).gameObject;
+        item.buttonBuy = N5Scenes.Add<Button>("buttonBuy", item.rootBuy.transform);
+        item.rootUpgrade = Place("rootUpgrade", item.transform, Vector3.zero).gameObject;
+        item.buttonUpgrade = N5Scenes.Add<Button>("buttonUpgrade", item.rootUpgrade.transform);
         return item.gameObject;
     }
 

@@ -31,6 +31,8 @@ public static class N5Start
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Host.Reset(dataPath);
+        bindings.Clear();
+        boundComponents.Clear();
         Host.Prepared = FillBlanks;
         N5Scenes.Register();
         N5Prefabs.Register();
@@ -56,6 +58,10 @@ public static class N5Start
                 break;
             case "key":
                 Host.KeyUp((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
+                Host.Frame();
+                break;
+            case "press":
+                Press(words.Length > 1 ? words[1] : "", (int)Num(words, 2, 1f));
                 Host.Frame();
                 break;
             case "click":
@@ -95,9 +101,30 @@ public static class N5Start
         Host.Frame();
     }
 
-    /// <summary>Calls a public handler on the live component of that type, as a scene button does.</summary>
+    /// <summary>
+    /// Calls a public handler on the live component of that type, as a scene button does; where a
+    /// bound Button or Toggle calls it, through that button.
+    /// </summary>
     public static void Click(string target, string argument)
     {
+        BindLive();
+        bool any = false;
+        Selectable[] active = (Selectable[])UnityEngine.Object.FindObjectsOfType(typeof(Selectable));
+        foreach (Binding b in bindings)
+            if (b.target == target && (b.control is Toggle || b.argument == argument))
+            {
+                any = true;
+                if (Array.IndexOf(active, b.control) >= 0)
+                {
+                    Tap(b.control, "click: ");
+                    return;
+                }
+            }
+        if (any)
+        {
+            Console.WriteLine("click: the button that calls " + target + " is not active");
+            return;
+        }
         int dot = target.LastIndexOf('.');
         string typeName = target.Substring(0, dot);
         string methodName = target.Substring(dot + 1);
@@ -113,24 +140,143 @@ public static class N5Start
             Console.WriteLine("click: no live " + typeName);
             return;
         }
-        foreach (MethodInfo m in component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
+        MethodInfo m = Handler(component.GetType(), methodName, argument == null ? 0 : 1);
+        if (m == null)
         {
-            ParameterInfo[] ps = m.GetParameters();
-            if (m.Name != methodName || ps.Length != (argument == null ? 0 : 1))
-                continue;
-            object[] args = argument == null ? null : new object[] { Convert(argument, ps[0].ParameterType) };
-            try
-            {
-                m.Invoke(component, args);
-            }
-            catch (TargetInvocationException e)
-            {
-                Host.Exceptions.Add(e.InnerException.ToString());
-                Console.WriteLine(e.InnerException);
-            }
+            Console.WriteLine("click: no public " + methodName + " on " + typeName);
             return;
         }
-        Console.WriteLine("click: no public " + methodName + " on " + typeName);
+        object[] args;
+        try
+        {
+            args = argument == null ? null : new object[] { Convert(argument, m.GetParameters()[0].ParameterType) };
+        }
+        catch (Exception)
+        {
+            Console.WriteLine("click: " + argument + " is no " + m.GetParameters()[0].ParameterType.Name + " for " + methodName);
+            return;
+        }
+        Call(() => m.Invoke(component, args));
+    }
+
+    private static MethodInfo Handler(Type type, string name, int parameters)
+    {
+        foreach (MethodInfo m in type.GetMethods(BindingFlags.Instance | BindingFlags.Public))
+            if (m.Name == name && m.GetParameters().Length == parameters)
+                return m;
+        return null;
+    }
+
+    /// <summary>Runs a handler; what it throws is printed and kept, as the player logs it and goes on.</summary>
+    private static void Call(Action handler)
+    {
+        try
+        {
+            handler();
+        }
+        catch (Exception e)
+        {
+            Exception inner = e is TargetInvocationException ? e.InnerException : e;
+            Host.Exceptions.Add(inner.ToString());
+            Console.WriteLine(inner);
+        }
+    }
+
+    /// <summary>Taps the n-th active Button or Toggle of that object name, as a finger on it does.</summary>
+    public static void Press(string name, int n)
+    {
+        BindLive();
+        foreach (Selectable control in (Selectable[])UnityEngine.Object.FindObjectsOfType(typeof(Selectable)))
+            if ((control is Button || control is Toggle) && control.name == name && --n == 0)
+            {
+                Tap(control, "press: ");
+                return;
+            }
+        Console.WriteLine("press: no active " + name);
+    }
+
+    /// <summary>An interactable Button runs its onClick, an interactable Toggle turns on.</summary>
+    private static void Tap(Selectable control, string command)
+    {
+        if (!control.interactable)
+            Console.WriteLine(command + control.name + " is not interactable");
+        else if (control is Button)
+            Call(((Button)control).onClick.Invoke);
+        else
+            Call(() => ((Toggle)control).isOn = true);
+    }
+
+    /// <summary>
+    /// What the scene files bind: "Type.field METHOD [ARG]", the field a Button or Toggle, or an
+    /// array of them whose element i puts i for {0} and i + 1 for {1}. A Toggle passes its value.
+    /// </summary>
+    private static readonly string[] SceneBindings =
+    {
+        "N5GameMaster.buttonSkill1 ON_CLICK_Skill1", "N5GameMaster.buttonSkill2 ON_CLICK_Skill2", "N5GameMaster.buttonSkill3 ON_CLICK_Skill3",
+        "N5GameMaster.buttonWatchAd ON_CLICK_AD", "N5GameMaster.buttonShopGem ON_CLICK_STORE_GEM",
+        "N5GameMaster.buttonKnightManage ON_CLICK_KNIGHT_MANAGE", "N5GameMaster.buttonKnightManageDelete ON_CLICK_KNIGHT_DELETE",
+        "N5GameMaster.toggleKnightDisplayNormal ON_VALUE_CHANGED_KNIGHT_MANAGED_TAB_KNIGHT",
+        "N5GameMaster.toggleKnightDisplaySpecial ON_VALUE_CHANGED_KNIGHT_MANAGED_TAB_SPECIAL",
+        "N5GameMaster.toggleKnightDisplayCannon ON_VALUE_CHANGED_KNIGHT_MANAGED_TAB_CANNON",
+        "N5GameMaster.arrayButtonCannonSlot ON_CLICK_CANNON_SELECT {0}", "N5GameMaster.buttonCloseUpgradeDone ON_CLICK_KNIGHT_UPGRADE_DONE_CONFIRM",
+        "N5GameMaster.buttonQuickChallenge1 ON_CLICK_CONTINUE_QUICK 0", "N5GameMaster.buttonQuickChallenge2 ON_CLICK_CONTINUE_QUICK 1",
+        "N5GameMaster.buttonQuickChallenge3 ON_CLICK_CONTINUE_QUICK 2", "N5GameMaster.buttonQuickChallenge4 ON_CLICK_CONTINUE_QUICK 3",
+        "N5GameMaster.buttonQuickChallenge5 ON_CLICK_CONTINUE_QUICK 4", "N5GameMaster.buttonClearWatchAd ON_CLICK_CLEAR_GEM_FREE",
+        "N5GameMaster.buttonStoreGemWatchAd ON_CLICK_STORE_GEM_FREE", "N5GameMaster.buttonStoreGoldWatchAd ON_CLICK_STORE_GOLD_FREE",
+        "N5GameMaster.buttonLeaderboardResult ON_CLICK_LEADERBOARD", "N5GameMaster.buttonLogout ON_CLICK_SETTING_LOGOUT",
+        "N5GameMaster.buttonDatabakcup ON_CLICK_SETTING_BACKUP", "N5GameMaster.buttonDataRestore ON_CLICK_SETTING_RESTORE",
+        "N5GameMaster.buttonSettingClose ON_CLICK_SETTING_CLOSE", "N5GameMaster.toggleApplinkPopup ON_CLICK_APPLINK_NO_POPUP24_01",
+        "N5GameMaster.arrayToggleNewArriveNoPopup ON_CLICK_NEW_ARRIVE_NO_POPUP24_0{1}",
+        "N5Lobby.buttonLeaderboard ON_CLICK_LEADERBOARD", "N5Lobby.buttonAchievement ON_CLICK_ACHIEVEMENT",
+        "N5UIDialogPlay.buttonPlayWithAd ON_CLICK_START_WITH_AD", "N5UIDialogPlay.buttonPlayImmediately ON_CLICK_START_IMMEDIATELY",
+    };
+
+    private class Binding
+    {
+        public Selectable control;
+        public string target, argument;
+    }
+
+    private static readonly List<Binding> bindings = new List<Binding>();
+    private static readonly HashSet<Component> boundComponents = new HashSet<Component>();
+
+    /// <summary>Binds the live components not yet bound: a prefab's copy, as its scene file's bindings are copied with it.</summary>
+    private static void BindLive()
+    {
+        foreach (MonoBehaviour mb in (MonoBehaviour[])UnityEngine.Object.FindObjectsOfType(typeof(MonoBehaviour)))
+            if (mb.GetType().Assembly == typeof(N5Start).Assembly)
+                Bind(mb);
+    }
+
+    /// <summary>Adds the listeners that the scene files give the component's Buttons and Toggles.</summary>
+    private static void Bind(Component c)
+    {
+        if (!boundComponents.Add(c))
+            return;
+        string type = c.GetType().Name + ".";
+        foreach (string entry in SceneBindings)
+        {
+            string[] words = entry.Split(' ');
+            if (!words[0].StartsWith(type))
+                continue;
+            object value = c.GetType().GetField(words[0].Substring(type.Length)).GetValue(c);
+            Selectable[] controls = value as Selectable[] ?? new[] { (Selectable)value };
+            for (int i = 0; i < controls.Length; i++)
+            {
+                Binding b = new Binding { control = controls[i], target = type + string.Format(words[1], i, i + 1) };
+                if (b.control == null)
+                    continue;
+                Toggle toggle = b.control as Toggle;
+                b.argument = words.Length > 2 && toggle == null ? string.Format(words[2], i, i + 1) : null;
+                MethodInfo m = Handler(c.GetType(), b.target.Substring(type.Length), b.argument != null || toggle != null ? 1 : 0);
+                object[] args = b.argument == null ? null : new[] { Convert(b.argument, m.GetParameters()[0].ParameterType) };
+                if (toggle != null)
+                    toggle.onValueChanged.AddListener(on => m.Invoke(c, new object[] { on }));
+                else
+                    ((Button)b.control).onClick.AddListener(() => m.Invoke(c, args));
+                bindings.Add(b);
+            }
+        }
     }
 
     private static object Convert(string value, Type type)
@@ -172,6 +318,7 @@ public static class N5Start
                     if (blank != null)
                         f.SetValue(c, blank);
                 }
+                Bind(c);
             }
         }
     }

@@ -163,15 +163,20 @@ public class ChallengeAndSaveTests : GameTest
         Assert.True(recallLowest < 0f);
         Assert.False(GM.tipRecall.activeSelf);
 
-        // The knight panel's guide shows on its first opening only.
-        Run("click N5GameMaster.ON_CLICK_PAUSE", "click N5UIPopupPause.ON_CLICK_EXIT", "wait 5");
-        Run("click N5GameMaster.ON_CLICK_KNIGHT_MANAGE", "wait 2");
+        // The knight panel's guide shows on its first opening only (its button opens at level 1
+        // once its own guide has been seen).
+        Save.guideUseKnightManageDisplay = 1;
+        PressWhenReady("buttonKnightManage");
+        Run("wait 2");
         Assert.True(GM.rootGuideKnightManage.activeSelf);
         Assert.Equal(1, Save.guideKnightManageRemoveDisplay);
-        Run("click N5GameMaster.ON_CLICK_KNIGHT_CONFIRM", "click N5GameMaster.ON_CLICK_KNIGHT_MANAGE", "wait 2");
+        Run("click N5GameMaster.ON_CLICK_KNIGHT_CONFIRM");
+        PressWhenReady("buttonKnightManage");
+        Run("wait 2");
         Assert.False(GM.rootGuideKnightManage.activeSelf);
         Assert.Equal(1, Save.guideKnightManageRemoveDisplay);
         Run("click N5GameMaster.ON_CLICK_KNIGHT_CONFIRM");
+        Run("click N5GameMaster.ON_CLICK_PAUSE", "click N5UIPopupPause.ON_CLICK_EXIT", "wait 5");
 
         // Wave 2: the spear guide at line 3 (with the spear's gems), the thunder guide after the
         // boss alert (with the thunder's gems).
@@ -214,15 +219,13 @@ public class ChallengeAndSaveTests : GameTest
         Boot("S1_Load", 12f);
         N5Inven.Static.haveGold = 1000;
         N5Inven.Static.haveGem = 20;
-        N5Inven.Static.princessLevel = 3;
+        N5Inven.Static.princessLevel = 20;
         N5Inven.Static.waveRecent = 2;
-        Run("click N5GameMaster.ON_CLICK_KNIGHT_MANAGE", "wait 3", "click N5GameMaster.ON_CLICK_KNIGHT_BUY 10002",
-            "click N5GameMaster.ON_CLICK_KNIGHT_CONFIRM", "click N5GameMaster.ON_CLICK_KNIGHT_MANAGE", "wait 3");
-        GM.toggleKnightDisplayCannon.isOn = true;
-        Run("click N5GameMaster.ON_VALUE_CHANGED_KNIGHT_MANAGED_TAB_CANNON true", "wait 2",
+        Run("click N5GameMaster.ON_CLICK_CONTINUE");
+        PressWhenReady("buttonKnightManage");
+        Run("wait 3", "click N5GameMaster.ON_CLICK_KNIGHT_BUY 10002", "press toggleKnightDisplayCannon", "wait 2",
             "click N5GameMaster.ON_CLICK_CANNON_SELECT 2", "click N5GameMaster.ON_CLICK_CANNON_BUY_CONFIRM", "wait 2",
             "click N5GameMaster.ON_CLICK_KNIGHT_CONFIRM");
-        Run("click N5GameMaster.ON_CLICK_CONTINUE", "wait 12");
         for (int i = 0; i < 8 && (N5Inven.Static.princessExp == 0 || N5Inven.Static.haveGold <= 700); i++)
             Run("drag 360 500 300 700", "wait 12");
         Run("click N5GameMaster.ON_CLICK_PAUSE", "click N5UIPopupPause.ON_CLICK_EXIT", "wait 5");
@@ -242,7 +245,7 @@ public class ChallengeAndSaveTests : GameTest
         Boot("S1_Load", 12f);
         Assert.Equal(gold, N5Inven.Static.haveGold);
         Assert.Equal(gems, N5Inven.Static.haveGem);
-        Assert.Equal(3, N5Inven.Static.princessLevel);
+        Assert.Equal(20, N5Inven.Static.princessLevel);
         Assert.Equal(exp, N5Inven.Static.princessExp);
         Assert.Equal(2, N5Inven.Static.waveRecent);
         Assert.Equal(units, N5Inven.Static.GetUnitList().Select(u => u.tableID).ToList());
@@ -253,7 +256,7 @@ public class ChallengeAndSaveTests : GameTest
     [Fact]
     public void ChallengeTriesResetWithTimeAndTheirGemPriceGrowsToTheLimit()
     {
-        Boot("S1_Load", 12f);
+        BootAtLevel(75);
         // Five tries spent yesterday: the new period gives a free try again.
         EncryptedPlayerPrefs.SetInt("_CHALLENGE_TRY_NUMBER", 5);
         EncryptedPlayerPrefs.SetString("_CHALLENGE_RECENT_PLAY_TIME", DateTime.Now.AddDays(-1).ToString());
@@ -268,12 +271,12 @@ public class ChallengeAndSaveTests : GameTest
         N5Config.Static.quickModeFreeChallengeResetPeriodSecond = 86400;
         Run("click N5GameMaster.ON_CLICK_CONTINUE_CHALLENGE");
         EncryptedPlayerPrefs.SetInt("_CHALLENGE_TRY_NUMBER", 3);
-        Run("click N5GameMaster.ON_CLICK_CONTINUE_QUICK 0");
+        Run("click N5GameMaster.ON_CLICK_CONTINUE_QUICK 4");
         Assert.Equal("X 6", GM.textChallengeCostGem.text);
         Run("click N5GameMaster.ON_CLICK_CHALLENGE_CONFIRM_CANCEL");
         Assert.False(GM.rootChallengeCost.activeSelf);
         EncryptedPlayerPrefs.SetInt("_CHALLENGE_TRY_NUMBER", 9);
-        Run("click N5GameMaster.ON_CLICK_CONTINUE_QUICK 0");
+        Run("click N5GameMaster.ON_CLICK_CONTINUE_QUICK 4");
         Assert.Equal("X 10", GM.textChallengeCostGem.text);
         Run("click N5GameMaster.ON_CLICK_CHALLENGE_CONFIRM_CANCEL");
 
@@ -282,12 +285,12 @@ public class ChallengeAndSaveTests : GameTest
         // wall clock's turn of the minute cannot reset the tries before the click.)
         N5Config.Static.quickModeFreeChallengeResetPeriodSecond = 60;
         EncryptedPlayerPrefs.SetString("_CHALLENGE_RECENT_PLAY_TIME", DateTime.Now.AddMinutes(1).ToString());
-        Run("click N5GameMaster.ON_CLICK_CONTINUE_QUICK 0");
+        Run("click N5GameMaster.ON_CLICK_CONTINUE_QUICK 4");
         Assert.True(GM.rootChallengeCost.activeSelf);
         Run("wait 61");
         Assert.Equal(0, TryNumber());
         Assert.False(GM.rootChallengeCost.activeSelf);
-        Run("click N5GameMaster.ON_CLICK_CONTINUE_QUICK 0", "wait 1");
+        Run("click N5GameMaster.ON_CLICK_CONTINUE_QUICK 4", "wait 1");
         Assert.Equal(1, TryNumber());
         Assert.Equal(GameMode.CHALLENGE, N5GameMaster.gameMode);
         Assert.Empty(Host.Exceptions);
@@ -316,5 +319,15 @@ public class ChallengeAndSaveTests : GameTest
         Assert.Equal(20, GameSaveData.GetString(GameSaveData.saveFileName, null).Split(new[] { "@#" }, StringSplitOptions.None).Length);
         Assert.Equal("555", GameSaveData.GetString("_GOLD_RECENT", null));
         Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void ATierThatTheLevelLocksDoesNotStart()
+    {
+        BootAtLevel(20);
+        Run("click N5GameMaster.ON_CLICK_CONTINUE_CHALLENGE", "click N5GameMaster.ON_CLICK_CONTINUE_QUICK 1", "wait 1");
+        Assert.Equal(GameMode.NORMAL, N5GameMaster.gameMode);
+        Assert.Equal(-1, TryNumber());
+        Assert.Equal(N5GameMaster.cu.IDLE, GM.GetState());
     }
 }

@@ -53,6 +53,15 @@ public abstract class GameTest : IDisposable
             N5Start.Command(command);
     }
 
+    /// <summary>Runs frames until the active Button or Toggle of that name can be tapped (at most the given seconds), then presses it.</summary>
+    protected void PressWhenReady(string name, float seconds = 30f)
+    {
+        for (int i = 0; i < seconds * 60f && !Array.Exists((UnityEngine.UI.Selectable[])UnityEngine.Object.FindObjectsOfType(typeof(UnityEngine.UI.Selectable)),
+            s => s.name == name && s.interactable); i++)
+            Host.Frame();
+        Run("press " + name);
+    }
+
     public void Dispose()
     {
         Host.Reset(dataPath);

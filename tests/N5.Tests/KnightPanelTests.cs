@@ -33,6 +33,17 @@ public class KnightPanelTests : GameTest
         return hp;
     }
 
+    // In play, once the princess stands idle, taps the knight panel's button (a save that has seen
+    // its guide, which opens it at level 1).
+    private void OpenPanel()
+    {
+        N5Application.Static.saveData.guideUseKnightManageDisplay = 1;
+        if (gm.GetState() != N5GameMaster.cu.ON_GAME)
+            Run("click N5GameMaster.ON_CLICK_CONTINUE");
+        PressWhenReady("buttonKnightManage");
+        Run("wait 3");
+    }
+
     private static T Live<T>() where T : UnityEngine.Object
     {
         return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
@@ -42,7 +53,7 @@ public class KnightPanelTests : GameTest
     public void KnightPanelBuysGachasUpgradesSellsMovesAndSaves()
     {
         BootWith(2000, 100);
-        Run("click N5GameMaster.ON_CLICK_KNIGHT_MANAGE", "wait 3");
+        OpenPanel();
         Assert.True(gm.knightObject.activeSelf);
 
         // 10002 and 10005 cost 200 and 800 gold, 10003 10 gems below level 99; a 4th knight over
@@ -58,22 +69,25 @@ public class KnightPanelTests : GameTest
         Assert.Equal("90", Saved("_HAVE_GEM"));
 
         // Selling 10002 gives back 10 % of 200 and the strongest of the reserve comes in.
-        Run("click N5GameMaster.ON_CLICK_KNIGHT_MANAGE", "wait 3", "click N5GameMaster.ON_CLICK_KNIGHT_DELETE 10002",
+        OpenPanel();
+        Run("click N5GameMaster.ON_CLICK_KNIGHT_DELETE 10002",
             "click N5GameMaster.ON_CLICK_KNIGHT_CONFIRM");
         Assert.Equal(1020, N5Inven.Static.haveGold);
         Assert.Equal("10001@#10003@#10005@#", Saved("_HAVE_UNIT"));
         Assert.Equal("", Saved("_HAVE_UNIT_RESERVE"));
 
         // The gacha takes 30 gems for one more knight.
-        Run("click N5GameMaster.ON_CLICK_KNIGHT_MANAGE", "wait 3", "click N5GameMaster.ON_CLICK_KNIGHT_GC", "wait 3",
+        OpenPanel();
+        Run("click N5GameMaster.ON_CLICK_KNIGHT_GC", "wait 3",
             "click N5GameMaster.ON_CLICK_KNIGHT_GC_CONFIRM", "wait 3", "click N5GameMaster.ON_CLICK_KNIGHT_CONFIRM");
         Assert.Equal(60, N5Inven.Static.haveGem);
         Assert.Equal(4, N5Inven.Static.GetHaveKnight());
 
-        // The upgrade dialog raises 10003 to level 1 for cost_01 of Data/upgrade (5 gems).
-        Run("click N5GameMaster.ON_CLICK_KNIGHT_MANAGE", "wait 3", "click N5GameMaster.ON_CLICK_KNIGHT_UPGRADE 10003");
-        gm.dialogUpgrade.buttonUpgrade.onClick.Invoke();
-        Run("wait 5");
+        // The upgrade dialog raises 10003 to level 1 for what it shows, cost_01 of Data/upgrade (5 gems).
+        OpenPanel();
+        Run("click N5GameMaster.ON_CLICK_KNIGHT_UPGRADE 10003");
+        Assert.Equal("5", gm.dialogUpgrade.textCostGem.text);
+        Run("press buttonUpgrade", "wait 5");
         Assert.Equal(1, N5Inven.Static.GetKnightLevel(10003));
         Assert.Equal(55, N5Inven.Static.haveGem);
         Assert.Equal("55", Saved("_HAVE_GEM"));
@@ -86,18 +100,12 @@ public class KnightPanelTests : GameTest
     public void CannonIsBoughtPlacedItsBallsBoughtUpgradedEquippedAndItFiresAtTheWeakestOfTheFrontRow()
     {
         BootWith(3000, 0, 20, 3);
-        Run("click N5GameMaster.ON_CLICK_KNIGHT_MANAGE", "wait 3");
-        gm.toggleKnightDisplayCannon.isOn = true;
-        Run("click N5GameMaster.ON_VALUE_CHANGED_KNIGHT_MANAGED_TAB_CANNON true", "wait 2",
-            "click N5GameMaster.ON_CLICK_CANNON_SELECT 2", "click N5GameMaster.ON_CLICK_CANNON_BUY_CONFIRM", "wait 2");
+        OpenPanel();
+        Run("press toggleKnightDisplayCannon", "wait 2", "click N5GameMaster.ON_CLICK_CANNON_SELECT 2", "click N5GameMaster.ON_CLICK_CANNON_BUY_CONFIRM", "wait 2");
         Assert.Equal(2900, N5Inven.Static.haveGold);
 
         // Item 0 holds the cannon's first ball, the others offer one for 1000 gold; a level costs 100.
-        N5UIListItemCannonball[] items = gm.cannonBallContents.GetComponentsInChildren<N5UIListItemCannonball>();
-        items[1].buttonBuy.onClick.Invoke();
-        Run("wait 1");
-        items[0].buttonUpgrade.onClick.Invoke();
-        Run("wait 1");
+        Run("press buttonBuy", "wait 1", "press buttonUpgrade", "wait 1");
         Assert.Equal(1800, N5Inven.Static.haveGold);
         Assert.Equal("3", gm.arrayButtonCannonSlot[2].GetComponentInChildren<UnityEngine.UI.Text>().text);
         Run("click N5GameMaster.ON_CLICK_KNIGHT_CONFIRM");
@@ -236,7 +244,7 @@ public class KnightPanelTests : GameTest
     public void ShortOfCurrencyOpensTheStoreAndLocksWhatTheLevelDoesNotAllow()
     {
         BootWith(150, 20);
-        Run("click N5GameMaster.ON_CLICK_KNIGHT_MANAGE", "wait 3");
+        OpenPanel();
 
         // 10002 costs 200 gold: the panel closes, the gold store opens and comes back to it.
         Run("click N5GameMaster.ON_CLICK_KNIGHT_BUY 10002");
@@ -254,7 +262,7 @@ public class KnightPanelTests : GameTest
         // Level 4 of 10001 costs cost_05 (25 gems): the gem store opens; at the top level the dialog shuts.
         N5Inven.Static.SetKnightLevel(10001, 4);
         Run("click N5GameMaster.ON_CLICK_KNIGHT_UPGRADE 10001");
-        gm.dialogUpgrade.buttonUpgrade.onClick.Invoke();
+        Run("press buttonUpgrade");
         Assert.Equal(4, N5Inven.Static.GetKnightLevel(10001));
         Assert.True(gm.storeGemRoot.activeSelf);
         Run("click N5GameMaster.ON_CLICK_STORE_GEM_CLOSE", "wait 3");
@@ -263,11 +271,25 @@ public class KnightPanelTests : GameTest
         Assert.False(gm.dialogUpgrade.gameObject.activeSelf);
 
         // Cannons wait for princess level 20.
-        gm.toggleKnightDisplayCannon.isOn = true;
-        Run("click N5GameMaster.ON_VALUE_CHANGED_KNIGHT_MANAGED_TAB_CANNON true", "wait 2");
+        Run("press toggleKnightDisplayCannon", "wait 2");
         Assert.True(gm.textCannonNonActiveMessage.gameObject.activeSelf);
         Assert.All(gm.arrayButtonCannonSlot, button => Assert.False(button.interactable));
         Assert.Empty(N5Inven.Static.GetCannonList());
         Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void TheKnightsTabComesBackAfterTheCannonsTabAndBuysANormalKnight()
+    {
+        BootWith(1000, 0, 20, 3);
+        OpenPanel();
+        Run("press toggleKnightDisplayCannon", "wait 2");
+        Assert.True(gm.rootCannonballView.activeSelf);
+        Run("press toggleKnightDisplayNormal", "wait 3");
+        Assert.False(gm.toggleKnightDisplayCannon.isOn);
+        Assert.False(gm.rootCannonballView.activeSelf);
+        Run("press buttonBuy", "wait 1", "click N5GameMaster.ON_CLICK_KNIGHT_CONFIRM");
+        Assert.Equal(800, N5Inven.Static.haveGold);
+        Assert.Contains(N5Inven.Static.GetUnitList(), u => u.tableID == 10002);
     }
 }

@@ -262,6 +262,10 @@ public class NormalGameTests : GameTest
         Assert.Equal(1, N5Application.Static.saveData.maxWave);
         Assert.Equal(2, N5Inven.Static.waveRecent);
         Assert.True(N5Inven.Static.haveGem >= 5);
+        // The clear screen's ad gives its gems once.
+        int gems = N5Inven.Static.haveGem;
+        Run("press buttonClearWatchAd", "wait 1", "press buttonClearWatchAd", "wait 1");
+        Assert.Equal(gems + N5Config.Static.storeGemNumberProductFree, N5Inven.Static.haveGem);
 
         Run("click N5GameMaster.ON_CLICK_NEXT_WAVE");
         Assert.True(RunUntil(() => Enemy.GetState() == N5EnemyForce.bu.ATTACK, 30f));

@@ -112,11 +112,14 @@ public class ServiceTests : GameTest
         Assert.Equal("100", Saved("_GOLD_RECENT"));
         Assert.False(Gm.buttonStoreGoldWatchAd.interactable);
         Assert.Matches("^[12]:[0-5][0-9]$", Gm.textStoreGoldAdRemainTime.text);
+        Run("click N5GameMaster.ON_CLICK_STORE_GOLD_FREE", "wait 1");
+        Assert.Equal(100L, N5Inven.Static.haveGold);
 
+        // The gem store's ad shares the cool-down: it opens once two minutes have passed.
+        PlayerPrefs.SetString("_LAST_AD_PLAY_TIME", DateTime.Now.AddMinutes(-2).ToString());
         Run("click N5GameMaster.ON_CLICK_STORE_GOLD_CLOSE", "click N5GameMaster.ON_CLICK_STORE_GEM",
-            "click N5GameMaster.ON_CLICK_STORE_GEM_FREE", "wait 1", "click N5GameMaster.ON_CLICK_STORE_GEM_CLOSE",
-            "click N5GameMaster.ON_CLICK_CLEAR_GEM_FREE", "wait 1");
-        Assert.Equal(4, N5Inven.Static.haveGem);
+            "click N5GameMaster.ON_CLICK_STORE_GEM_FREE", "wait 1", "click N5GameMaster.ON_CLICK_STORE_GEM_CLOSE");
+        Assert.Equal(2, N5Inven.Static.haveGem);
         Assert.Equal(100L, N5Inven.Static.haveGold);
 
         // Start with an ad: the dialog offers the wave after the best whole interval of waves
@@ -138,7 +141,7 @@ public class ServiceTests : GameTest
 
         // The pause screen's interstitial repeats none of them.
         Run("click N5GameMaster.ON_CLICK_PAUSE", "wait 1");
-        Assert.Equal(4, N5Inven.Static.haveGem);
+        Assert.Equal(2, N5Inven.Static.haveGem);
         Assert.Equal(100L, N5Inven.Static.haveGold);
         Assert.Equal(tips + 1, N5Application.Static.saveData.tipSkillDisplay1);
         Assert.Empty(Host.Exceptions);
@@ -195,7 +198,12 @@ public class ServiceTests : GameTest
         Social.LoadAchievements(list => achievements = list);
         Assert.Contains(achievements, a => a.id == "CggInsP2ykIQAhAC" && !a.completed);
 
-        string said = Said("click N5GameMaster.ON_CLICK_LEADERBOARD", "click N5GameMaster.ON_CLICK_ACHIEVEMENT");
+        // The result screen's leaderboard button, open while signed in, shows the boards.
+        Run("click N5GameMaster.ON_CLICK_NEXT_WAVE", "wait 8");
+        LsEventListener.Broadcast("EVENT_SET_DAMAGE", 100);
+        Run("wait 5");
+        Assert.True(Gm.resultRoot.activeSelf);
+        string said = Said("press buttonLeaderboardResult", "click N5GameMaster.ON_CLICK_ACHIEVEMENT");
         Assert.Contains("leaderboard UI: 1 board(s)", said);
         Assert.Contains("achievements UI", said);
         Run("click N5GameMaster.ON_CLICK_SETTING", "click N5GameMaster.ON_CLICK_SETTING_LOGOUT");
@@ -263,6 +271,15 @@ public class ServiceTests : GameTest
         Assert.Equal(2, CountOf(said, "UnityPlayerActivity.startActivity("));
         Assert.Contains("putExtra(\"EXTRA_STREAM\"", said);
         Assert.True(File.Exists(Path.Combine(dataPath, "sdcard", "share_image.png")));
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void AClickArgumentThatDoesNotConvertIsRefusedAndTheGameGoesOn()
+    {
+        Boot("S1_Load", 12f);
+        Run("click LsIApManager.ProcessPurchase gem_02", "click N5GameMaster.ON_CLICK_STORE_GOLD");
+        Assert.True(Gm.storeGoldRoot.activeSelf);
         Assert.Empty(Host.Exceptions);
     }
 }
