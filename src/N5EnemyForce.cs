@@ -981,7 +981,7 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 
 	/// <summary>
 	/// Counts toward the move interval and sends the remaining and total time to the UI every
-	/// frame. In STAGE mode the count is held at zero while the player's state is FIRE_2 or later
+	/// frame. In STAGE mode the count is held at zero while the player's state is ATTACK or later
 	/// or no attack state is active; other modes never hold it. Spells pause the counting. Once the
 	/// count passes the interval, the UI gets -1 and EVENT_ATTACK_STATE_END forces the move.
 	/// </summary>

@@ -834,7 +834,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
 		EVENT_REFRESH_UI ();
 
-		StartCoroutine("CoruotineEffectAddGem", N5Config.Static.storeGemNumberProductFree);
+		StartCoroutine("CoruotineEffectAddGem", addGem);
 
 		needUpdateSkillButton = true;
 

@@ -11,6 +11,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
     public void ON_CLICK_START()
     {
         gameMode = GameMode.NORMAL;
+        rootWaveNormal.SetActive(true);
+        rootWaveQuick.SetActive(false);
         Instantiate(prefabCanvasPlay);
         startRoot.SetActive(false);
     }

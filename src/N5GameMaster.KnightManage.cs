@@ -558,7 +558,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
         SetDigitWithScaling((long)N5Inven.Static.haveGem, textStoreGoldHaveGem);
         SetDigitWithScaling((long)N5Inven.Static.haveGold, textStoreGoldHaveGold);
-        SetDigitWithScaling((long)N5Config.Static.storeGemNumberProductFree, textStoreGoldNumberFree);
+        SetDigitWithScaling((long)N5Config.Static.storeGOLDNumberProductFree, textStoreGoldNumberFree);
         SetDigitWithScaling((long)LsIApManager.Static.GetGiveGoldFromGoldStore(0), textStoreGoldChangeGold0);
         SetDigitWithScaling((long)LsIApManager.Static.GetGiveGoldFromGoldStore(1), textStoreGoldChangeGold1);
         SetDigitWithScaling((long)LsIApManager.Static.GetGiveGoldFromGoldStore(2), textStoreGoldChangeGold2);

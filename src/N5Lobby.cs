@@ -172,6 +172,13 @@ public class N5Lobby : LsState<N5Lobby.fj>
     }
     public void ON_CLICK_LANGUAGE_SELECT(string inParam)
     {
+        if (inParam == "ENGLISH" || inParam == "KOREAN")
+        {
+            N5Data.Static.languageSelected = inParam == "ENGLISH" ? SystemLanguage.English : SystemLanguage.Korean;
+
+            PlayerPrefs.SetInt("LANGUAGE", (int)N5Data.Static.languageSelected);
+            N5SceneManager.Static.Load();
+        }
     }
     public void ON_CLICK_PROMOTION_CLOSE()
     {

@@ -21,7 +21,7 @@ public static class N5Prefabs
         Host.RegisterPrefab("KNIGHT_01", Knight);
         Host.RegisterPrefab("KNIGHT_02", Knight);
         Host.RegisterPrefab("ENEMY_01", () => Block<N5UnitEnemy01>(N5UnitBlock.Type.NORMAL, 1, 1));
-        Host.RegisterPrefab("ENEMY_MINI_01", () => Block<N5UnitEnemyLeader>(N5UnitBlock.Type.LEADER, 1, 1));
+        Host.RegisterPrefab("ENEMY_MINI_01", MiniBoss);
         Host.RegisterPrefab("BOSS_01", () => Block<N5UnitEnemyBoss>(N5UnitBlock.Type.BOSS, 2, 2));
         Host.RegisterPrefab("BOMB_01", () => Block<N5UnitBomb>(N5UnitBlock.Type.BOMB, 1, 1));
         Host.RegisterPrefab("KNIGHT_JAIL", () => Block<N5UnitKnightJail>(N5UnitBlock.Type.JAIL, 1, 1));
@@ -160,6 +160,14 @@ public static class N5Prefabs
         block.textHP = Child<Text>("textHP", canvas, Vector3.zero);
         block.imageHP = Child<Image>("imageHP", canvas, Vector3.zero);
         block.textDamage = Child<Text>("textDamage", canvas, Vector3.zero);
+        return go;
+    }
+
+    /// <summary>The mini-boss: its shield on the side that faces the launcher blocks the knights that hit it.</summary>
+    private static GameObject MiniBoss()
+    {
+        GameObject go = Block<N5UnitEnemyLeader>(N5UnitBlock.Type.LEADER, 1, 1);
+        go.GetComponent<N5UnitBlock>().listShield.Add(N5UnitBlock.ShieldDirection.FRONT);
         return go;
     }
 

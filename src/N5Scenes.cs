@@ -74,6 +74,10 @@ public static class N5Scenes
     private static void Lobby()
     {
         Add<N5SceneStarter>("SceneStarter").prefabGlobal = Host.Asset(Global);
-        Add<N5Lobby>("Lobby");
+        N5Lobby lobby = Add<N5Lobby>("Lobby");
+        // The popups are held hidden until their buttons open them.
+        GameObject[] popups = { lobby.canvasSetting = new GameObject("canvasSetting"), lobby.canvasLanguage = new GameObject("canvasLanguage"), lobby.canvasPromotion = new GameObject("canvasPromotion") };
+        foreach (GameObject popup in popups)
+            popup.SetActive(false);
     }
 }

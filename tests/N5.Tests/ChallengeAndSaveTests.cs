@@ -90,15 +90,15 @@ public class ChallengeAndSaveTests : GameTest
         Assert.True(GM.rootWaveQuick.activeSelf);
         Assert.Equal(N5GameMaster.cu.ON_GAME, GM.GetState());
         Assert.Equal(1, TryNumber());
-        // The quick table: Data/stage's 183, 186 and 189 are its one wave of three stages.
-        Assert.Equal(3, N5Data.Static.GetWaveLength(1));
+        // The quick table: Data/stage's stages from 181 on that are a multiple of 3 (183 to 219)
+        // or hold a boss (200) are its one wave of 14 stages.
+        Assert.Equal(14, N5Data.Static.GetWaveLength(1));
 
-        // Nobody shoots: the rows reach the castle until the princess falls; the quick wave
-        // starts over meanwhile instead of asking for a wave the quick table lacks.
+        // Nobody shoots: a row comes in each turn, one stage further, until the princess falls.
         RunUntil(N5GameMaster.cu.IDLE, 900f);
         Assert.Empty(Host.Exceptions);
         int record = N5Inven.Static.challengeRecent1;
-        Assert.InRange(record, 1, 3);
+        Assert.InRange(record, 4, 14);
         Assert.True(GM.resultRoot.activeSelf);
         Assert.Equal(record.ToString(), GM.textResultStageNo.text);
         Assert.Equal(record.ToString(), GameSaveData.GetString("_CHALLENGE_1", null));
@@ -111,7 +111,10 @@ public class ChallengeAndSaveTests : GameTest
         Run("wait 3");
         Assert.InRange((before - TimeSpan.Parse(GM.textChallengeCostTime.text)).TotalSeconds, 2, 4);
 
-        // Without the gems the gem store opens; with them the challenge starts and takes them.
+        // Without the gems the gem store opens (the thunder guide that came with the boss of stage
+        // 200 gave 5); with them the challenge starts and takes them.
+        Assert.Equal(5, N5Inven.Static.haveGem);
+        N5Inven.Static.haveGem = 1;
         Run("click N5GameMaster.ON_CLICK_CHALLENGE_CONFIRM_YES");
         Assert.True(GM.storeGemRoot.activeSelf);
         Run("click N5GameMaster.ON_CLICK_STORE_GEM_CLOSE");
@@ -315,6 +318,24 @@ public class ChallengeAndSaveTests : GameTest
         Assert.False(GM.tipObject.activeSelf);
         Assert.Equal(20, GameSaveData.GetString(GameSaveData.saveFileName, null).Split(new[] { "@#" }, StringSplitOptions.None).Length);
         Assert.Equal("555", GameSaveData.GetString("_GOLD_RECENT", null));
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void StartAfterAChallengePlaysTheNormalWavesWithTheirDisplay()
+    {
+        BootAtLevel(20);
+        Run("click N5GameMaster.ON_CLICK_CONTINUE_CHALLENGE", "click N5GameMaster.ON_CLICK_CONTINUE_QUICK 0", "wait 12",
+            "click N5GameMaster.ON_CLICK_PAUSE", "click N5UIPopupPause.ON_CLICK_EXIT", "wait 5");
+        Assert.Equal(N5GameMaster.cu.IDLE, GM.GetState());
+        Assert.True(GM.rootWaveQuick.activeSelf);
+
+        Run("click N5GameMaster.ON_CLICK_START", "wait 12");
+        Assert.Equal(N5GameMaster.cu.ON_GAME, GM.GetState());
+        Assert.Equal(GameMode.NORMAL, N5GameMaster.gameMode);
+        Assert.True(GM.rootWaveNormal.activeSelf);
+        Assert.False(GM.rootWaveQuick.activeSelf);
+        Assert.Equal("1", GM.textWave.text);
         Assert.Empty(Host.Exceptions);
     }
 }

@@ -70,8 +70,11 @@ public class KnightPanelTests : GameTest
         Assert.Equal(60, N5Inven.Static.haveGem);
         Assert.Equal(4, N5Inven.Static.GetHaveKnight());
 
-        // The upgrade dialog raises 10003 to level 1 for cost_01 of Data/upgrade (5 gems).
+        // The upgrade dialog raises 10003 to level 1 for cost_01 of Data/upgrade (5 gems); p_01
+        // (100 %) doubles its power.
         Run("click N5GameMaster.ON_CLICK_KNIGHT_MANAGE", "wait 3", "click N5GameMaster.ON_CLICK_KNIGHT_UPGRADE 10003");
+        Assert.Equal("POW.3", gm.dialogUpgrade.textBefore0.text);
+        Assert.Equal("POW.6", gm.dialogUpgrade.textAfter0.text);
         gm.dialogUpgrade.buttonUpgrade.onClick.Invoke();
         Run("wait 5");
         Assert.Equal(1, N5Inven.Static.GetKnightLevel(10003));

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -252,7 +253,7 @@ public class NormalGameTests : GameTest
     }
 
     [Fact]
-    public void TheLastStageOfWaveOneBreaksAndTheBossWaveSummons()
+    public void TheLastStageOfWaveOneBreaksAndTheBossWaveSummonsAndPaysItsGems()
     {
         StartNormalGame(StrongPrincess);
         Assert.Equal("50", Master.textPricessHP.text);
@@ -283,6 +284,14 @@ public class NormalGameTests : GameTest
             Assert.InRange(Hp(summon), 2, 5);
             Assert.InRange(summon.tileZ, 4, 7);
         }
+
+        // The boss's reward_gem (5) flies up from the gem count as +5.
+        int gems = N5Inven.Static.haveGem;
+        ShootUntil(() => Enemy.GetState() == N5EnemyForce.bu.B_END || Master.GetState() != N5GameMaster.cu.ON_GAME);
+        Text flying = null;
+        Assert.True(RunUntil(() => (flying = Master.textHaveGemInGame.GetComponentInChildren<N5UIDigitEffect>()?.textDigit) != null, 10f));
+        Assert.Equal("+5", flying.text);
+        Assert.Equal(gems + 5, N5Inven.Static.haveGem);
         Assert.Empty(Host.Exceptions);
     }
 
@@ -332,6 +341,82 @@ public class NormalGameTests : GameTest
         Run("drag 360 450 360 700 0.2");
         Assert.NotEqual(N5UnitPlayer.PlayerState.RETREAT, Player.GetState());
         Assert.True(RunUntil(() => Player.GetState() == N5UnitPlayer.PlayerState.IDLE, 40f, () => Assert.NotEqual(N5UnitPlayer.PlayerState.RETREAT, Player.GetState())));
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void WaveFourChangesTheTilesAndAMiniBossesShieldStopsAKnight()
+    {
+        StartNormalGame(() => N5Inven.Static.waveRecent = 4);
+        // Theme 1 replaces theme 0's tile set; boss_mini_level 40 brings mini-bosses of 40 HP.
+        Assert.Equal(1, Master.currentTileSet);
+        Assert.True(Master.arrayLevelGrahpic[1].activeSelf);
+        Assert.False(Master.arrayLevelGrahpic[0].activeSelf);
+        N5UnitBlock mini = Blocks().Find(b => b.typeMob == N5UnitBlock.Type.LEADER);
+        Assert.Equal(40, Hp(mini));
+
+        // A knight shot at it hits the shielded front: the block mark shows and no HP is lost.
+        int hpAtBlock = -1;
+        ShootAt(mini, () =>
+        {
+            GameObject marks = GameObject.Find("BLOCK");
+            for (int i = 0; hpAtBlock < 0 && marks && i < marks.transform.childCount; i++)
+                if (marks.transform.GetChild(i).gameObject.activeSelf)
+                    hpAtBlock = Hp(mini);
+        });
+        Assert.Equal(40, hpAtBlock);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void EachSpecialKnightShowsItsSkillInPlay()
+    {
+        // Data/knight's 20041-20047 hold the skill types 2-6, 8 and 9, beside four normal knights.
+        StartNormalGame(() =>
+        {
+            N5Inven.Static.princessLevel = 40;
+            foreach (int id in new[] { 10002, 10003, 10004, 20041, 20042, 20043, 20044, 20045, 20046, 20047 })
+                N5Inven.Static.AddUnitInGame(id);
+            N5Inven.Static.waveRecent = 3;
+            N5Application.Static.SaveGameRecent();
+        });
+        float speed = 0f;
+        bool clone = false, jump = false, transfer = false;
+        // The first shot's knights by table id: base damage, critical chance and critical damage.
+        Dictionary<int, Tuple<int, float, float>> fired = new Dictionary<int, Tuple<int, float, float>>();
+        int shot = 0;
+        Action watch = () =>
+        {
+            foreach (N5UnitMyBase knight in Player.listUnitFired)
+            {
+                speed = Math.Max(speed, knight.GetComponent<Rigidbody>().velocity.magnitude);
+                if (shot == 0)
+                    fired[knight.tableId] = Tuple.Create(knight.GetBaseDamage(), knight.buffCriticalChance, knight.buffCriticalDamage);
+            }
+            clone |= Player.listUnitClone.Exists(k => k.tableId == 10001);
+            GameObject marks = GameObject.Find("TELEPORT");
+            for (int i = 0; marks && i < marks.transform.childCount; i++)
+                jump |= marks.transform.GetChild(i).gameObject.activeSelf;
+            transfer |= Blocks().Exists(b => b.graphicRoot.transform.localPosition.y > 1f);
+        };
+        for (; shot < 20 && !(clone && jump && transfer); shot++)
+        {
+            RunUntil(() => Blocks().Count > 0 && Enemy.GetState() == N5EnemyForce.bu.ATTACK, 10f);
+            ShootAt(Blocks().Find(b => b.tileZ == Blocks().ConvertAll(x => x.tileZ).Max()), watch);
+        }
+        // BUFF_FORTRESS: 20043 joins the power of the three weakest normal knights to its own, plus
+        // 50 %: (2 + 1 + 2 + 3) * 1.5; BUFF_CRITICAL and BUFF_CRITICAL_DAMAGE raise the critical
+        // chance of the normal knight left (10004) by 30 % to 35 % and its critical damage by 40 %.
+        Assert.Equal(12, fired[20043].Item1);
+        Assert.Equal(10004, Assert.Single(fired.Keys, id => id < 20000));
+        Assert.Equal(0.35f, fired[10004].Item2, 3);
+        Assert.Equal(1.4f, fired[10004].Item3, 3);
+        // BUFF_SPEED: 50 % faster flight; CLONE brings 10001s; JUMP_OVER leaves its teleport mark;
+        // TRANSFER passes the damage on and its blocks jump.
+        Assert.Equal(45f, speed, 1);
+        Assert.True(clone);
+        Assert.True(jump);
+        Assert.True(transfer);
         Assert.Empty(Host.Exceptions);
     }
 }

@@ -107,6 +107,7 @@ public class ServiceTests : GameTest
         Boot("S1_Load", 12f);
         Run("click N5GameMaster.ON_CLICK_STORE_GOLD");
         Assert.True(Gm.buttonStoreGoldWatchAd.interactable);
+        Assert.Equal("100", Gm.textStoreGoldNumberFree.text);
         Run("click N5GameMaster.ON_CLICK_STORE_GOLD_FREE", "wait 1");
         Assert.Equal(100L, N5Inven.Static.haveGold);
         Assert.Equal("100", Saved("_GOLD_RECENT"));
@@ -119,17 +120,16 @@ public class ServiceTests : GameTest
         Assert.Equal(4, N5Inven.Static.haveGem);
         Assert.Equal(100L, N5Inven.Static.haveGold);
 
-        // Start with an ad: the dialog offers the wave after the best whole interval of waves
-        // (the tables hold 19 waves, so the interval is set below its 20).
-        N5Config.Static.stageIntervalPlayWithAd = 5;
-        N5Application.Static.saveData.maxWave = 7;
+        // Start with an ad: past a best wave of 20 the dialog offers wave 21, after the best whole
+        // interval of 20 waves.
+        N5Application.Static.saveData.maxWave = 21;
         Run("click N5GameMaster.ON_CLICK_START", "wait 1");
         N5UIDialogPlay dialog = (N5UIDialogPlay)UnityEngine.Object.FindObjectOfType(typeof(N5UIDialogPlay));
         Assert.True(dialog.buttonPlayWithAd.interactable);
-        Assert.EndsWith(":6", dialog.textPlayWithAd.text);
+        Assert.EndsWith(":21", dialog.textPlayWithAd.text);
         Run("click N5UIDialogPlay.ON_CLICK_START_WITH_AD", "wait 12");
         Assert.Equal(N5GameMaster.cu.ON_GAME, Gm.GetState());
-        Assert.Equal("6", Gm.textWave.text);
+        Assert.Equal("21", Gm.textWave.text);
 
         int tips = N5Application.Static.saveData.tipSkillDisplay1;
         string said = Said("click N5GameMaster.ON_CLICK_AD", "wait 1");

@@ -175,13 +175,14 @@ public class SettingsAndPublicCallsTests : GameTest
         Assert.Empty(Host.Exceptions);
     }
 
-    // Job 22: the lobby signs in, opens the boards, shares, toggles music, and closes its popups.
+    // Job 22: the lobby signs in, opens the boards, shares, toggles music, closes its popups and changes the language.
     [Fact]
-    public void TheLobbySignsInOpensTheBoardsTogglesMusicAndClosesItsPopups()
+    public void TheLobbySignsInOpensTheBoardsTogglesMusicClosesItsPopupsAndChangesTheLanguage()
     {
         Boot("S0_Lobby", 3f);
         N5Lobby lobby = (N5Lobby)UnityEngine.Object.FindObjectOfType(typeof(N5Lobby));
         Assert.True(lobby.buttonLeaderboard.interactable);
+        Assert.False(lobby.canvasSetting.activeSelf || lobby.canvasLanguage.activeSelf || lobby.canvasPromotion.activeSelf);
         string shown = Captured(() => Run("click N5Lobby.ON_CLICK_LEADERBOARD", "click N5Lobby.ON_CLICK_ACHIEVEMENT", "click N5Lobby.ON_CLICK_SHARE_LINK"));
         Assert.Contains("leaderboard UI", shown);
         Assert.Contains("achievements UI", shown);
@@ -202,6 +203,11 @@ public class SettingsAndPublicCallsTests : GameTest
         Assert.Same(banner, lobby.rawIamgePromotion.texture);
         Run("click N5Lobby.ON_CLICK_PROMOTION_CLOSE");
         Assert.False(lobby.canvasPromotion.activeSelf);
+
+        // A language from the popup is kept in prefs and the play scene comes up in it.
+        Run("click N5Lobby.ON_CLICK_SETTING", "click N5Lobby.ON_CLICK_SETTING_LANGUAGE", "click N5Lobby.ON_CLICK_LANGUAGE_SELECT ENGLISH", "wait 12");
+        Assert.Equal((int)SystemLanguage.English, PlayerPrefs.GetInt("LANGUAGE", -1));
+        Assert.Equal("Start wave", Find<Text>("textStartWaveLabel").text);
         Assert.Empty(Host.Exceptions);
     }
 
