@@ -83,10 +83,13 @@ public class KnightPanelTests : GameTest
         Assert.Equal(60, N5Inven.Static.haveGem);
         Assert.Equal(4, N5Inven.Static.GetHaveKnight());
 
-        // The upgrade dialog raises 10003 to level 1 for what it shows, cost_01 of Data/upgrade (5 gems).
+        // The upgrade dialog raises 10003 to level 1 for what it shows, cost_01 of Data/upgrade (5 gems);
+        // p_01 (100 %) doubles its power.
         OpenPanel();
         Run("click N5GameMaster.ON_CLICK_KNIGHT_UPGRADE 10003");
         Assert.Equal("5", gm.dialogUpgrade.textCostGem.text);
+        Assert.Equal("POW.3", gm.dialogUpgrade.textBefore0.text);
+        Assert.Equal("POW.6", gm.dialogUpgrade.textAfter0.text);
         Run("press buttonUpgrade", "wait 5");
         Assert.Equal(1, N5Inven.Static.GetKnightLevel(10003));
         Assert.Equal(55, N5Inven.Static.haveGem);
