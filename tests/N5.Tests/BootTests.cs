@@ -12,6 +12,9 @@ public class BootTests : GameTest
         Assert.Equal(N5GameMaster.cu.IDLE, N5GameMaster.Static.GetState());
         Assert.Equal(SystemLanguage.Chinese, N5Data.Static.languageSelected);
         Assert.Single(GameObject.FindObjectsOfType(typeof(N5Application)));
+        // A second starter (S1_Load again) keeps the one "01.Global".
+        Host.LoadScene("S1_Load");
+        Assert.Single(GameObject.FindObjectsOfType(typeof(GameObject)), o => o.name == "01.Global");
 
         PlayerPrefs.SetInt("LANGUAGE", (int)SystemLanguage.English);
         Run("quit");

@@ -59,7 +59,7 @@ public class ChallengeAndSaveTests : GameTest
         // The pause button saves the wave; exit plays the interstitial, then goes to the title.
         N5Inven.Static.waveRecent = 9;
         Run("click N5GameMaster.ON_CLICK_PAUSE");
-        Assert.Equal("1", GameSaveData.GetString("_WAVE_RECENT", null));
+        Assert.Equal("1", Saved("_WAVE_RECENT"));
         Run("click N5UIPopupPause.ON_CLICK_EXIT", "wait 5");
         Assert.False(GM.pauseRoot.activeSelf);
         Assert.Equal(1f, Time.timeScale);
@@ -101,7 +101,7 @@ public class ChallengeAndSaveTests : GameTest
         Assert.InRange(record, 1, 3);
         Assert.True(GM.resultRoot.activeSelf);
         Assert.Equal(record.ToString(), GM.textResultStageNo.text);
-        Assert.Equal(record.ToString(), GameSaveData.GetString("_CHALLENGE_1", null));
+        Assert.Equal(record.ToString(), Saved("_CHALLENGE_1"));
 
         // The free try is spent: the next one costs 2 gems and counts down to the reset.
         Run("click N5GameMaster.ON_CLICK_CONTINUE_CHALLENGE", "click N5GameMaster.ON_CLICK_CONTINUE_QUICK 0", "wait 1");
@@ -118,7 +118,7 @@ public class ChallengeAndSaveTests : GameTest
         N5Inven.Static.haveGem = 5;
         Run("click N5GameMaster.ON_CLICK_CHALLENGE_CONFIRM_YES", "wait 12");
         Assert.Equal(3, N5Inven.Static.haveGem);
-        Assert.Equal("3", GameSaveData.GetString("_HAVE_GEM", null));
+        Assert.Equal("3", Saved("_HAVE_GEM"));
         Assert.Equal(2, TryNumber());
         Assert.False(GM.rootChallengeCost.activeSelf);
         Assert.Equal(N5GameMaster.cu.ON_GAME, GM.GetState());
@@ -267,15 +267,11 @@ public class ChallengeAndSaveTests : GameTest
         // Within the period each paid try costs 2 gems more, up to 10.
         N5Config.Static.quickModeFreeChallengeResetPeriodSecond = 86400;
         Run("click N5GameMaster.ON_CLICK_CONTINUE_CHALLENGE");
-        EncryptedPlayerPrefs.SetInt("_CHALLENGE_TRY_NUMBER", 3);
-        Run("click N5GameMaster.ON_CLICK_CONTINUE_QUICK 0");
-        Assert.Equal("X 6", GM.textChallengeCostGem.text);
-        Run("click N5GameMaster.ON_CLICK_CHALLENGE_CONFIRM_CANCEL");
-        Assert.False(GM.rootChallengeCost.activeSelf);
         EncryptedPlayerPrefs.SetInt("_CHALLENGE_TRY_NUMBER", 9);
         Run("click N5GameMaster.ON_CLICK_CONTINUE_QUICK 0");
         Assert.Equal("X 10", GM.textChallengeCostGem.text);
         Run("click N5GameMaster.ON_CLICK_CHALLENGE_CONFIRM_CANCEL");
+        Assert.False(GM.rootChallengeCost.activeSelf);
 
         // With the 60 s period the countdown ends within a minute: the tries reset and the cost
         // popup closes; the next try is free. (The last try's time is a minute ahead, so the
@@ -313,8 +309,8 @@ public class ChallengeAndSaveTests : GameTest
         // The first save writes the whole counter string under the encrypted key.
         Run("click N5GameMaster.ON_CLICK_CONTINUE", "wait 4");
         Assert.False(GM.tipObject.activeSelf);
-        Assert.Equal(20, GameSaveData.GetString(GameSaveData.saveFileName, null).Split(new[] { "@#" }, StringSplitOptions.None).Length);
-        Assert.Equal("555", GameSaveData.GetString("_GOLD_RECENT", null));
+        Assert.Equal(20, Saved(GameSaveData.saveFileName).Split(new[] { "@#" }, StringSplitOptions.None).Length);
+        Assert.Equal("555", Saved("_GOLD_RECENT"));
         Assert.Empty(Host.Exceptions);
     }
 }

@@ -53,6 +53,22 @@ public abstract class GameTest : IDisposable
             N5Start.Command(command);
     }
 
+    /// <summary>Runs the commands and returns what the game and the phone printed meanwhile.</summary>
+    protected string Said(params string[] commands)
+    {
+        TextWriter console = Console.Out;
+        StringWriter said = new StringWriter();
+        Console.SetOut(said);
+        try { Run(commands); }
+        finally { Console.SetOut(console); }
+        return said.ToString();
+    }
+
+    protected static string Saved(string key)
+    {
+        return GameSaveData.GetString(key, null);
+    }
+
     public void Dispose()
     {
         Host.Reset(dataPath);

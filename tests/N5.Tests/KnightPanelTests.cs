@@ -19,11 +19,6 @@ public class KnightPanelTests : GameTest
         N5Inven.Static.waveRecent = wave;
     }
 
-    private static string Saved(string key)
-    {
-        return GameSaveData.GetString(key, null);
-    }
-
     private Dictionary<N5UnitBlock, int> Blocks()
     {
         Dictionary<N5UnitBlock, int> hp = new Dictionary<N5UnitBlock, int>();

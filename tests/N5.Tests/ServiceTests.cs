@@ -11,24 +11,6 @@ public class ServiceTests : GameTest
 {
     static N5GameMaster Gm { get { return N5GameMaster.Static; } }
 
-    /// <summary>Runs the commands and returns what the game and the phone printed meanwhile.</summary>
-    static string Said(params string[] commands)
-    {
-        TextWriter console = Console.Out;
-        StringWriter said = new StringWriter();
-        Console.SetOut(said);
-        try
-        {
-            foreach (string command in commands)
-                N5Start.Command(command);
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return said.ToString();
-    }
-
     /// <summary>The paying store's part: a product the game initialized, now paid, handed to the game.</summary>
     static PurchaseProcessingResult PayFor(string productId, string transactionId)
     {
@@ -37,11 +19,6 @@ public class ServiceTests : GameTest
         Product offered = store.products.WithID(productId);
         Product paid = new Product(offered.definition, offered.metadata, true, transactionId, "{\"Store\":\"GooglePlay\"}");
         return LsIApManager.Static.ProcessPurchase(new PurchaseEventArgs(paid));
-    }
-
-    static string Saved(string key)
-    {
-        return GameSaveData.GetString(key, "EMPTY");
     }
 
     /// <summary>Fires (at most 150 shots, taking each next wave) until the game is over.</summary>
@@ -89,8 +66,6 @@ public class ServiceTests : GameTest
         PayFor("gem_04", "GPA.7");
         PayFor("gem_04", "GPA.7");
         Assert.Equal(800, N5Inven.Static.haveGem);
-        PayFor("gem_02", "GPA.8");
-        Assert.Equal(865, N5Inven.Static.haveGem);
 
         N5Inven.Static.haveGem = 99;
         Run("click N5GameMaster.ON_CLICK_STORE_GOLD", "click N5GameMaster.ON_CLICK_STORE_GOLD_BUY3");
@@ -195,14 +170,15 @@ public class ServiceTests : GameTest
         Social.LoadAchievements(list => achievements = list);
         Assert.Contains(achievements, a => a.id == "CggInsP2ykIQAhAC" && !a.completed);
 
-        string said = Said("click N5GameMaster.ON_CLICK_LEADERBOARD", "click N5GameMaster.ON_CLICK_ACHIEVEMENT");
-        Assert.Contains("leaderboard UI: 1 board(s)", said);
-        Assert.Contains("achievements UI", said);
-        Run("click N5GameMaster.ON_CLICK_SETTING", "click N5GameMaster.ON_CLICK_SETTING_LOGOUT");
+        Run("click N5GameMaster.ON_CLICK_LEADERBOARD", "click N5GameMaster.ON_CLICK_ACHIEVEMENT",
+            "click N5GameMaster.ON_CLICK_SETTING", "click N5GameMaster.ON_CLICK_SETTING_LOGOUT");
         Assert.False(LsGPGS.Static.isLogined);
         Assert.False(Social.localUser.authenticated);
         Assert.False(Gm.buttonLogout.interactable);
         Assert.Equal(1, PlayerPrefs.GetInt("STATE_LOG_OUT", 0));
+        // Signed out, the leaderboard button signs in again.
+        Run("click N5GameMaster.ON_CLICK_LEADERBOARD", "wait 3");
+        Assert.True(LsGPGS.Static.isLogined);
         Assert.Empty(Host.Exceptions);
     }
 

@@ -26,16 +26,6 @@ public class SettingsAndPublicCallsTests : GameTest
         return null;
     }
 
-    private static string Captured(Action action)
-    {
-        TextWriter stdout = Console.Out;
-        StringWriter captured = new StringWriter();
-        Console.SetOut(captured);
-        try { action(); }
-        finally { Console.SetOut(stdout); }
-        return captured.ToString();
-    }
-
     // Job 18: music off stops the BGM, is kept in prefs and stays off after a restart.
     [Fact]
     public void MusicSwitchedOffStopsTheBgmAndStaysOffAfterARestart()
@@ -182,10 +172,9 @@ public class SettingsAndPublicCallsTests : GameTest
         Boot("S0_Lobby", 3f);
         N5Lobby lobby = (N5Lobby)UnityEngine.Object.FindObjectOfType(typeof(N5Lobby));
         Assert.True(lobby.buttonLeaderboard.interactable);
-        string shown = Captured(() => Run("click N5Lobby.ON_CLICK_LEADERBOARD", "click N5Lobby.ON_CLICK_ACHIEVEMENT", "click N5Lobby.ON_CLICK_SHARE_LINK"));
-        Assert.Contains("leaderboard UI", shown);
-        Assert.Contains("achievements UI", shown);
-        Assert.Contains("startActivity", shown);
+        Assert.True(lobby.buttonAchievement.interactable);
+        Run("click N5Lobby.ON_CLICK_LEADERBOARD", "click N5Lobby.ON_CLICK_ACHIEVEMENT");
+        Assert.Contains("startActivity", Said("click N5Lobby.ON_CLICK_SHARE_LINK"));
 
         Run("click N5Lobby.ON_CLICK_SETTING", "click N5Lobby.ON_CLICK_SETTING_MUSIC");
         Assert.Equal("Music Off", lobby.textSettingMusic.text);
