@@ -61,10 +61,12 @@ public static class N5Start
                 Host.Frame();
                 break;
             case "press":
+                Finger();
                 Press(words.Length > 1 ? words[1] : "", (int)Num(words, 2, 1f));
                 Host.Frame();
                 break;
             case "click":
+                Finger();
                 Click(words[1], words.Length > 2 ? string.Join(" ", words, 2, words.Length - 2) : null);
                 Host.Frame();
                 break;
@@ -84,6 +86,13 @@ public static class N5Start
     private static float Num(string[] words, int index, float fallback)
     {
         return words.Length > index ? float.Parse(words[index], CultureInfo.InvariantCulture) : fallback;
+    }
+
+    /// <summary>A finger rests on the button for a frame before it lifts and the button acts.</summary>
+    private static void Finger()
+    {
+        Host.FingerOnButton();
+        Host.Frame();
     }
 
     private static void Drag(Vector2 from, Vector2 to, float seconds)

@@ -180,7 +180,7 @@ namespace UnityEngine
 
         public static bool anyKey
         {
-            get { return Host.touches.Count > 0; }
+            get { return Host.touches.Count > 0 || Host.fingerOnButton; }
         }
 
         public static bool GetKeyUp(KeyCode key)

@@ -36,6 +36,7 @@ namespace UnityEngine
 
         internal static List<Touch> touches = new List<Touch>();
         internal static HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
+        internal static bool fingerOnButton;
 
         /// <summary>Called with the objects a scene or prefab method created, before their scripts wake.</summary>
         public static Action<List<GameObject>> Prepared;
@@ -569,6 +570,7 @@ namespace UnityEngine
             }
             touches.Clear();
             keysUp.Clear();
+            fingerOnButton = false;
         }
 
         private static void Guard(Action a)
@@ -597,6 +599,12 @@ namespace UnityEngine
         {
             touches.Clear();
             touches.Add(new Touch(phase, position));
+        }
+
+        /// <summary>A finger rests on a button for this frame: anyKey holds, the button takes the touch.</summary>
+        public static void FingerOnButton()
+        {
+            fingerOnButton = true;
         }
 
         public static void KeyUp(KeyCode key)

@@ -290,4 +290,19 @@ public class KnightPanelTests : GameTest
         Assert.Equal(800, N5Inven.Static.haveGold);
         Assert.Contains(N5Inven.Static.GetUnitList(), u => u.tableID == 10002);
     }
+
+    [Fact]
+    public void TheUpgradeTipFollowsALevelZeroSpecialKnightUntilAFingerTapsATab()
+    {
+        BootWith(0, 0);
+        N5Inven.Static.AddUnitInGame(20041);
+        N5Application.Static.SaveGameRecent();
+        gm.tipKnightUpgrade.SetActive(true);
+        OpenPanel();
+        Run("wait 2");
+        Assert.True(gm.tipKnightUpgrade1.activeSelf);
+        Run("press toggleKnightDisplayNormal", "wait 1");
+        Assert.False(gm.tipKnightUpgrade1.activeSelf);
+        Assert.Empty(Host.Exceptions);
+    }
 }
