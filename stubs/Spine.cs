@@ -1,4 +1,4 @@
-// Stand-in for spine-unity (SkeletonRenderer, SkeletonAnimation, SkeletonDataAsset) and spine-csharp (Spine.SkeletonData, Spine.Animation): keeps the animation name; each animation lasts 1 s.
+// Stand-in for spine-unity (SkeletonRenderer, SkeletonAnimation, SkeletonDataAsset) and spine-csharp (Spine.SkeletonData, Spine.Animation): no animation name is set; each animation lasts 1 s (no skeleton data ships).
 using UnityEngine;
 
 public class SkeletonRenderer : MonoBehaviour
