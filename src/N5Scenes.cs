@@ -79,5 +79,9 @@ public static class N5Scenes
         GameObject[] popups = { lobby.canvasSetting = new GameObject("canvasSetting"), lobby.canvasLanguage = new GameObject("canvasLanguage"), lobby.canvasPromotion = new GameObject("canvasPromotion") };
         foreach (GameObject popup in popups)
             popup.SetActive(false);
+        lobby.textSettingMusic = Add<Text>("textSettingMusic", lobby.canvasSetting.transform);
+        lobby.rawIamgePromotion = Add<RawImage>("rawIamgePromotion", lobby.canvasPromotion.transform);
+        lobby.bestRecord = new GameObject("bestRecord");
+        lobby.textMaxStage = Add<Text>("textMaxStage", lobby.bestRecord.transform);
     }
 }

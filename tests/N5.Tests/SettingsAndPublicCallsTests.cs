@@ -185,6 +185,7 @@ public class SettingsAndPublicCallsTests : GameTest
         Run("click N5Lobby.ON_CLICK_LANGUAGE_CLOSE", "click N5Lobby.ON_CLICK_SETTING_CLOSE");
         Assert.False(lobby.canvasLanguage.activeSelf);
         Assert.False(lobby.canvasSetting.activeSelf);
+        Assert.False(lobby.textSettingMusic.gameObject.activeInHierarchy);
 
         Texture2D banner = new Texture2D(1, 1);
         LsEventListener.Broadcast("EVENT_DOWNLOAD_CONFIG_DONE", N5Data.Static.GetConfig(), banner);
