@@ -324,8 +324,7 @@ public class GameSaveData
         if (split.Length >= 6)
         {
             // Unit ids are joined by "@@", and each positive id goes through AddUnitDirect after
-            // the list is cleared. An empty field still splits into one empty piece, whose
-            // int.Parse fails and makes the method return false.
+            // the list is cleared. An empty field splits into one empty piece, which is skipped.
             string[] unitString = Regex.Split(split[idx++], seperatorSub);
 
             //  유닛.
@@ -336,7 +335,7 @@ public class GameSaveData
                 {
                     try
                     {
-                        int key = int.Parse(item);
+                        int key = string.IsNullOrEmpty(item) ? 0 : int.Parse(item);
                         if (key > 0)
                         {
                             N5Inven.Static.AddUnitDirect(key);
@@ -973,11 +972,8 @@ public class GameSaveData
                             }
                         }
 
-                        // A cannon whose ball list came back empty is not added again.
-                        if (childBallList.Count > 0)
-                        {
-                            cannonList.Add(result);
-                        }
+                        // A cannon is added even when its ball list came back empty, as it was saved.
+                        cannonList.Add(result);
 
                     }
                 }

@@ -2,8 +2,8 @@
  * Loads a CSV text asset from Resources into a table of rows, each keyed by one chosen column, and
  * maps header names to column indexes from the first line. Subclasses call Load and then read
  * cells with GetData by row key and header name. Passing addMode appends the rows of another file
- * without adding its header again. The stored cells have their edge quotes and all backslashes
- * removed.
+ * without adding its header again. Rows are split on the commas outside quotes, as the header is,
+ * and the stored cells have their edge quotes and all backslashes removed.
  */
 using UnityEngine;
 using System.Collections.Generic;
@@ -55,7 +55,7 @@ public class LsCSVLoader
     {
       string key = null;
 
-      string[] originalColumn = lines[i].Split(new char[] { ',' });
+      string[] originalColumn = Regex.Split(lines[i], SPLIT_RE);
       string[] trimmedColumn = new string[originalColumn.Length];
 
       for (int j = 0; j < originalColumn.Length; j++)
@@ -64,8 +64,8 @@ public class LsCSVLoader
 
         if (j == columnKey)
         {
-          // The key comes from the untrimmed cell, so a quoted key keeps its quotes.
-          key = originalColumn[j];
+          // The key comes from the trimmed cell, so a quoted key is stored without its quotes.
+          key = trimmedColumn[j];
         }
       }
 

@@ -176,9 +176,12 @@ public sealed class LsEventListener
     for (int i = 0; i < checkedList.Count; i++)
     {
       ListenerMethodStruct data = checkedList[i];
-      // This lookup has no base-class fallback, unlike AddListener and BroadcastToTarget.
+      // Falls back to the direct base class, as AddListener and BroadcastToTarget do.
       MethodInfo mi = data.listener.GetType().GetMethod(data.listenerMethodName, 
         BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static);
+      if (mi == null)
+        mi = data.listener.GetType().BaseType.GetMethod(data.listenerMethodName,
+          BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static);
       if (mi != null)
       {
         // Only reflection mismatches are caught and logged. An exception thrown inside the
@@ -207,9 +210,11 @@ public sealed class LsEventListener
   {
     CheckListenerObject(eventNameAndMethodName);
 
-    for (int i = 0; i < activeList.Count; i++)
+    // Iterates a copy, as Broadcast does, because a listener called here may broadcast again.
+    List<ListenerMethodStruct> checkedList = new List<ListenerMethodStruct>(activeList);
+    for (int i = 0; i < checkedList.Count; i++)
     {
-      ListenerMethodStruct data = activeList[i];
+      ListenerMethodStruct data = checkedList[i];
 
       // An entry with no recorded GameObject is delivered to any target. Any other entry is
       // delivered only when its object equals targetGameObject.

@@ -536,6 +536,7 @@ public class LsGPGS : MonoBehaviour {
 	byte[]						arraySaveData;
 	System.Action<bool>			delegateCallbackOnSave;
 	System.Action<byte[]>		delegateCallbackOnOpen;
+	float						timeSaved;
 
 	/// <summary>
 	/// Load chain: open the file (the conflicting copy with the longest play time wins), then
@@ -570,9 +571,10 @@ public class LsGPGS : MonoBehaviour {
 	{
 		if (status == SavedGameRequestStatus.Success)
 		{
-			// The played time written is the current time of day, for example 14:30 gives 14.5
-			// hours, not time accumulated across sessions.
-			SaveGame(game, arraySaveData, System.DateTime.Now.TimeOfDay);
+			// The played time written is the copy's played time plus the time played since the last
+			// save, so the copy saved last holds the longest played time.
+			SaveGame(game, arraySaveData, game.TotalTimePlayed + System.TimeSpan.FromSeconds(Time.realtimeSinceStartup - timeSaved));
+			timeSaved = Time.realtimeSinceStartup;
 		}
 		else
 		{

@@ -99,9 +99,9 @@ public class LsObjectPool : MonoBehaviour
         {
             foreach (GameObject spawn in dicObject[prefabName])
             {
-                // Instances named crash_piece are activated far outside the view for one frame,
+                // Instances of crash_piece are activated far outside the view for one frame,
                 // and then every active pooled instance is switched off again.
-                if (spawn.name == "crash_piece")
+                if (prefabName == "crash_piece")
                 {
                     spawn.SetActive(true);
                     spawn.transform.localPosition = new Vector3(-100000, -100000, -100000);
@@ -256,11 +256,13 @@ public class LsObjectPool : MonoBehaviour
 
     /// <summary>
     /// Empties the free list and destroys the type root, which also destroys the instances parented
-    /// to it.
+    /// to it; the type's lists go too, so its next Alloc or Take makes a new root.
     /// </summary>
     public void Clear(string inType)
     {
         dicObject[inType].Clear();
+        dicObject.Remove(inType);
+        dicObjectActive.Remove(inType);
         GameObject.Destroy(dicTypeRoot[inType]);
         dicTypeRoot.Remove(inType);
     }

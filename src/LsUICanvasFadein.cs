@@ -30,10 +30,9 @@ public class LsUICanvasFadein : MonoBehaviour
 
     while (true)
     {
-      // Each frame adds the whole elapsed time divided by fadeSpeed, so the steps grow. At 30 fps
-      // with fadeSpeed 0.5 they are 1/15, 2/15, 3/15 and so on, reaching 1 after about five
-      // frames.
-      inGroup.alpha += (Time.realtimeSinceStartup - timeStart) / fadeSpeed;
+      // The alpha is the elapsed time divided by fadeSpeed, so it reaches 1 after fadeSpeed
+      // seconds at any frame rate.
+      inGroup.alpha = (Time.realtimeSinceStartup - timeStart) / fadeSpeed;
 
       if (inGroup.alpha >= 1) 
         break;

@@ -110,9 +110,9 @@ public class LsUtil
 			
 			if( lAnimInfo.clip.name == inName )
 			{
-				// The clip length is multiplied by the animator's speed; the result is 0 when no
+				// The clip length is divided by the animator's speed; the result is 0 when no
 				// current clip on that layer has the given name.
-				sResult = lAnimInfo.clip.length * inAnimator.speed; 
+				sResult = lAnimInfo.clip.length / inAnimator.speed; 
 				break;
 			}
 		}

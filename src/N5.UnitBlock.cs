@@ -218,7 +218,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.BlockState>
 			{
 				animatorCache.SetTrigger("block");
 				LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", SOUND_FX.BLOCK);
-				var objectPosition = knightBase.transform.position + Vector3.up * 15f;
+				var objectPosition = recentCollideObject.transform.position + Vector3.up * 15f;
 				DamageBlock(knightBase, "BLOCK", objectPosition);
 
 				prevBlockTime = Time.realtimeSinceStartup;
@@ -332,7 +332,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.BlockState>
 				{
 					if (it.onActive == false)
 					{
-						it.PlayTween(damageTotal, transform.position + Vector3.up * textHP.transform.position.y, 0.15f, criticalRune);
+						it.PlayTween(damageTotal, transform.position + Vector3.up * (textHP != null ? textHP.transform.position.y : 0f), 0.15f, criticalRune);
 						break;
 					}
 				}
@@ -345,7 +345,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.BlockState>
 		var critical = false;
 		if (Random.Range(0, int.MaxValue) % 100 < percentCritical)
 		{
-			var damage = (float)criticalDamage;
+			var damage = (float)damageTotal * criticalDamage * 0.01f;
 			damageTotal = Mathf.RoundToInt(damage);
 
 			var effectCritical = LsObjectPool.Static.Take(prefabCritical);
@@ -406,7 +406,8 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.BlockState>
 		if (health < 1)
 		{
 			health = 0;
-			textHP.enabled = false;
+			if (textHP != null)
+				textHP.enabled = false;
 			SetNextState(BlockState.DEAD);
 		}
 
@@ -421,7 +422,8 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.BlockState>
 		}
 
 		animatorControl.SetTrigger("damage");
-		textHP.text = health.ToString();
+		if (textHP != null)
+			textHP.text = health.ToString();
 		imageHP.fillAmount = (float)health / healthBackup;
 	}
 
@@ -431,7 +433,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.BlockState>
 		{
 			if (it.onActive == false)
 			{
-				it.PlayTween(inDamage, transform.position + Vector3.up * textHP.transform.position.y, inTime, false);
+				it.PlayTween(inDamage, transform.position + Vector3.up * (textHP != null ? textHP.transform.position.y : 0f), inTime, false);
 				break;
 			}
 		}

@@ -12,7 +12,7 @@ public class N5CSVParserKnight : LsCSVLoader{
 		foreach (string key in GetKeyColumnList())
 		{
 			int id = int.Parse (key);
-			float gc = float.Parse (GetString (id, "gc_value"));
+			float gc = float.Parse (GetString (id, "gc_value"), System.Globalization.CultureInfo.InvariantCulture);
 			dicKnightGC.Add (id, gc);
 		}
 	}

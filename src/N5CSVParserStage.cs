@@ -102,7 +102,7 @@ public class N5CSVParserStage : LsCSVLoader {
 				data.jump_gold  = int.Parse (GetString (id, "jump_gold"));
 
 				data.waveNo = int.Parse (GetString(id, "wave"));
-				data.lineDuration = float.Parse (GetString(id, "Move_Duration"));
+				data.lineDuration = float.Parse (GetString(id, "Move_Duration"), System.Globalization.CultureInfo.InvariantCulture);
 				data.boss_image = GetString (id, "Boss_Image");
         
 				data.waveReward = int.Parse (GetString (id, "reward"));
@@ -196,7 +196,7 @@ public class N5CSVParserStage : LsCSVLoader {
 	public List<int> GetWaveList (int waveNo)
 	{
 		List<int> list = null;
-		if (!dicWave.ContainsKey (waveNo)) {
+		if (!GetDictionaryWave ().ContainsKey (waveNo)) {
 			Debug.LogError ("can not get wave list - " + waveNo);
 		} else {
 			list = GetDictionaryWave () [waveNo];

@@ -96,7 +96,7 @@ public class N5Data : MonoBehaviour
 
 			data.jump_gold = int.Parse (parser.GetString (keyInt, "jump_gold"));
 			data.waveNo = int.Parse (parser.GetString (keyInt, "wave"));
-			data.lineDuration = float.Parse (parser.GetString (keyInt, "Move_Duration"));
+			data.lineDuration = float.Parse (parser.GetString (keyInt, "Move_Duration"), System.Globalization.CultureInfo.InvariantCulture);
 			data.boss_image = parser.GetString (keyInt, "Boss_Image");
 
 			data.waveReward = int.Parse (parser.GetString (keyInt, "reward"));
@@ -159,8 +159,6 @@ public class N5Data : MonoBehaviour
 		{
 			string targetURL = dataConfig.popupImageURL + N5Data.Static.languageSelected.ToString ();
 			StartCoroutine (CoroutinePopupImage (targetImage, targetURL, objectPopup));
-
-			objectPopup.SetActive (true);
 		}
 	}
 
@@ -451,7 +449,7 @@ public class N5Data : MonoBehaviour
 	public int GetStartStageFromWave(int waveNo)
 	{
 		List<int> listStage = dataStageTable.GetWaveList (waveNo);
-		if (listStage.Count < 1) Debug.LogError ("GetStartStageFromWave - no stage data - " + waveNo);
+		if (listStage == null || listStage.Count < 1) { Debug.LogError ("GetStartStageFromWave - no stage data - " + waveNo); return 0; }
 
 		return listStage [0];
 	}
@@ -459,7 +457,7 @@ public class N5Data : MonoBehaviour
 	public int GetWaveLength(int waveNo)
 	{
 		List<int> listStage = dataStageTable.GetWaveList (waveNo);
-		if (listStage.Count < 1) Debug.LogError ("GetStartStageFromWave - no stage data - " + waveNo);
+		if (listStage == null || listStage.Count < 1) { Debug.LogError ("GetStartStageFromWave - no stage data - " + waveNo); return 0; }
 
 		return listStage [listStage.Count - 1] - listStage [0] + 1;
 	}
@@ -467,7 +465,7 @@ public class N5Data : MonoBehaviour
 	public bool IsThereStageInWave(int waveNo, int stageNo)
 	{
 		List<int> listStage = dataStageTable.GetWaveList (waveNo);		
-		if (listStage.Count < 1) Debug.LogError ("GetStartStageFromWave - no stage data - " + waveNo + " - " + stageNo);
+		if (listStage == null || listStage.Count < 1) { Debug.LogError ("GetStartStageFromWave - no stage data - " + waveNo + " - " + stageNo); return false; }
 
 		return listStage.Contains (stageNo);
 	}
@@ -1033,7 +1031,7 @@ public class N5Data : MonoBehaviour
 	{
 		int answer = 0;
 
-		for (; answer < 1 || toStage < 1; toStage--)
+		for (; answer < 1 && toStage >= 1; toStage--)
 		{
 			N5CSVParserStage.Data stageData = dataStageTable.GetData (toStage);
 			answer = stageData.jump_gold;

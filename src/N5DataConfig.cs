@@ -156,7 +156,7 @@ public class N5DataConfig : XMLParserIf
 			foreach (var ga in gcDataList) 
 			{
 				var r = int.Parse(ga.name.Replace("p", string.Empty));
-				var vol = float.Parse(ga.value);
+				var vol = float.Parse(ga.value, System.Globalization.CultureInfo.InvariantCulture);
 
 				if (knightGC.ContainsKey(r)) {
 					knightGC[r] = vol;

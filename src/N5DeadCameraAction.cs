@@ -94,7 +94,7 @@ public class N5DeadCameraAction : LsState<N5DeadCameraAction.bn>
 		else
 		{
 			lookAtPosition = inMobTransfrom.position + Vector3.up * 2.5f;
-			approachPosition = inMobTransfrom.TransformDirection(75f, 30f, -50f);
+			approachPosition = inMobTransfrom.position + inMobTransfrom.TransformDirection(75f, 30f, -50f);
 		}
 
 		transformMonster = inMobTransfrom;
@@ -242,7 +242,7 @@ public class N5DeadCameraAction : LsState<N5DeadCameraAction.bn>
 		if(damagedBy == N5UnitBlock.DamagedBy.NORMAL)
 		{
 			transformCollide.rotation = rotationBackup;
-			transformCollide.gameObject.layer = layerBackupCollide;
+			LsUtil.SetLayerReculsively(transformCollide.gameObject, layerBackupCollide);
 			transformCollide.localScale = collideLocalScale;
 		}
 
@@ -259,7 +259,7 @@ public class N5DeadCameraAction : LsState<N5DeadCameraAction.bn>
 	{
 		yield return new WaitForSeconds(0.25f);
 
-		orbitCamera.pauseUpdate = true;
+		orbitCamera.pauseUpdate = false;
 		iTween.CameraFadeDestroy ();
 
 		yield return null;

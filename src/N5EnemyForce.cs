@@ -540,7 +540,7 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 
 	/// <summary>
 	/// Returns true only for a real move. It returns false for an empty source, a boss when
-	/// exceptBoss is set, a stunned unit, or a unit already anchored at the destination; in that
+	/// exceptBoss is set, a stunned unit, or a destination where another unit stands; in that
 	/// last case the unit bumps partway toward the target tile and back, over 1.5 times the
 	/// duration.
 	/// </summary>
@@ -557,7 +557,15 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 		}
 		
 		Hashtable args;
-		if( arrayEnemy[ toTileX, toTileZ ] ){									// 타일 스왑이 되는 경우 적분 튕겨<_<
+		// Blocked by a unit anchored at the destination, or by another unit covering any tile of
+		// the footprint there.
+		bool blocked = arrayEnemy[ toTileX, toTileZ ];
+		for( int tileX = 0; tileX < unitMove.sizeOfTileX; ++tileX )
+			for( int tileY = 0; tileY < unitMove.sizeOfTileY; ++tileY ){
+				N5UnitBlock cover = GetMonster( toTileX + tileX, toTileZ - tileY );
+				blocked |= cover && cover != unitMove;
+			}
+		if( blocked ){									// 타일 스왑이 되는 경우 적분 튕겨<_<
 			args = LsUtiliTween.AddHash_path( null, new Vector3[] {
 			                                 GetPositionFromTileCoord(toTileX, toTileZ, unitMove.sizeOfTileX, unitMove.sizeOfTileY ) + (Vector3.forward * 0.75f),			// x, z, y
 			                                 GetPositionFromTileCoord(fromTileX, fromTileZ, unitMove.sizeOfTileX, unitMove.sizeOfTileY ) } );							// x, z, y
@@ -1364,7 +1372,7 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 				yield return StartCoroutine( "CoroutineSummon", summonMobPrefab );
 			}
 			
-			SetNextState( N5EnemyForce.bu.B_ATTACK );
+			SetNextState( IsBossBattleEnd() ? N5EnemyForce.bu.B_END : N5EnemyForce.bu.B_ATTACK );
 		}
 		
 		NextState();

@@ -873,7 +873,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		}
 		
 		imageGameStart.gameObject.SetActive(true);
-		Hashtable tempHash = LsUtiliTween.AddHash_scale(null, imageGameOver.transform.localScale * 0.1f );
+		Hashtable tempHash = LsUtiliTween.AddHash_scale(null, imageGameStart.transform.localScale * 0.1f );
 		tempHash = LsUtiliTween.AddHash_time(tempHash, 0.5f);
 		tempHash = LsUtiliTween.AddHash_easetype(tempHash, iTween.EaseType.easeOutElastic);
 		iTween.ScaleFrom(imageGameStart.gameObject, tempHash);

@@ -51,7 +51,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
         if (tipClearCount < arrayTipOnClear.Length)
             arrayTipOnClear[tipClearCount++].gameObject.SetActive(true);
         else
-            arrayTipOnClear[UnityEngine.Random.Range(0, arrayTipOnClear.Length - 1)].gameObject.SetActive(true);
+            arrayTipOnClear[UnityEngine.Random.Range(0, arrayTipOnClear.Length)].gameObject.SetActive(true);
 
         if (displayWaveNumber > N5Application.Static.saveData.maxWave || N5Application.Static.saveData.maxWave == 0)
         {

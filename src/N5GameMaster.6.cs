@@ -85,6 +85,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
         exportedImage.Apply();
 
         var bytes = exportedImage.EncodeToPNG();
+        Destroy(exportedImage);
         File.WriteAllBytes(savePath, bytes);
     }
 

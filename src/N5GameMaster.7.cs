@@ -88,6 +88,9 @@ public partial class N5GameMaster
 			if (leftSp != rightSp)
 				return leftSp == true ? -1 : 1;
 
+			if (N5Data.Static.GetPowerFromKnightTable(leftId) == N5Data.Static.GetPowerFromKnightTable(rightId))
+				return 0;
+
 			if (N5Data.Static.GetPowerFromKnightTable(leftId) >= N5Data.Static.GetPowerFromKnightTable(rightId))
 				return -1;
 
@@ -774,6 +777,9 @@ public partial class N5GameMaster
 			if (leftSp != rightSp)
 				return leftSp == true ? 1 : -1;
 
+			if (N5Data.Static.GetPowerFromKnightTable(leftId) == N5Data.Static.GetPowerFromKnightTable(rightId))
+				return 0;
+
 			if (N5Data.Static.GetPowerFromKnightTable(leftId) < N5Data.Static.GetPowerFromKnightTable(rightId))
 				return -1;
 
@@ -786,6 +792,9 @@ public partial class N5GameMaster
 			bool rightSp = N5Data.Static.IsTypeFromKnightTable("sp", rightId);
 			if (leftSp != rightSp)
 				return leftSp == true ? 1 : -1;
+
+			if (N5Data.Static.GetPowerFromKnightTable(leftId) == N5Data.Static.GetPowerFromKnightTable(rightId))
+				return 0;
 
 			if (N5Data.Static.GetPowerFromKnightTable(leftId) < N5Data.Static.GetPowerFromKnightTable(rightId))
 				return -1;

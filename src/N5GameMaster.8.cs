@@ -347,6 +347,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
 
             if (false == dicKnightHaveID.ContainsKey(knightID)) {
                 dicKnightHaveID.Add(knightID, 0);
+                dicKnightHaveIDReserve.Add(knightID, 0);
             }
 
             dicKnightHaveID[knightID]++;
@@ -389,6 +390,10 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
                                 return -1;
 
                             return 1;
+                        }
+
+                        if (N5Data.Static.GetPowerFromKnightTable(leftId) == N5Data.Static.GetPowerFromKnightTable(rightId)) {
+                            return 0;
                         }
 
                         if (N5Data.Static.GetPowerFromKnightTable(leftId) < N5Data.Static.GetPowerFromKnightTable(rightId)) {

@@ -46,6 +46,11 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
                             }
                         }
 
+                        if (N5Data.Static.GetPowerFromKnightTable(leftId) == N5Data.Static.GetPowerFromKnightTable(rightId))
+                        {
+                            return 0;
+                        }
+
                         if (N5Data.Static.GetPowerFromKnightTable(leftId) < N5Data.Static.GetPowerFromKnightTable(rightId))
                         {
                             return -1;
@@ -429,6 +434,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
             rootChallengeCost.SetActive(true);
             textChallengeCostGem.text = "X " + recentChallengeRequireGem;
+            StopCoroutine("CoroutineChallengeTimeCheck");
             StartCoroutine("CoroutineChallengeTimeCheck", N5Config.Static.quickModeFreeChallengeResetPeriodSecond);
             N5SceneManager.Static.RegisterClose(ON_CLICK_CHALLENGE_CONFIRM_CANCEL);
             return;
@@ -501,6 +507,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
         rootChallengeCost.SetActive(false);
         N5SceneManager.Static.UnregisterClose(ON_CLICK_CHALLENGE_CONFIRM_CANCEL);
+        StopCoroutine("CoroutineChallengeTimeCheck");
 
         // 금액소모...
         N5Inven.Static.haveGem -= recentChallengeRequireGem;
@@ -516,6 +523,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
         rootChallengeCost.SetActive(false);
         N5SceneManager.Static.UnregisterClose(ON_CLICK_CHALLENGE_CONFIRM_CANCEL);
+        StopCoroutine("CoroutineChallengeTimeCheck");
     }
 
     // 재시작
@@ -569,7 +577,10 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
         textStoreGoldUseGem2.text = LsIApManager.Static.GetUseGemFromGoldStore(2).ToString();
         textStoreGoldUseGem3.text = LsIApManager.Static.GetUseGemFromGoldStore(3).ToString();
 
-        timeScaleOldKnightManage = Time.timeScale;
+        if (Time.timeScale > 0)
+        {
+            timeScaleOldKnightManage = Time.timeScale;
+        }
         Time.timeScale = 0;
 
         StopCoroutine("CoroutineAdDisplayTimeCheckGold");

@@ -160,7 +160,7 @@ public static class N5GameSaveXML
 
     public static void SaveToXMLFile(string inXmlData)
     {
-        FileInfo t = new FileInfo(Application.dataPath + "\\save_game_xml.xml");
+        FileInfo t = new FileInfo(Path.Combine(Application.dataPath, "save_game_xml.xml"));
         StreamWriter Tex;
         if (!t.Exists)
         {
@@ -185,5 +185,6 @@ public static class N5GameSaveXML
     public static void Clear()
     {
         EncryptedPlayerPrefs.DeleteKey(saveKey);
+        File.Delete(Path.Combine(Application.dataPath, "save_game_xml.xml"));
     }
 }

@@ -182,7 +182,7 @@ public class N5GuideLine : LsState<N5GuideLine.fd> {
 
             for (int i = 0; i < numberOfDot; ++i)
             {
-                arrayTransformDot[i].localScale = Vector3.one * Mathf.Lerp(minScale, minScale, arrayDistanceDot[i] / lineLength);
+                arrayTransformDot[i].localScale = Vector3.one * Mathf.Lerp(minScale, maxScale, arrayDistanceDot[i] / lineLength);
                 arrayDistanceDot[i] += dotSpeedPerSecond * Time.deltaTime;
                 if (arrayDistanceDot[i] > lineLength)
                 {

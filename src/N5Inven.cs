@@ -236,21 +236,19 @@ public class N5Inven : MonoBehaviour {
 
     public void RecalculateKnightInven()
     {
-        int numHaveUnit = GetHaveKnight();
+        int numHaveUnit = GetHaveKnightActive();
         int maxKnight = N5Data.Static.GetMaxKnightLevelTable(N5Inven.Static.princessLevel);
 
         listUnit.Sort(delegate(Unit leftUnit, Unit rightUnit)
         {
-            return (N5Data.Static.GetPowerFromKnightTable(leftUnit.tableID)
-                >= N5Data.Static.GetPowerFromKnightTable(rightUnit.tableID)) ?
-                    1 : -1;
+            return N5Data.Static.GetPowerFromKnightTable(leftUnit.tableID)
+                .CompareTo(N5Data.Static.GetPowerFromKnightTable(rightUnit.tableID));
         });
 
         listUnitReserve.Sort(delegate(Unit leftUnit, Unit rightUnit)
         {
-            return (N5Data.Static.GetPowerFromKnightTable(leftUnit.tableID)
-                >= N5Data.Static.GetPowerFromKnightTable(rightUnit.tableID)) ?
-                    1 : -1;
+            return N5Data.Static.GetPowerFromKnightTable(leftUnit.tableID)
+                .CompareTo(N5Data.Static.GetPowerFromKnightTable(rightUnit.tableID));
         });
 
         if (maxKnight > numHaveUnit
@@ -269,16 +267,14 @@ public class N5Inven : MonoBehaviour {
 
         listUnit.Sort(delegate(Unit leftUnit, Unit rightUnit)
         {
-            return (N5Data.Static.GetPowerFromKnightTable(leftUnit.tableID)
-                >= N5Data.Static.GetPowerFromKnightTable(rightUnit.tableID)) ?
-                    1 : -1;
+            return N5Data.Static.GetPowerFromKnightTable(leftUnit.tableID)
+                .CompareTo(N5Data.Static.GetPowerFromKnightTable(rightUnit.tableID));
         });
 
         listUnitReserve.Sort(delegate(Unit leftUnit, Unit rightUnit)
         {
-            return (N5Data.Static.GetPowerFromKnightTable(leftUnit.tableID)
-                >= N5Data.Static.GetPowerFromKnightTable(rightUnit.tableID)) ?
-                    1 : -1;
+            return N5Data.Static.GetPowerFromKnightTable(leftUnit.tableID)
+                .CompareTo(N5Data.Static.GetPowerFromKnightTable(rightUnit.tableID));
         });
     }
 

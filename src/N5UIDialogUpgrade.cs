@@ -99,6 +99,8 @@ public class N5UIDialogUpgrade : MonoBehaviour {
 		int skillType = N5Data.Static.GetSkillType(knightId);
 		if(skillType > 0) {
 			// Value
+			textBefore1.enabled = true;
+			textAfter1.enabled = true;
 			int skillValue1 = N5Data.Static.GetSkillValue1(knightId, levelCurrent);
 			int skillValue2 = N5Data.Static.GetSkillValue2(knightId, levelCurrent);
 			int skillValue3 = N5Data.Static.GetSkillValue1(knightId, levelCurrent+1);
@@ -120,6 +122,8 @@ public class N5UIDialogUpgrade : MonoBehaviour {
 		int skillType2 = N5Data.Static.GetSkillType_2(knightId);
 		if(skillType2 > 0) {
 			// Value
+			textBefore2.enabled = true;
+			textAfter2.enabled = true;
 			int skillValue1 = N5Data.Static.GetSkillValue1_2(knightId, levelCurrent);
 			int skillValue2 = N5Data.Static.GetSkillValue2_2(knightId, levelCurrent);
 			int skillValue3 = N5Data.Static.GetSkillValue1_2(knightId, levelCurrent+1);

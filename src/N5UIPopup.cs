@@ -24,7 +24,7 @@ public class N5UIPopup : MonoBehaviour
 
     public static void ClearAll()
     {
-        foreach( N5UIPopup iter in listActivae )
+        foreach( N5UIPopup iter in new List<N5UIPopup>( listActivae ) )
         {
             iter.Deactive();
         }

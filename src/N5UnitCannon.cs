@@ -153,6 +153,7 @@ public class N5UnitCannon : N5UnitCannonBase
 					this.targetBlock = listBlock[0];
 					break;
 				}
+				this.targetBlock = null;
 			}
 			j--;
 		}

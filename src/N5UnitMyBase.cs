@@ -274,6 +274,7 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.STATE>
 
 	public void SetPause(bool isPause)
 	{
+		this.isPause = isPause;
 		rigidBodyCache.isKinematic = isPause;
 	}
 

@@ -707,9 +707,9 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.PlayerState>
       foreach (var unitMyBase in listUnitField)
       {
         Debug.LogWarning(unitMyBase.gameObject.activeSelf);
+        bool firstGet = !N5Inven.Static.HaveAlreadyKnight(unitMyBase.GetTableId());
         N5Inven.Static.AddUnitInGame(unitMyBase.GetTableId());
         LsObjectPool.Static.Return(unitMyBase.gameObject);
-        bool firstGet = !N5Inven.Static.HaveAlreadyKnight(unitMyBase.GetTableId());
         LsEventListener.Broadcast("EVENT_SPAWN_KNIGHT_ARRIVE", unitMyBase.GetTableId(), firstGet);
       }
       listUnitField.Clear();
@@ -733,9 +733,13 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.PlayerState>
       int rK_type = N5Data.Static.GetSkillType(rUnit.tableID);
       if (lK_type < rK_type)
         return -1;
+      if (lK_type > rK_type)
+        return 1;
 
       int lPower = N5Data.Static.GetPowerFromKnightTable(lUnit.tableID);
       int rPower = N5Data.Static.GetPowerFromKnightTable(rUnit.tableID);
+      if (lPower == rPower)
+        return 0;
       if (N5GameMaster.gameMode != GameMode.CHALLENGE)
       {
         if (lPower < rPower)

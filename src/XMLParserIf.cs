@@ -124,9 +124,8 @@ public class XMLParserIf
     // Floatへ変換
     protected float ToFLOAT(string InValue)
     {
-        // float.Parse reads the decimal separator of the current culture, so how "1.5" is read
-        // depends on the device settings.
-        return float.Parse(InValue);
+        // Read with the invariant culture, so "1.5" is read the same whatever the device settings.
+        return float.Parse(InValue, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     // クリア

@@ -56,13 +56,18 @@ namespace GooglePlayGames.BasicApi.SavedGame
 
     public interface ISavedGameMetadata
     {
+        TimeSpan TotalTimePlayed { get; }
     }
 
-    // The description and played time are shown in the phone's saved-game list only; nothing here reads them.
+    // The description is shown in the phone's saved-game list only; the played time is kept with the file.
     public struct SavedGameMetadataUpdate
     {
+        internal TimeSpan PlayedTime;
+
         public struct Builder
         {
+            private TimeSpan playedTime;
+
             public Builder WithUpdatedDescription(string description)
             {
                 return this;
@@ -70,16 +75,18 @@ namespace GooglePlayGames.BasicApi.SavedGame
 
             public Builder WithUpdatedPlayedTime(TimeSpan newPlayedTime)
             {
+                playedTime = newPlayedTime;
                 return this;
             }
 
             public SavedGameMetadataUpdate Build()
             {
-                return new SavedGameMetadataUpdate();
+                return new SavedGameMetadataUpdate { PlayedTime = playedTime };
             }
         }
     }
 
+    // The played time is kept in a file beside the saved game's, in ticks.
     internal sealed class SavedGameMetadata : ISavedGameMetadata
     {
         internal SavedGameMetadata(string path)
@@ -88,6 +95,11 @@ namespace GooglePlayGames.BasicApi.SavedGame
         }
 
         internal string Path { get; private set; }
+
+        public TimeSpan TotalTimePlayed
+        {
+            get { return File.Exists(Path + ".time") ? TimeSpan.FromTicks(long.Parse(File.ReadAllText(Path + ".time"))) : TimeSpan.Zero; }
+        }
     }
 
     public interface ISavedGameClient
@@ -118,6 +130,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
             {
                 Directory.CreateDirectory(Folder);
                 File.WriteAllBytes(game.Path, updatedBinaryData);
+                File.WriteAllText(game.Path + ".time", updateForMetadata.PlayedTime.Ticks.ToString());
             }
             catch (IOException e)
             {

@@ -121,6 +121,7 @@ namespace UnityEngine
             s_DataPath = path ?? Environment.GetEnvironmentVariable("N5_DATA_PATH")
                 ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".n5");
             Directory.CreateDirectory(s_DataPath);
+            Directory.CreateDirectory(dataPath);
         }
     }
 

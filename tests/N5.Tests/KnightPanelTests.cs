@@ -91,6 +91,20 @@ public class KnightPanelTests : GameTest
         Assert.Equal("55", Saved("_HAVE_GEM"));
         Assert.Equal("10003@#", Saved("_HAVE_UNIT_LEVEL_ID"));
         Assert.Equal("1@#", Saved("_HAVE_UNIT_LEVEL_CURRENT"));
+
+        // 10003 has no skill, so the dialog hides its skill lines; they show again for 20041's skill.
+        Assert.False(gm.dialogUpgrade.textBefore1.enabled);
+        Run("click N5GameMaster.ON_CLICK_KNIGHT_BUY 20041", "wait 5", "click N5GameMaster.ON_CLICK_KNIGHT_GET_SPECIAL_CONFIRM", "wait 3",
+            "click N5GameMaster.ON_CLICK_KNIGHT_UPGRADE 20041");
+        Assert.True(gm.dialogUpgrade.textBefore1.enabled);
+
+        // Level 5 has a fourth active slot: the panel brings the reserve knight in.
+        Assert.NotEqual("", Saved("_HAVE_UNIT_RESERVE"));
+        Run("click N5GameMaster.ON_CLICK_KNIGHT_CONFIRM");
+        N5Inven.Static.princessLevel = 5;
+        OpenPanel();
+        Run("click N5GameMaster.ON_CLICK_KNIGHT_CONFIRM");
+        Assert.Equal("", Saved("_HAVE_UNIT_RESERVE"));
         Assert.Empty(Host.Exceptions);
     }
 

@@ -375,17 +375,18 @@ public class NormalGameTests : GameTest
     [Fact]
     public void EachSpecialKnightShowsItsSkillInPlay()
     {
-        // Data/knight's 20041-20047 hold the skill types 2-6, 8 and 9, beside four normal knights.
+        // Data/knight's 20001 and 20041-20047 hold the skill types 1-6, 8 and 9, beside four normal knights.
         StartNormalGame(() =>
         {
             N5Inven.Static.princessLevel = 40;
-            foreach (int id in new[] { 10002, 10003, 10004, 20041, 20042, 20043, 20044, 20045, 20046, 20047 })
+            foreach (int id in new[] { 10002, 10003, 10004, 20001, 20041, 20042, 20043, 20044, 20045, 20046, 20047 })
                 N5Inven.Static.AddUnitInGame(id);
             N5Inven.Static.waveRecent = 3;
             N5Application.Static.SaveGameRecent();
         });
         float speed = 0f;
         bool clone = false, jump = false, transfer = false;
+        string critical = null;
         // The first shot's knights by table id: base damage, critical chance and critical damage.
         Dictionary<int, Tuple<int, float, float>> fired = new Dictionary<int, Tuple<int, float, float>>();
         int shot = 0;
@@ -402,8 +403,12 @@ public class NormalGameTests : GameTest
             for (int i = 0; marks && i < marks.transform.childCount; i++)
                 jump |= marks.transform.GetChild(i).gameObject.activeSelf;
             transfer |= Blocks().Exists(b => b.graphicRoot.transform.localPosition.y > 1f);
+            marks = GameObject.Find("CRITICAL");
+            for (int i = 0; marks && i < marks.transform.childCount; i++)
+                if (marks.transform.GetChild(i).gameObject.activeSelf)
+                    critical = marks.transform.GetChild(i).GetComponentInChildren<Text>().text;
         };
-        for (; shot < 20 && !(clone && jump && transfer); shot++)
+        for (; shot < 20 && !(clone && jump && transfer && critical != null); shot++)
         {
             RunUntil(() => Blocks().Count > 0 && Enemy.GetState() == N5EnemyForce.bu.ATTACK, 10f);
             ShootAt(Blocks().Find(b => b.tileZ == Blocks().ConvertAll(x => x.tileZ).Max()), watch);
@@ -421,6 +426,8 @@ public class NormalGameTests : GameTest
         Assert.True(clone);
         Assert.True(jump);
         Assert.True(transfer);
+        // CRITICAL: 20001's critical hit deals skill_value2 (200 %) of its damage.
+        Assert.Equal((fired[20001].Item1 * 2).ToString(), critical);
         Assert.Empty(Host.Exceptions);
     }
 }

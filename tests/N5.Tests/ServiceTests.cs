@@ -190,6 +190,9 @@ public class ServiceTests : GameTest
         Boot("S1_Load", 12f);
         N5Inven.Static.haveGold = 1234;
         N5Inven.Static.haveGem = 56;
+        // All knights in the reserve: the backup's active list is empty.
+        N5Inven.Static.GetUnitListReserve().AddRange(N5Inven.Static.GetUnitList());
+        N5Inven.Static.GetUnitList().Clear();
         Run("click N5GameMaster.ON_CLICK_SETTING", "click N5GameMaster.ON_CLICK_SETTING_BACKUP", "wait 1");
         Assert.True(Gm.backupMessageRoot.activeSelf);
         Assert.Equal(N5Data.Static.GetString(10106), Gm.textBackupMessage.text);
@@ -205,6 +208,7 @@ public class ServiceTests : GameTest
         Assert.Equal(N5Data.Static.GetString(10107), Gm.textBackupMessage.text);
         Assert.Equal(1234L, N5Inven.Static.haveGold);
         Assert.Equal(56, N5Inven.Static.haveGem);
+        Assert.Equal(N5Config.Static.defaultKnightId, Assert.Single(N5Inven.Static.GetUnitListReserve()).tableID);
         Assert.Equal("1234", Saved("_GOLD_RECENT"));
         Assert.Empty(Host.Exceptions);
     }

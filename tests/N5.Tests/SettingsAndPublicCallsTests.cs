@@ -222,7 +222,7 @@ public class SettingsAndPublicCallsTests : GameTest
         N5Inven.Static.AddDefaultCannon(2);
         N5GameSaveXML.Save();
 
-        string path = Path.Combine(dataPath, "Data\\save_game_xml.xml");
+        string path = Path.Combine(dataPath, "Data", "save_game_xml.xml");
         XmlDocument doc = new XmlDocument();
         doc.Load(path);
         XmlElement root = doc.DocumentElement;
@@ -261,6 +261,11 @@ public class SettingsAndPublicCallsTests : GameTest
         void EVENT_SET_TEST(int value) { received = value; }
     }
 
+    private class Relay : MonoBehaviour
+    {
+        void EVENT_SET_TEST(int value) { LsEventListener.Broadcast("EVENT_RELAYED"); }
+    }
+
     // Rules of LsEventListener: broadcast, targeted, delayed (strictly after the delay, fallback to all), destroyed dropped.
     [Fact]
     public void EventsReachTheirListenersAtTheirTime()
@@ -293,6 +298,14 @@ public class SettingsAndPublicCallsTests : GameTest
         LsEventListener.Update(0.1f);
         Assert.Equal(4, b.received);
         Assert.Equal(3, a.received);
+
+        // A listener that broadcasts in turn leaves the targeted send going on to the next one.
+        GameObject both = new GameObject("both");
+        LsEventListener.AddListener("EVENT_SET_TEST", both.AddComponent<Relay>());
+        Listener c = both.AddComponent<Listener>();
+        LsEventListener.AddListener("EVENT_SET_TEST", c);
+        LsEventListener.BroadcastToTarget("EVENT_SET_TEST", both, 5);
+        Assert.Equal(5, c.received);
         LsEventListener.RemoveListener(b);
         Assert.Empty(Host.Exceptions);
     }
@@ -322,6 +335,12 @@ public class SettingsAndPublicCallsTests : GameTest
         Assert.Equal(3, root.childCount);
         Host.Run(20f);
         Assert.Equal(1, root.childCount);
+
+        // After Clear the type starts again under a new root.
+        pool.Clear("TELEPORT");
+        Host.Frame();
+        Assert.NotNull(pool.Take("TELEPORT"));
+        Assert.Equal(1, Child(pool.transform, "TELEPORT").childCount);
         Assert.Empty(Host.Exceptions);
     }
 
@@ -345,5 +364,10 @@ public class SettingsAndPublicCallsTests : GameTest
         new GameObject("c").transform.SetParent(parent.transform, false);
         LsUtil.SetLayerReculsively(parent, 9);
         Assert.Equal(9, parent.transform.GetChild(0).gameObject.layer);
+        // A 1 s clip at speed 2 plays for half a second.
+        Animator animator = parent.AddComponent<Animator>();
+        animator.SetTrigger("attack");
+        animator.speed = 2f;
+        Assert.Equal(0.5f, LsUtil.GetAnimLength(animator, "attack"));
     }
 }
