@@ -255,12 +255,11 @@ public class LsObjectPool : MonoBehaviour
     }
 
     /// <summary>
-    /// Empties the free list and destroys the type root, which also destroys the instances parented
-    /// to it; the type's lists go too, so its next Alloc or Take makes a new root.
+    /// Drops the type's free and active lists and destroys the type root, which also destroys the
+    /// instances parented to it, so the type's next Alloc or Take makes a new root.
     /// </summary>
     public void Clear(string inType)
     {
-        dicObject[inType].Clear();
         dicObject.Remove(inType);
         dicObjectActive.Remove(inType);
         GameObject.Destroy(dicTypeRoot[inType]);

@@ -557,9 +557,9 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 		}
 		
 		Hashtable args;
-		// Blocked by a unit anchored at the destination, or by another unit covering any tile of
-		// the footprint there.
-		bool blocked = arrayEnemy[ toTileX, toTileZ ];
+		// Blocked by another unit covering any tile of the footprint at the destination, its
+		// anchor tile included.
+		bool blocked = false;
 		for( int tileX = 0; tileX < unitMove.sizeOfTileX; ++tileX )
 			for( int tileY = 0; tileY < unitMove.sizeOfTileY; ++tileY ){
 				N5UnitBlock cover = GetMonster( toTileX + tileX, toTileZ - tileY );
