@@ -102,10 +102,9 @@ public class GameSaveData
         retString += doneTip.ToString();
         retString += seperator;
 
-        // Written in the current culture's date format, so DateTime.Parse in FromString reads it
-        // back reliably only under the same culture.
+        // Written in the invariant culture's date format, which DateTime.Parse in FromString reads.
         DateTime nowTime = DateTime.Now;
-        retString += nowTime.ToString();
+        retString += nowTime.ToString(System.Globalization.CultureInfo.InvariantCulture);
         retString += seperator;
 
         retString += clearWaveTimes.ToString();
@@ -176,7 +175,7 @@ public class GameSaveData
         if (split.Length >= 5)
         { this.doneTip = int.Parse(split[idx++]); }
         if (split.Length >= 6)
-        { this.saveTime = DateTime.Parse(split[idx++]); }
+        { this.saveTime = DateTime.Parse(split[idx++], System.Globalization.CultureInfo.InvariantCulture); }
         if (split.Length >= 7)
         { this.clearWaveTimes = int.Parse(split[idx++]); }
         if (split.Length >= 8)
@@ -987,16 +986,15 @@ public class GameSaveData
     public void SaveADDisplayTime()
     {
         lastAdDisplay = DateTime.Now;
-        // Stored in plain PlayerPrefs rather than through SetString, as the culture-dependent
+        // Stored in plain PlayerPrefs rather than through SetString, as the invariant culture's
         // DateTime text.
-        PlayerPrefs.SetString("_LAST_AD_PLAY_TIME", lastAdDisplay.ToString());
+        PlayerPrefs.SetString("_LAST_AD_PLAY_TIME", lastAdDisplay.ToString(System.Globalization.CultureInfo.InvariantCulture));
     }
 
     public void LoadAdDisplayTime()
     {
         // A missing key parses DateTime.MinValue, so the countdown reads as already elapsed.
-        // Parsing depends on the current culture.
-        this.lastAdDisplay = DateTime.Parse(PlayerPrefs.GetString("_LAST_AD_PLAY_TIME", DateTime.MinValue.ToString()));
+        this.lastAdDisplay = DateTime.Parse(PlayerPrefs.GetString("_LAST_AD_PLAY_TIME", DateTime.MinValue.ToString(System.Globalization.CultureInfo.InvariantCulture)), System.Globalization.CultureInfo.InvariantCulture);
     }
 
     /// <summary>

@@ -169,7 +169,7 @@ public class N5Data : MonoBehaviour
 		string countString = PlayerPrefs.GetString ("_APPLINK_NO_POPUP_24HOURS01", null);
 		if(!string.IsNullOrEmpty(countString))
 		{
-			var before = System.DateTime.Parse(countString);
+			var before = System.DateTime.Parse(countString, System.Globalization.CultureInfo.InvariantCulture);
 			var diff = System.DateTime.Now - before;
 
 			isValidPopup &= diff.TotalSeconds > 86400d;
@@ -203,7 +203,7 @@ public class N5Data : MonoBehaviour
 		countString = PlayerPrefs.GetString ("_NEW_ARRIVE_NO_POPUP_24HOURS03", null);
 		if(!string.IsNullOrEmpty(countString))
 		{
-			var before = System.DateTime.Parse(countString);
+			var before = System.DateTime.Parse(countString, System.Globalization.CultureInfo.InvariantCulture);
 			var diff = System.DateTime.Now - before;
 
 			isValidPopup &= diff.TotalSeconds > 86400d;
@@ -226,7 +226,7 @@ public class N5Data : MonoBehaviour
 		countString = PlayerPrefs.GetString ("_NEW_ARRIVE_NO_POPUP_24HOURS02", null);
 		if(!string.IsNullOrEmpty(countString))
 		{
-			var before = System.DateTime.Parse(countString);
+			var before = System.DateTime.Parse(countString, System.Globalization.CultureInfo.InvariantCulture);
 			var diff = System.DateTime.Now - before;
 
 			isValidPopup &= diff.TotalSeconds > 86400d;
@@ -249,7 +249,7 @@ public class N5Data : MonoBehaviour
 		countString = PlayerPrefs.GetString ("_NEW_ARRIVE_NO_POPUP_24HOURS01", null);
 		if(!string.IsNullOrEmpty(countString))
 		{
-			var before = System.DateTime.Parse(countString);
+			var before = System.DateTime.Parse(countString, System.Globalization.CultureInfo.InvariantCulture);
 			var diff = System.DateTime.Now - before;
 
 			isValidPopup &= diff.TotalSeconds > 86400d;

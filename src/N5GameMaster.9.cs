@@ -353,7 +353,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
     {
         if(toggleApplinkPopup.isOn)
         {
-            PlayerPrefs.SetString("_APPLINK_NO_POPUP_24HOURS01", DateTime.Now.ToString());
+            PlayerPrefs.SetString("_APPLINK_NO_POPUP_24HOURS01", DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
         else
         {
@@ -384,7 +384,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
     {
         if(arrayToggleNewArriveNoPopup[0].isOn)
         {
-            PlayerPrefs.SetString("_NEW_ARRIVE_NO_POPUP_24HOURS01", DateTime.Now.ToString());
+            PlayerPrefs.SetString("_NEW_ARRIVE_NO_POPUP_24HOURS01", DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
         else
         {
@@ -396,7 +396,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
     {
         if(arrayToggleNewArriveNoPopup[1].isOn)
         {
-            PlayerPrefs.SetString("_NEW_ARRIVE_NO_POPUP_24HOURS02", DateTime.Now.ToString());
+            PlayerPrefs.SetString("_NEW_ARRIVE_NO_POPUP_24HOURS02", DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
         else
         {
@@ -408,7 +408,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
     {
         if(arrayToggleNewArriveNoPopup[2].isOn)
         {
-            PlayerPrefs.SetString("_NEW_ARRIVE_NO_POPUP_24HOURS03", DateTime.Now.ToString());
+            PlayerPrefs.SetString("_NEW_ARRIVE_NO_POPUP_24HOURS03", DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
         else
         {

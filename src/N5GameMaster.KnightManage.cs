@@ -401,7 +401,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
         string recentPlayTime = EncryptedPlayerPrefs.GetString("_CHALLENGE_RECENT_PLAY_TIME", null);
         if (!string.IsNullOrEmpty(recentPlayTime))
         {
-            System.DateTime recentDateTime = System.DateTime.Parse(recentPlayTime);
+            System.DateTime recentDateTime = System.DateTime.Parse(recentPlayTime, System.Globalization.CultureInfo.InvariantCulture);
 
             System.TimeSpan timeSpan = System.DateTime.Now - (new System.DateTime(System.DateTime.Now.Year, System.DateTime.Now.Month, System.DateTime.Now.Day));
             long totalTime = timeSpan.Ticks;
@@ -491,7 +491,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
         int tryNumber = EncryptedPlayerPrefs.GetInt("_CHALLENGE_TRY_NUMBER", 0);
 
         EncryptedPlayerPrefs.SetInt("_CHALLENGE_TRY_NUMBER", tryNumber + 1);
-        EncryptedPlayerPrefs.SetString("_CHALLENGE_RECENT_PLAY_TIME", System.DateTime.Now.ToString());
+        EncryptedPlayerPrefs.SetString("_CHALLENGE_RECENT_PLAY_TIME", System.DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
     }
 
     public void ON_CLICK_CHALLENGE_CONFIRM_YES()

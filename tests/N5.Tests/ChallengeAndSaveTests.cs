@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -289,9 +290,19 @@ public class ChallengeAndSaveTests : GameTest
         Run("wait 61");
         Assert.Equal(0, TryNumber());
         Assert.False(GM.rootChallengeCost.activeSelf);
+        // The try's time is saved under a phone's date format with AM/PM words and read after the
+        // format changes back: the next tier click reads it.
+        CultureInfo korean = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        korean.DateTimeFormat.AMDesignator = "오전";
+        korean.DateTimeFormat.PMDesignator = "오후";
+        korean.DateTimeFormat.LongTimePattern = "tt h:mm:ss";
+        CultureInfo.CurrentCulture = korean;
         Run("click N5GameMaster.ON_CLICK_CONTINUE_QUICK 4", "wait 1");
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Assert.Equal(1, TryNumber());
         Assert.Equal(GameMode.CHALLENGE, N5GameMaster.gameMode);
+        Run("wait 12", "click N5GameMaster.ON_CLICK_PAUSE", "click N5UIPopupPause.ON_CLICK_EXIT", "wait 5",
+            "click N5GameMaster.ON_CLICK_CONTINUE_CHALLENGE", "click N5GameMaster.ON_CLICK_CONTINUE_QUICK 4");
         Assert.Empty(Host.Exceptions);
     }
 
