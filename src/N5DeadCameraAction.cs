@@ -4,9 +4,9 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-public class N5DeadCameraAction : LsState<N5DeadCameraAction.bn>
+public class N5DeadCameraAction : LsState<N5DeadCameraAction.CameraState>
 {
-    public enum bn
+    public enum CameraState
     {
         FLYTO,
         LOOK_AT,
@@ -101,7 +101,7 @@ public class N5DeadCameraAction : LsState<N5DeadCameraAction.bn>
 
 		FlyCamera(approachPosition, "OnCompleteApproach");
 
-		Goto(N5DeadCameraAction.bn.FLYTO);
+		Goto(N5DeadCameraAction.CameraState.FLYTO);
 
 		var layerAccum = 1 << LayerMask.NameToLayer("cam_action"); 
 		layerAccum |= 1 << LayerMask.NameToLayer("effect");
@@ -128,7 +128,7 @@ public class N5DeadCameraAction : LsState<N5DeadCameraAction.bn>
 
 	void OnCompleteReturn()
 	{
-		SetNextState(N5DeadCameraAction.bn.END);
+		SetNextState(N5DeadCameraAction.CameraState.END);
 	}
 	
 	IEnumerator CoroutineLookat()
@@ -147,7 +147,7 @@ public class N5DeadCameraAction : LsState<N5DeadCameraAction.bn>
 
 		yield return new WaitForSeconds(0.25f);
 
-		SetNextState(N5DeadCameraAction.bn.LOOK_AT);
+		SetNextState(N5DeadCameraAction.CameraState.LOOK_AT);
 		NextState();
 
 		yield return null;
@@ -251,7 +251,7 @@ public class N5DeadCameraAction : LsState<N5DeadCameraAction.bn>
 		transform.position = originPosition;
 		transform.eulerAngles = originEulerAngle;
 
-		SetNextState(N5DeadCameraAction.bn.RETURN);
+		SetNextState(N5DeadCameraAction.CameraState.RETURN);
 		NextState ();
 	}
 

@@ -13,10 +13,10 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// The generic argument bu is the state set; each bu value has a matching _STATE coroutine below,
+/// The generic argument ForceState is the state set; each ForceState value has a matching _STATE coroutine below,
 /// and states hand off by calling SetNextState and then NextState.
 /// </summary>
-public class N5EnemyForce : LsState< N5EnemyForce.bu > {
+public class N5EnemyForce : LsState< N5EnemyForce.ForceState > {
 	/// <summary>
 	/// Tile x runs 0 to 5 across, and tile z runs from 0, the back row where later spawns appear,
 	/// to 9, the row next to the base; enemies advance by increasing z.
@@ -148,7 +148,7 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 		if( Input.GetKeyUp(KeyCode.Space) ){
 			++levelCurrent;
 
-			SetNextState(bu.MOVE);
+			SetNextState(ForceState.MOVE);
 		}
 	}
 
@@ -159,7 +159,7 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 	public void FirstSpawn(){
 		StopAllCoroutines();
 		currentMonMoveIntervalQuickMode = N5Config.Static.quickModeMonsterMoveIntervalMax;
-		Goto(bu.SPAWN);
+		Goto(ForceState.SPAWN);
 	}
 	
 	/// <summary>
@@ -335,7 +335,7 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 	/// Aiming is allowed only while an attack state is active.
 	/// </summary>
 	public bool CanControlAim(){
-		return ( GetState() == bu.ATTACK || GetState() == bu.B_ATTACK );
+		return ( GetState() == ForceState.ATTACK || GetState() == ForceState.B_ATTACK );
 	}
 
 	/// <summary>
@@ -662,7 +662,7 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 	}
 
 	void EVENT_END_OF_GAME(){
-		SetNextState(bu.END);
+		SetNextState(ForceState.END);
 	}
 
 	void EVENT_SPELL_START( N5Spell.Type inType ){
@@ -694,15 +694,15 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 	/// otherwise.
 	/// </summary>
 	void EVENT_ATTACK_STATE_END(){
-		if( m_State == N5EnemyForce.bu.ATTACK ){
-			SetNextState( N5EnemyForce.bu.SPAWN );
+		if( m_State == N5EnemyForce.ForceState.ATTACK ){
+			SetNextState( N5EnemyForce.ForceState.SPAWN );
 		}
 		
-		if( m_State == N5EnemyForce.bu.B_ATTACK ){
+		if( m_State == N5EnemyForce.ForceState.B_ATTACK ){
 			if( currentSummonTurn > 0 ){
-				SetNextState( N5EnemyForce.bu.B_SUMMON_MOVE );
+				SetNextState( N5EnemyForce.ForceState.B_SUMMON_MOVE );
 			} else {
-				SetNextState( N5EnemyForce.bu.B_BOSS_MOVE );
+				SetNextState( N5EnemyForce.ForceState.B_BOSS_MOVE );
 			}
 		}
 	}
@@ -999,7 +999,7 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 
 		while( true ){
 			if ( ( N5GameMaster.Static.playerScript.GetState() >= N5UnitPlayer.PlayerState.ATTACK || 						
-			      ( ( m_State != N5EnemyForce.bu.ATTACK ) && ( m_State != N5EnemyForce.bu.B_ATTACK ) ) ) && 
+			      ( ( m_State != N5EnemyForce.ForceState.ATTACK ) && ( m_State != N5EnemyForce.ForceState.B_ATTACK ) ) ) && 
 			    ( N5GameMaster.gameMode == GameMode.STAGE ) ) {
 				spawnTimeAccum = 0.0f;
 				LsEventListener.Broadcast( "EVENT_UI_SET_MOBMOVE_TIMER", moveDuration, moveDuration );
@@ -1099,14 +1099,14 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 		// otherwise BREAK follows.
 		if( ( waveSpawnEnd == true ) && ( IsThereAnyMonster() == false ) ){
 			if( N5Data.Static.IsThereBossStage( wavelCurrent ) ){
-				SetNextState( N5EnemyForce.bu.B_SPAWN );
+				SetNextState( N5EnemyForce.ForceState.B_SPAWN );
 			} else {
-				SetNextState( N5EnemyForce.bu.BREAK );
+				SetNextState( N5EnemyForce.ForceState.BREAK );
 			}
 		} else {
 			// Enemies left after the last spawn keep moving and attacking with no new spawns.
 			yield return new WaitForSeconds( 0.5f );
-			SetNextState( N5EnemyForce.bu.MOVE );
+			SetNextState( N5EnemyForce.ForceState.MOVE );
 		}
 		NextState();
 	}
@@ -1129,7 +1129,7 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 				}
 
 				// Leaves the row once another state has been set, such as END.
-				if( m_State != bu.MOVE ){
+				if( m_State != ForceState.MOVE ){
 					break;
 				}
 				while ( pauseMove ) {														// 스펠 발동 중, 일시 정지
@@ -1139,8 +1139,8 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 		}
 				
 		// Stunned units are revived only after the sweep, so a stun costs exactly one move.
-		if( m_State != bu.END ){
-			SetNextState( bu.ATTACK );
+		if( m_State != ForceState.END ){
+			SetNextState( ForceState.ATTACK );
 			LsEventListener.Broadcast( "EVENT_MONSTER_APPROACH_WARNING", CheckEnemyAlert() );
 			
 			for( int tileZ = constTileNumberDepth - 1; tileZ >= 0; --tileZ ){
@@ -1171,10 +1171,10 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 		N5Data.Static.GetStageDataFrom( ( !waveSpawnEnd )? levelCurrent : levelCurrent - 1 );
 		
 		StartCoroutine( "CoroutineSpawnTimeCheck" );
-		while( m_State == bu.ATTACK ){
+		while( m_State == ForceState.ATTACK ){
 			if( IsThereAnyMonster() || ( N5GameMaster.Static.playerScript.GetState() != N5UnitPlayer.PlayerState.IDLE ) ){
 			} else {
-				SetNextState( N5EnemyForce.bu.SPAWN );
+				SetNextState( N5EnemyForce.ForceState.SPAWN );
 				break;
 			}
 			while ( pauseMove ) {														// 스펠 발동 중, 일시 정지
@@ -1209,7 +1209,7 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 
 		LsEventListener.Broadcast( "EVENT_NEXT_WAVE", wavelCurrent, end );
 
-		while( m_State == bu.BREAK ){
+		while( m_State == ForceState.BREAK ){
 			yield return null;
 		}
 		NextState();
@@ -1219,7 +1219,7 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 	/// Waits until something else sets a new state.
 	/// </summary>
 	System.Collections.IEnumerator END_STATE(){
-		while( m_State == bu.END ){
+		while( m_State == ForceState.END ){
 			yield return null;
 		}
 		NextState();
@@ -1340,7 +1340,7 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 		
 		yield return new WaitForSeconds( 1.0f );
 		
-		SetNextState( N5EnemyForce.bu.B_SUMMON );
+		SetNextState( N5EnemyForce.ForceState.B_SUMMON );
 		NextState();
 	}
 	
@@ -1356,14 +1356,14 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 		
 		--currentSummonTurn;
 		if( IsBossBattleEnd() ){
-			SetNextState( N5EnemyForce.bu.B_END );
+			SetNextState( N5EnemyForce.ForceState.B_END );
 		} else {
 			yield return new WaitForSeconds( 0.5f );
 
 			int summonCount = Random.Range( dataBoss.summon_min, dataBoss.summon_max );
 			for( int aCount = 0; aCount < summonCount; ++aCount ){
 				if( IsBossBattleEnd() ){
-					SetNextState( N5EnemyForce.bu.B_END );
+					SetNextState( N5EnemyForce.ForceState.B_END );
 					break;
 				}
 
@@ -1372,7 +1372,7 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 				yield return StartCoroutine( "CoroutineSummon", summonMobPrefab );
 			}
 			
-			SetNextState( IsBossBattleEnd() ? N5EnemyForce.bu.B_END : N5EnemyForce.bu.B_ATTACK );
+			SetNextState( IsBossBattleEnd() ? N5EnemyForce.ForceState.B_END : N5EnemyForce.ForceState.B_ATTACK );
 		}
 		
 		NextState();
@@ -1393,7 +1393,7 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 					yield return StartCoroutine( "CoroutineDamage", bottomUnit );
 				}
 				
-				if( m_State != bu.B_SUMMON_MOVE ){
+				if( m_State != ForceState.B_SUMMON_MOVE ){
 					break;
 				}
 				while ( pauseMove ) {														// 스펠 발동 중, 일시 정지
@@ -1402,8 +1402,8 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 			}
 		}
 		
-		if( m_State != bu.B_END && m_State != bu.END ){
-			SetNextState( N5EnemyForce.bu.B_SUMMON );
+		if( m_State != ForceState.B_END && m_State != ForceState.END ){
+			SetNextState( N5EnemyForce.ForceState.B_SUMMON );
 			LsEventListener.Broadcast( "EVENT_MONSTER_APPROACH_WARNING", CheckEnemyAlert() );
 		}
 		
@@ -1434,7 +1434,7 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 					yield return StartCoroutine( "CoroutineDamage", bottomUnit );
 				}
 				
-				if( m_State != bu.B_BOSS_MOVE ){
+				if( m_State != ForceState.B_BOSS_MOVE ){
 					break;
 				}
 				while ( pauseMove ) {														// 스펠 발동 중, 일시 정지
@@ -1443,8 +1443,8 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 			}
 		}
 		
-		if( m_State != bu.B_END && m_State != bu.END ){
-			SetNextState( N5EnemyForce.bu.B_ATTACK );
+		if( m_State != ForceState.B_END && m_State != ForceState.END ){
+			SetNextState( N5EnemyForce.ForceState.B_ATTACK );
 			LsEventListener.Broadcast( "EVENT_MONSTER_APPROACH_WARNING", CheckEnemyAlert() );
 		}
 		
@@ -1464,13 +1464,13 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 		
 		float timeAccumulated = 0.0f;
 		
-		while( m_State == bu.B_ATTACK ){
+		while( m_State == ForceState.B_ATTACK ){
 			if( !IsBossBattleEnd() || ( N5GameMaster.Static.playerScript.GetState() != N5UnitPlayer.PlayerState.IDLE ) ){
 			} else {
 				if( currentSummonTurn > 0 ){
-					SetNextState( N5EnemyForce.bu.B_SUMMON_MOVE );
+					SetNextState( N5EnemyForce.ForceState.B_SUMMON_MOVE );
 				} else {
-					SetNextState( N5EnemyForce.bu.B_BOSS_MOVE );
+					SetNextState( N5EnemyForce.ForceState.B_BOSS_MOVE );
 				}
 			}
 			while ( pauseMove ) {														// 스펠 발동 중, 일시 정지
@@ -1503,7 +1503,7 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 		LsEventListener.Broadcast( "EVENT_ADD_GEM", dataBoss.reward_gem );
 		
 		yield return new WaitForSeconds( 1.5f );
-		SetNextState( N5EnemyForce.bu.BREAK );
+		SetNextState( N5EnemyForce.ForceState.BREAK );
 		NextState();
 		yield return null;
 	}
@@ -1511,7 +1511,7 @@ public class N5EnemyForce : LsState< N5EnemyForce.bu > {
 	/// <summary>
 	/// State ids used with LsState; each one has a _STATE coroutine of the same name in this class.
 	/// </summary>
-	public enum bu {
+	public enum ForceState {
 		SPAWN = 0,
 		ATTACK = 1,
 		MOVE = 2,

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.Analytics;
 using UnityEngine.UI;
 
-public partial class N5GameMaster : LsState<N5GameMaster.cu>
+public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 {
 	private IEnumerator Start()
 	{
@@ -174,7 +174,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
 	void OnApplicationPause(bool pauseStatus) 
 	{
-		if (GetState () == cu.ON_GAME && pauseStatus) {
+		if (GetState () == GameState.ON_GAME && pauseStatus) {
 			if (buttonPause.gameObject.activeSelf && pauseRoot.activeSelf == false && Time.timeScale > 0)
 			{
 				pauseRoot.SetActive (true);		//	just show pause UI
@@ -846,7 +846,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		StopCoroutine ("CoroutineAddHp");
 		StartCoroutine ("CoroutineAddHp", -inDamage);
 
-		if (m_State != cu.END && princessHP == 0)
+		if (m_State != GameState.END && princessHP == 0)
 		{
 			LsEventListener.Broadcast ("EVENT_END_OF_GAME");
 		}

@@ -4,11 +4,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 
-public partial class N5GameMaster : LsState<N5GameMaster.cu>
+public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 {
 	void EVENT_UI_SET_MOBMOVE_TIMER(float inTime, float inDuration)
 	{
-		if (m_State == N5GameMaster.cu.ON_GAME)
+		if (m_State == N5GameMaster.GameState.ON_GAME)
 		{
 			Vector3 temp_timerMark_localPosition = imageTimerMark.transform.localPosition;
 			
@@ -106,7 +106,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 	
 	void EVENT_END_OF_GAME()
 	{
-		SetNextState(N5GameMaster.cu.END);
+		SetNextState(N5GameMaster.GameState.END);
 	}
 	
 	void EVENT_MONSTER_APPROACH_WARNING(bool inEnable)
@@ -162,9 +162,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		canSkillSpearPerWave = true;
 		haveReachedFinalWave = alreadyFinal;
 		if( gameMode == GameMode.NORMAL )
-			SetNextState(N5GameMaster.cu.BREAK);
+			SetNextState(N5GameMaster.GameState.BREAK);
 		else
-			SetNextState(N5GameMaster.cu.BREAK_ONESHOT);
+			SetNextState(N5GameMaster.GameState.BREAK_ONESHOT);
 	}
 	
 	void EVENT_NEXT_STAGE(int inStage)
@@ -188,13 +188,13 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 	void EVENT_START_GAME()
 	{
 		objectSmokeRoot.SetActive(false);
-		SetNextState(N5GameMaster.cu.GOTO_READY);
+		SetNextState(N5GameMaster.GameState.GOTO_READY);
 	}
 
 	void EVENT_GOTO_IDLE()
 	{
 		objectSmokeRoot.SetActive(false);
-		SetNextState(N5GameMaster.cu.GOTO_IDLE);
+		SetNextState(N5GameMaster.GameState.GOTO_IDLE);
 	}
 	
 	void EVENT_ALL_CLEAR()
@@ -223,7 +223,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
 	void EVENT_PLAYER_STATE(N5UnitPlayer.PlayerState inState)
 	{
-		if(m_State != N5GameMaster.cu.ON_GAME)
+		if(m_State != N5GameMaster.GameState.ON_GAME)
 			return;
 		
 		if(inState == N5UnitPlayer.PlayerState.IDLE)
@@ -478,7 +478,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 	public void StartGame()
 	{
 		StopAllCoroutines();
-		SetNextState(N5GameMaster.cu.PREFARE);
+		SetNextState(N5GameMaster.GameState.PREFARE);
 		NextState();
 	}
 	
@@ -508,7 +508,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 			return;
 		}
 		
-		if(m_State != N5GameMaster.cu.ON_GAME)
+		if(m_State != N5GameMaster.GameState.ON_GAME)
 		{
 			return;
 		}
@@ -708,7 +708,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 			LsAdHelper.Static.ShowBanner();
 		}
 		
-		SetNextState(N5GameMaster.cu.GOTO_IDLE);
+		SetNextState(N5GameMaster.GameState.GOTO_IDLE);
 		NextState();
 		
 		yield return null;
@@ -725,7 +725,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 			buttonAppLink.gameObject.SetActive(true);
 		}
 			
-		while(m_State == N5GameMaster.cu.IDLE)
+		while(m_State == N5GameMaster.GameState.IDLE)
 		{
 			if(!buttonContinue.gameObject.activeSelf)
 				buttonContinue.gameObject.SetActive(true);
@@ -792,7 +792,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		// 캐논 대기중인 손잡이 보이기(배치를 POWER 스킬에 의해서만 적용)
 		playerScript.HideCannonDamageDigit(true);
 		
-		Goto(N5GameMaster.cu.IDLE);
+		Goto(N5GameMaster.GameState.IDLE);
 	}
 	
 	IEnumerator GOTO_READY_STATE()
@@ -853,14 +853,14 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		N5Application.Static.saveData.playTime++;
 
 		playerScript.HideCannonDamageDigit(false);
-		Goto(N5GameMaster.cu.READY);
+		Goto(N5GameMaster.GameState.READY);
 	}
 	
 	IEnumerator READY_STATE()
 	{
 		yield return new WaitForSeconds(0.5f);
 		
-		SetNextState(N5GameMaster.cu.ON_GAME);
+		SetNextState(N5GameMaster.GameState.ON_GAME);
 		// 플레이어를 게임 진행에 참여 시킴
 		playerScript.StartGame();
 		

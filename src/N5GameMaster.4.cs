@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.Analytics;
 using UnityEngine.UI;
 
-public partial class N5GameMaster : LsState<N5GameMaster.cu>
+public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 {
 	private IEnumerator BREAK_STATE()
 	{
@@ -125,7 +125,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
         orbit._y = targetY;
         orbit._distance = N5Config.Static.startCameraIdleZoom;
 
-        while (m_State == cu.BREAK)
+        while (m_State == GameState.BREAK)
         {
             yield return null;
         }
@@ -166,9 +166,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
         
         LsEventListener.Broadcast("EVENT_PLAY_SOUND_BGM", SOUND_BGM.BGM_1);
 
-        enemyForce.SetNextState(N5EnemyForce.bu.SPAWN);
+        enemyForce.SetNextState(N5EnemyForce.ForceState.SPAWN);
         playerScript.SetNextState(N5UnitPlayer.PlayerState.IDLE);
-        SetNextState(cu.ON_GAME);
+        SetNextState(GameState.ON_GAME);
 
         NextState();
     }
@@ -190,9 +190,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
         System.GC.Collect();
 
         yield return new WaitForSeconds(0.5f);
-        enemyForce.SetNextState(N5EnemyForce.bu.SPAWN);
+        enemyForce.SetNextState(N5EnemyForce.ForceState.SPAWN);
         playerScript.SetNextState(N5UnitPlayer.PlayerState.IDLE);
-        SetNextState(cu.ON_GAME);
+        SetNextState(GameState.ON_GAME);
 
         NextState();
     }
@@ -368,7 +368,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
 		EVENT_PLAYER_STATE(N5UnitPlayer.PlayerState.IDLE);
 
-		while (m_State == cu.ON_GAME)
+		while (m_State == GameState.ON_GAME)
 		{
 			if (!this.testFxMode)
 				UpdateTouch();
@@ -427,7 +427,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 	    this.imageGameOver.gameObject.SetActive(false);
 
         LsEventListener.Broadcast("EVENT_UI_PRINCESS_ANIMATION", "idle");
-        SetNextState(cu.GOTO_IDLE);
+        SetNextState(GameState.GOTO_IDLE);
         NextState();
 	}
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-public partial class N5GameMaster : LsState<N5GameMaster.cu> {
+public partial class N5GameMaster : LsState<N5GameMaster.GameState> {
 
     // AddDigitEffectNormal - 디지트 이펙트에 좀더 쉽게 접근하기 위한 확장.
     private void AddDigitEffectNormal(Transform inParent, int addAmount, Vector3 offset, string insert = "+") {
@@ -333,7 +333,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
         imageBossAlert.SetNativeSize();
 
         // 인게임 중이면 화면을 보여준다.
-        if (GetState() == cu.ON_GAME) {
+        if (GetState() == GameState.ON_GAME) {
             float zoomOriginal = 0.0f;
             OrbitCamera ocam = Camera.main.GetComponent<OrbitCamera>();
             if (ocam) {
@@ -473,7 +473,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
             !(gameMode == GameMode.CHALLENGE) &&
             N5Application.Static.CanUseManageKnight() &&
             !tipObject.activeSelf &&
-            m_State == cu.ON_GAME &&
+            m_State == GameState.ON_GAME &&
             !spellManager.OnSpell();
     }
 

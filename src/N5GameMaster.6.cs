@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine.UI;
 
-public partial class N5GameMaster : LsState<N5GameMaster.cu>
+public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 {    
     // UI
     public void ON_CLICK_START()
@@ -448,7 +448,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
     public void ON_CLICK_NEXT_WAVE()
     {
         clearRoot.SetActive(false);
-        SetNextState(cu.ON_GAME);
+        SetNextState(GameState.ON_GAME);
     }
 
     public void ON_CLICK_CLEAR_GEM_FREE()

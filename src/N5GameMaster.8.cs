@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Analytics;
 
-public partial class N5GameMaster : LsState<N5GameMaster.cu> {
+public partial class N5GameMaster : LsState<N5GameMaster.GameState> {
     public void ON_CLICK_KNIGHT_GC_CONFIRM() {
         N5SceneManager.Static.UnregisterClose(ON_CLICK_KNIGHT_GC_CONFIRM);
 

@@ -12,9 +12,9 @@ using UnityEngine.SocialPlatforms;
 using UnityEngine.Purchasing;
 
 
-public partial class N5GameMaster : LsState<N5GameMaster.cu>
+public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 {
-    public enum cu
+    public enum GameState
     {
         PREFARE = 0,
         IDLE,

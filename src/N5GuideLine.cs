@@ -4,8 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using PelvovelLibrary;
 
-public class N5GuideLine : LsState<N5GuideLine.fd> {
-    public enum fd { DISABLE, AIMMING,END };
+public class N5GuideLine : LsState<N5GuideLine.GuideState> {
+    public enum GuideState { DISABLE, AIMMING,END };
 
     public Transform transformArrow;
     public GameObject prefabDot;
@@ -62,7 +62,7 @@ public class N5GuideLine : LsState<N5GuideLine.fd> {
     void OnEnable()
     {
         StopAllCoroutines();
-        Goto(N5GuideLine.fd.DISABLE);
+        Goto(N5GuideLine.GuideState.DISABLE);
     }
 
     void Update()
@@ -73,7 +73,7 @@ public class N5GuideLine : LsState<N5GuideLine.fd> {
     public void Aiming()
     {
         startPosition = transformArrow.position;
-        SetNextState(N5GuideLine.fd.AIMMING);
+        SetNextState(N5GuideLine.GuideState.AIMMING);
     }
 
     public void UpdateAimDirection(float inDegree)
@@ -108,7 +108,7 @@ public class N5GuideLine : LsState<N5GuideLine.fd> {
 
         endObject.SetActive(false);
 
-        while(m_State == fd.DISABLE)
+        while(m_State == GuideState.DISABLE)
         {
             yield return null;
         }
@@ -130,7 +130,7 @@ public class N5GuideLine : LsState<N5GuideLine.fd> {
         endObject.SetActive(true);
         float unitRadius = N5Config.Static.unitRadius;
 
-        while (m_State == fd.AIMMING)
+        while (m_State == GuideState.AIMMING)
         {
             RaycastHit raycastHit;
             

@@ -4,9 +4,9 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
-public class N5Lobby : LsState<N5Lobby.fj>
+public class N5Lobby : LsState<N5Lobby.LobbyState>
 {
-    public enum fj
+    public enum LobbyState
     {
         READY,
         END

@@ -66,7 +66,7 @@ public class N5SceneManager : LsState<N5SceneManager.Scene>
 				return;
 			}
 
-			if (N5GameMaster.Static.GetState() == N5GameMaster.cu.ON_GAME)
+			if (N5GameMaster.Static.GetState() == N5GameMaster.GameState.ON_GAME)
 			{
 				if (listCloseFunction.Count > 0)
 				{
@@ -78,7 +78,7 @@ public class N5SceneManager : LsState<N5SceneManager.Scene>
 					N5GameMaster.Static.pauseRoot.SetActive( true );
 				}
             }
-            else if (N5GameMaster.Static.GetState() == N5GameMaster.cu.IDLE)
+            else if (N5GameMaster.Static.GetState() == N5GameMaster.GameState.IDLE)
             {
                 if (listCloseFunction.Count > 0)
                 {
@@ -89,7 +89,7 @@ public class N5SceneManager : LsState<N5SceneManager.Scene>
                     LsEventListener.Broadcast("EVENT_UI_EXIT");
                 }
             }
-            else if (N5GameMaster.Static.GetState() == N5GameMaster.cu.READY)
+            else if (N5GameMaster.Static.GetState() == N5GameMaster.GameState.READY)
             {
                 if (listCloseFunction.Count > 0)
                 {

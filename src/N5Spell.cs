@@ -5,9 +5,9 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary> base spell object </summary>
-public class N5Spell : LsState<N5Spell.fs>
+public class N5Spell : LsState<N5Spell.SpellState>
 {
-    public enum fs
+    public enum SpellState
     {
         READY,
         ACTIVE,
@@ -37,12 +37,12 @@ public class N5Spell : LsState<N5Spell.fs>
         }
 
         StopAllCoroutines();
-        Goto(fs.READY);
+        Goto(SpellState.READY);
     }
 
     public void Cancel()
     {
-        SetNextState(fs.DEACTIVE);
+        SetNextState(SpellState.DEACTIVE);
     }
 
     IEnumerator DEACTIVE_STATE()

@@ -30,7 +30,7 @@ public class N5SpellFireball : N5Spell
 
     IEnumerator READY_STATE()
     {
-        SetNextState(fs.ACTIVE);
+        SetNextState(SpellState.ACTIVE);
         NextState();
         yield return null;
     }
@@ -72,11 +72,11 @@ public class N5SpellFireball : N5Spell
         listMonsterTemp.Clear();
 
         float timeAccum = 0.0f;
-        while( m_State == fs.ACTIVE )
+        while( m_State == SpellState.ACTIVE )
         {
             if (timeAccum > duration)
             {
-                SetNextState(fs.END);
+                SetNextState(SpellState.END);
                 break;
             }
             timeAccum += Time.deltaTime;
@@ -92,7 +92,7 @@ public class N5SpellFireball : N5Spell
 
     IEnumerator END_STATE()
     {
-        Goto(fs.DEACTIVE);
+        Goto(SpellState.DEACTIVE);
         yield return null;
     }
 }

@@ -19,7 +19,7 @@ public class N5SpellHeal : N5Spell
     
     IEnumerator READY_STATE()
     {
-        SetNextState(fs.ACTIVE);
+        SetNextState(SpellState.ACTIVE);
         NextState();
         yield return null;
     }
@@ -37,13 +37,13 @@ public class N5SpellHeal : N5Spell
 
         LsEventListener.Broadcast("EVENT_RECOVER_HP");
 
-        SetNextState(fs.END);
+        SetNextState(SpellState.END);
         NextState();
     }
 
     IEnumerator END_STATE()
     {
-        Goto(fs.DEACTIVE);
+        Goto(SpellState.DEACTIVE);
         LsEventListener.Broadcast("EVENT_SPELL_END", Type.HEAL);
         yield return null;
     }

@@ -32,7 +32,7 @@ public class N5SpellSpearTrap : N5Spell {
 	}
 
 	IEnumerator READY_STATE() {
-		SetNextState(fs.ACTIVE);
+		SetNextState(SpellState.ACTIVE);
 		NextState();
 		yield return null;
 	}
@@ -75,11 +75,11 @@ public class N5SpellSpearTrap : N5Spell {
 		orbitCamera.enabled = true;
 		Camera.main.cullingMask |= 1 << LayerMask.NameToLayer("level");
 
-		SetNextState(fs.END);
+		SetNextState(SpellState.END);
 		NextState();
 	}
 	IEnumerator END_STATE() {
-		Goto(fs.DEACTIVE);
+		Goto(SpellState.DEACTIVE);
 		yield return null;
 	}
 }

@@ -12,7 +12,7 @@ public class N5SpellThunder : N5Spell {
 		enemyForece = GetComponent<N5EnemyForce>();
 	}
 	IEnumerator READY_STATE() {
-		Goto(fs.ACTIVE);
+		Goto(SpellState.ACTIVE);
 		yield return null;
 	}
 	IEnumerator ACTIVE_STATE() {
@@ -73,10 +73,10 @@ public class N5SpellThunder : N5Spell {
 
 		// Wait for end
 		float timeAccum = 0;
-		while(m_State == fs.ACTIVE) {
+		while(m_State == SpellState.ACTIVE) {
 			// Check Time Finish
 			if(timeAccum > duration) {
-				SetNextState(fs.END);
+				SetNextState(SpellState.END);
 				break;
 			}
 			timeAccum += Time.deltaTime;
@@ -88,7 +88,7 @@ public class N5SpellThunder : N5Spell {
 		NextState();
 	}
 	IEnumerator END_STATE() {
-		Goto(fs.DEACTIVE);
+		Goto(SpellState.DEACTIVE);
 		yield return null;
 	}
 }

@@ -33,14 +33,14 @@ public class N5UnitCannon : N5UnitCannonBase
 		}
 		if (inState == N5UnitPlayer.PlayerState.ATTACK)
 		{
-			SetNextState(N5UnitCannonBase.hn.SEARCH);
+			SetNextState(N5UnitCannonBase.CannonState.SEARCH);
 			N5Inven.Cannon cannon = N5Inven.Static.GetCannonFromSlot(cannonSlot);
 			this.listCannonBallCopy = (cannon != null) ? new List<N5Inven.CannonBall>(cannon.GetBallList()) : new List<N5Inven.CannonBall>();
 			this.activeCannon = true;
 		}
 		if (inState == N5UnitPlayer.PlayerState.STAGE_END)
 		{
-			SetNextState(N5UnitCannonBase.hn.IDLE);
+			SetNextState(N5UnitCannonBase.CannonState.IDLE);
 			this.activeCannon = false;
 			N5Inven.Cannon cannonFromSlot = N5Inven.Static.GetCannonFromSlot(cannonSlot);
 			if (cannonFromSlot != null)
@@ -55,23 +55,23 @@ public class N5UnitCannon : N5UnitCannonBase
 		yield return new WaitForSeconds(this.attackSpeed);
 		if (N5Inven.Static.GetCannonFromSlot(this.cannonSlot) == null)
 		{
-			this.SetNextState(N5UnitCannonBase.hn.IDLE);
+			this.SetNextState(N5UnitCannonBase.CannonState.IDLE);
 			this.NextState();
 		}
 		else
 		{
 			if (this.listCannonBallCopy.Count < 1)
 			{
-				this.SetNextState(N5UnitCannonBase.hn.IDLE);
+				this.SetNextState(N5UnitCannonBase.CannonState.IDLE);
 				this.NextState();
 				yield break;
 			}
 			this.WriteCannonDigit(this.listCannonBallCopy);
-			while (this.m_State == N5UnitCannonBase.hn.FIRE)
+			while (this.m_State == N5UnitCannonBase.CannonState.FIRE)
 			{
 				if (this.IsDeadBlock())
 				{
-					this.SetNextState(N5UnitCannonBase.hn.SEARCH);
+					this.SetNextState(N5UnitCannonBase.CannonState.SEARCH);
 					break;
 				}
 				Vector3 vector = this.targetBlock.transform.position - base.transform.position;
@@ -102,7 +102,7 @@ public class N5UnitCannon : N5UnitCannonBase
 				}
 				else
 				{
-					this.SetNextState(N5UnitCannonBase.hn.IDLE);
+					this.SetNextState(N5UnitCannonBase.CannonState.IDLE);
 				}
 				yield return null;
 			}
@@ -163,11 +163,11 @@ public class N5UnitCannon : N5UnitCannonBase
 		}
 		if (this.targetBlock && this.activeCannon)
 		{
-			this.SetNextState(N5UnitCannonBase.hn.LOOKAT);
+			this.SetNextState(N5UnitCannonBase.CannonState.LOOKAT);
 		}
 		else
 		{
-			this.SetNextState(N5UnitCannonBase.hn.IDLE);
+			this.SetNextState(N5UnitCannonBase.CannonState.IDLE);
 		}
 		this.NextState();
 		yield return null;

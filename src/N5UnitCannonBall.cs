@@ -1,9 +1,9 @@
 using System.Collections;
 using UnityEngine;
 
-public class N5UnitCannonBall : N5Unit<N5UnitCannonBall.hi>
+public class N5UnitCannonBall : N5Unit<N5UnitCannonBall.BallState>
 {
-	public enum hi
+	public enum BallState
 	{
 		IDLE,
 		FLY,
@@ -33,13 +33,13 @@ public class N5UnitCannonBall : N5Unit<N5UnitCannonBall.hi>
 	protected void OnEnable()
 	{
 		base.StopAllCoroutines();
-		this.SetNextState(N5UnitCannonBall.hi.IDLE);
+		this.SetNextState(N5UnitCannonBall.BallState.IDLE);
 		this.NextState();
 	}
 
 	private void OnTriggerEnter(Collider other)
 	{
-		if (this.GetState() != N5UnitCannonBall.hi.FLY)
+		if (this.GetState() != N5UnitCannonBall.BallState.FLY)
 		{
 			return;
 		}
@@ -49,7 +49,7 @@ public class N5UnitCannonBall : N5Unit<N5UnitCannonBall.hi>
 			component.Damage(this.attackDamage, N5UnitBlock.DamagedBy.NORMAL);
 			component.DisplayDamageDigit(this.attackDamage, 0.5f);
 		}
-		this.SetNextState(N5UnitCannonBall.hi.EXPLODE);
+		this.SetNextState(N5UnitCannonBall.BallState.EXPLODE);
 	}
 
 	public void Fire(N5UnitBlock inTargetBlock, float inFireAngle, int inDamage)
@@ -57,12 +57,12 @@ public class N5UnitCannonBall : N5Unit<N5UnitCannonBall.hi>
 		this.attackDamage = inDamage;
 		this.targetBlock = inTargetBlock;
 		this.fireAngle = inFireAngle;
-		this.SetNextState(N5UnitCannonBall.hi.FLY);
+		this.SetNextState(N5UnitCannonBall.BallState.FLY);
 	}
 
 	protected IEnumerator IDLE_STATE()
 	{
-		while (this.m_State == N5UnitCannonBall.hi.IDLE)
+		while (this.m_State == N5UnitCannonBall.BallState.IDLE)
 		{
 			yield return null;
 		}
@@ -80,12 +80,12 @@ public class N5UnitCannonBall : N5Unit<N5UnitCannonBall.hi>
 		this.rigidCache.maxAngularVelocity = 15f;
 		this.rigidCache.angularVelocity = normalized * 15f;
 		float deltaTime = 0f;
-		while (this.m_State == N5UnitCannonBall.hi.FLY)
+		while (this.m_State == N5UnitCannonBall.BallState.FLY)
 		{
 			deltaTime += Time.deltaTime;
 			if (deltaTime > 5f)
 			{
-				this.SetNextState(N5UnitCannonBall.hi.DEATH);
+				this.SetNextState(N5UnitCannonBall.BallState.DEATH);
 			}
 			yield return null;
 		}
@@ -96,7 +96,7 @@ public class N5UnitCannonBall : N5Unit<N5UnitCannonBall.hi>
 	protected IEnumerator EXPLODE_STATE()
 	{
 		N5FxControl.PlayOnce("CFXM_Explosion_Cannon", this.transformCache.position, 0.5f);
-		this.SetNextState(N5UnitCannonBall.hi.DEATH);
+		this.SetNextState(N5UnitCannonBall.BallState.DEATH);
 		this.NextState();
 		yield return null;
 		yield break;

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class N5UnitCannonBase : N5Unit<N5UnitCannonBase.hn>
+public class N5UnitCannonBase : N5Unit<N5UnitCannonBase.CannonState>
 {
-	public enum hn
+	public enum CannonState
 	{
 		IDLE,
 		SEARCH,
@@ -53,7 +53,7 @@ public class N5UnitCannonBase : N5Unit<N5UnitCannonBase.hn>
 	protected void OnEnable()
 	{
 		base.StopAllCoroutines();
-		this.SetNextState(N5UnitCannonBase.hn.IDLE);
+		this.SetNextState(N5UnitCannonBase.CannonState.IDLE);
 		this.NextState();
 		N5Inven.Cannon cannonFromSlot = N5Inven.Static.GetCannonFromSlot(this.cannonSlot);
 		if (cannonFromSlot != null)
@@ -74,7 +74,7 @@ public class N5UnitCannonBase : N5Unit<N5UnitCannonBase.hn>
 
 	protected System.Collections.IEnumerator IDLE_STATE()
 	{
-		while (this.m_State == N5UnitCannonBase.hn.IDLE)
+		while (this.m_State == N5UnitCannonBase.CannonState.IDLE)
 		{
 			Quaternion to = Quaternion.LookRotation(Vector3.forward.normalized, Vector3.up);
 			base.transform.rotation = Quaternion.Slerp(base.transform.rotation, to, Time.deltaTime * 5f);
@@ -91,7 +91,7 @@ public class N5UnitCannonBase : N5Unit<N5UnitCannonBase.hn>
 
 	protected IEnumerator LOOKAT_STATE()
 	{
-		while (this.m_State == N5UnitCannonBase.hn.LOOKAT)
+		while (this.m_State == N5UnitCannonBase.CannonState.LOOKAT)
 		{
 			Vector3 vector = this.targetBlock.transform.position - base.transform.position;
 			vector.y = 0f;
@@ -99,7 +99,7 @@ public class N5UnitCannonBase : N5Unit<N5UnitCannonBase.hn>
 			base.transform.rotation = Quaternion.Slerp(base.transform.rotation, quaternion, Time.deltaTime * 5f);
 			if (quaternion == base.transform.rotation)
 			{
-				this.SetNextState(N5UnitCannonBase.hn.FIRE);
+				this.SetNextState(N5UnitCannonBase.CannonState.FIRE);
 				break;
 			}
 			yield return null;

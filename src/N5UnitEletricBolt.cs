@@ -1,9 +1,9 @@
 using System.Collections;
 using UnityEngine;
 
-public class N5UnitEletricBolt : N5Unit<N5UnitEletricBolt.hr>
+public class N5UnitEletricBolt : N5Unit<N5UnitEletricBolt.BoltState>
 {
-	public enum hr
+	public enum BoltState
 	{
 		IDLE,
 		ACTIVE,
@@ -15,7 +15,7 @@ public class N5UnitEletricBolt : N5Unit<N5UnitEletricBolt.hr>
 	public void Play()
 	{
 		base.gameObject.SetActive(true);
-		this.SetNextState(N5UnitEletricBolt.hr.ACTIVE);
+		this.SetNextState(N5UnitEletricBolt.BoltState.ACTIVE);
 		this.NextState();
 	}
 

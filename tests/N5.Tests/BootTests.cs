@@ -9,7 +9,7 @@ public class BootTests : GameTest
         Boot("S1_Load", 12f);
         Assert.Empty(Host.Exceptions);
         Assert.Equal("S2_Play", Host.CurrentScene);
-        Assert.Equal(N5GameMaster.cu.IDLE, N5GameMaster.Static.GetState());
+        Assert.Equal(N5GameMaster.GameState.IDLE, N5GameMaster.Static.GetState());
         Assert.Equal(SystemLanguage.Chinese, N5Data.Static.languageSelected);
         Assert.Single(GameObject.FindObjectsOfType(typeof(N5Application)));
         // A second starter (S1_Load again) keeps the one "01.Global".

@@ -11,7 +11,7 @@ public class ChallengeAndSaveTests : GameTest
     private GameSaveData Save { get { return N5Application.Static.saveData; } }
 
     // Runs frames until the game master is in that state (at most the given seconds).
-    private void RunUntil(N5GameMaster.cu state, float seconds)
+    private void RunUntil(N5GameMaster.GameState state, float seconds)
     {
         for (float t = 0f; t < seconds && GM.GetState() != state; t += 5f)
             Run("wait 5");
@@ -38,7 +38,7 @@ public class ChallengeAndSaveTests : GameTest
     {
         Boot("S1_Load", 12f);
         Run("click N5GameMaster.ON_CLICK_CONTINUE", "wait 15");
-        Assert.Equal(N5GameMaster.cu.ON_GAME, GM.GetState());
+        Assert.Equal(N5GameMaster.GameState.ON_GAME, GM.GetState());
 
         Run("key Escape");
         Assert.True(GM.pauseRoot.activeSelf);
@@ -55,7 +55,7 @@ public class ChallengeAndSaveTests : GameTest
         Assert.True(GM.pauseRoot.activeSelf);
         Run("click N5UIPopupPause.ON_CLICK_CONTINUE", "wait 1");
         Assert.False(GM.pauseRoot.activeSelf);
-        Assert.Equal(N5GameMaster.cu.ON_GAME, GM.GetState());
+        Assert.Equal(N5GameMaster.GameState.ON_GAME, GM.GetState());
 
         // The pause button saves the wave; exit plays the interstitial, then goes to the title.
         N5Inven.Static.waveRecent = 9;
@@ -64,7 +64,7 @@ public class ChallengeAndSaveTests : GameTest
         Run("click N5UIPopupPause.ON_CLICK_EXIT", "wait 5");
         Assert.False(GM.pauseRoot.activeSelf);
         Assert.Equal(1f, Time.timeScale);
-        Assert.Equal(N5GameMaster.cu.IDLE, GM.GetState());
+        Assert.Equal(N5GameMaster.GameState.IDLE, GM.GetState());
         Assert.True(GM.startRoot.activeSelf);
 
         // At the title Escape closes the challenge panel before anything else.
@@ -89,14 +89,14 @@ public class ChallengeAndSaveTests : GameTest
         Assert.Equal(GameMode.CHALLENGE, N5GameMaster.gameMode);
         Assert.False(GM.rootChallenge.activeSelf);
         Assert.True(GM.rootWaveQuick.activeSelf);
-        Assert.Equal(N5GameMaster.cu.ON_GAME, GM.GetState());
+        Assert.Equal(N5GameMaster.GameState.ON_GAME, GM.GetState());
         Assert.Equal(1, TryNumber());
         // The quick table: Data/stage's stages from 181 on that are a multiple of 3 (183 to 219)
         // or hold a boss (200) are its one wave of 14 stages.
         Assert.Equal(14, N5Data.Static.GetWaveLength(1));
 
         // Nobody shoots: a row comes in each turn, one stage further, until the princess falls.
-        RunUntil(N5GameMaster.cu.IDLE, 900f);
+        RunUntil(N5GameMaster.GameState.IDLE, 900f);
         Assert.Empty(Host.Exceptions);
         int record = N5Inven.Static.challengeRecent1;
         Assert.InRange(record, 4, 14);
@@ -125,7 +125,7 @@ public class ChallengeAndSaveTests : GameTest
         Assert.Equal("3", Saved("_HAVE_GEM"));
         Assert.Equal(2, TryNumber());
         Assert.False(GM.rootChallengeCost.activeSelf);
-        Assert.Equal(N5GameMaster.cu.ON_GAME, GM.GetState());
+        Assert.Equal(N5GameMaster.GameState.ON_GAME, GM.GetState());
 
         // The record survives a restart.
         Run("quit");
@@ -201,7 +201,7 @@ public class ChallengeAndSaveTests : GameTest
         Assert.Equal(N5Config.Static.spellCostGemMetho, N5Inven.Static.haveGem);
         Run("click N5GameMaster.ON_CLICK_Skill1");
         Assert.False(GM.rootGuideSkillMetho.activeSelf);
-        RunUntil(N5GameMaster.cu.IDLE, 300f);
+        RunUntil(N5GameMaster.GameState.IDLE, 300f);
 
         // The next run of the start: no shoot tip, no spear guide again.
         Run("quit");
@@ -233,7 +233,7 @@ public class ChallengeAndSaveTests : GameTest
         for (int i = 0; i < 8 && (N5Inven.Static.princessExp == 0 || N5Inven.Static.haveGold <= 700); i++)
             Run("drag 360 500 300 700", "wait 12");
         Run("click N5GameMaster.ON_CLICK_PAUSE", "click N5UIPopupPause.ON_CLICK_EXIT", "wait 5");
-        Assert.Equal(N5GameMaster.cu.IDLE, GM.GetState());
+        Assert.Equal(N5GameMaster.GameState.IDLE, GM.GetState());
 
         long gold = N5Inven.Static.haveGold, exp = N5Inven.Static.princessExp;
         int gems = N5Inven.Static.haveGem;
@@ -269,7 +269,7 @@ public class ChallengeAndSaveTests : GameTest
         Assert.Equal(N5Config.Static.quickModeMaxKnight5, GM.quickModeMaxKnight);
         Assert.Equal(1, TryNumber());
         Run("wait 12", "click N5GameMaster.ON_CLICK_PAUSE", "click N5UIPopupPause.ON_CLICK_EXIT", "wait 5");
-        Assert.Equal(N5GameMaster.cu.IDLE, GM.GetState());
+        Assert.Equal(N5GameMaster.GameState.IDLE, GM.GetState());
 
         // Within the period each paid try costs 2 gems more, up to 10.
         N5Config.Static.quickModeFreeChallengeResetPeriodSecond = 86400;
@@ -338,7 +338,7 @@ public class ChallengeAndSaveTests : GameTest
         Run("click N5GameMaster.ON_CLICK_CONTINUE_CHALLENGE", "click N5GameMaster.ON_CLICK_CONTINUE_QUICK 1", "wait 1");
         Assert.Equal(GameMode.NORMAL, N5GameMaster.gameMode);
         Assert.Equal(-1, TryNumber());
-        Assert.Equal(N5GameMaster.cu.IDLE, GM.GetState());
+        Assert.Equal(N5GameMaster.GameState.IDLE, GM.GetState());
     }
 
     [Fact]
@@ -347,11 +347,11 @@ public class ChallengeAndSaveTests : GameTest
         BootAtLevel(20);
         Run("click N5GameMaster.ON_CLICK_CONTINUE_CHALLENGE", "click N5GameMaster.ON_CLICK_CONTINUE_QUICK 0", "wait 12",
             "click N5GameMaster.ON_CLICK_PAUSE", "click N5UIPopupPause.ON_CLICK_EXIT", "wait 5");
-        Assert.Equal(N5GameMaster.cu.IDLE, GM.GetState());
+        Assert.Equal(N5GameMaster.GameState.IDLE, GM.GetState());
         Assert.True(GM.rootWaveQuick.activeSelf);
 
         Run("click N5GameMaster.ON_CLICK_START", "wait 12");
-        Assert.Equal(N5GameMaster.cu.ON_GAME, GM.GetState());
+        Assert.Equal(N5GameMaster.GameState.ON_GAME, GM.GetState());
         Assert.Equal(GameMode.NORMAL, N5GameMaster.gameMode);
         Assert.True(GM.rootWaveNormal.activeSelf);
         Assert.False(GM.rootWaveQuick.activeSelf);

@@ -33,7 +33,7 @@ public class KnightPanelTests : GameTest
     private void OpenPanel()
     {
         N5Application.Static.saveData.guideUseKnightManageDisplay = 1;
-        if (gm.GetState() != N5GameMaster.cu.ON_GAME)
+        if (gm.GetState() != N5GameMaster.GameState.ON_GAME)
             Run("click N5GameMaster.ON_CLICK_CONTINUE");
         PressWhenReady("buttonKnightManage");
         Run("wait 3");
@@ -137,9 +137,9 @@ public class KnightPanelTests : GameTest
             Run("drag 360 500 300 700");
             for (int i = 0; i < 600 && !shot; i++)
             {
-                N5UnitCannonBase.hn state = placed.GetState();
+                N5UnitCannonBase.CannonState state = placed.GetState();
                 Host.Frame();
-                if (state != N5UnitCannonBase.hn.LOOKAT && placed.GetState() == N5UnitCannonBase.hn.LOOKAT)
+                if (state != N5UnitCannonBase.CannonState.LOOKAT && placed.GetState() == N5UnitCannonBase.CannonState.LOOKAT)
                     seen = Blocks();
                 shot = Live<N5UnitCannonBall>();
             }
@@ -151,7 +151,7 @@ public class KnightPanelTests : GameTest
         Vector3 aim = target.transform.position - placed.transform.position;
         Assert.True(Vector3.Dot(placed.transform.forward, new Vector3(aim.x, 0f, aim.z).normalized) > 0.99f);
         int hp = target.GetHealth();
-        for (int i = 0; i < 600 && shot.GetState() == N5UnitCannonBall.hi.FLY; i++)
+        for (int i = 0; i < 600 && shot.GetState() == N5UnitCannonBall.BallState.FLY; i++)
         {
             hp = target.GetHealth();
             Host.Frame();

@@ -20,11 +20,11 @@ public class NormalGameTests : GameTest
     void StartNormalGame(Action atTitle = null)
     {
         Boot("S1_Load", 12f);
-        Assert.Equal(N5GameMaster.cu.IDLE, Master.GetState());
+        Assert.Equal(N5GameMaster.GameState.IDLE, Master.GetState());
         if (atTitle != null)
             atTitle();
         Run("click N5GameMaster.ON_CLICK_CONTINUE");
-        Assert.True(RunUntil(() => Enemy.GetState() == N5EnemyForce.bu.ATTACK && Player.GetState() == N5UnitPlayer.PlayerState.IDLE, 30f));
+        Assert.True(RunUntil(() => Enemy.GetState() == N5EnemyForce.ForceState.ATTACK && Player.GetState() == N5UnitPlayer.PlayerState.IDLE, 30f));
     }
 
     /// <summary>A strong save: level 40 (HP 50, eight active knights) with six more knights of power 5 and 6.</summary>
@@ -85,7 +85,7 @@ public class NormalGameTests : GameTest
     public void ContinueSpawnsTheFirstStagesRowsFromTheTable()
     {
         StartNormalGame();
-        Assert.Equal(N5GameMaster.cu.ON_GAME, Master.GetState());
+        Assert.Equal(N5GameMaster.GameState.ON_GAME, Master.GetState());
 
         // Formation 2: stage 2 spawns in row 0 and stage 1 in row 1, nearer the castle, and the first
         // move takes them a row on; normal_hp 0 gives HP = stage.
@@ -145,7 +145,7 @@ public class NormalGameTests : GameTest
         // The knights are back: the enemy turn follows and the next stage's row comes in.
         Assert.True(RunUntil(() => Master.textLine.text == "3", 10f));
 
-        Assert.True(RunUntil(() => Enemy.GetState() == N5EnemyForce.bu.ATTACK, 10f));
+        Assert.True(RunUntil(() => Enemy.GetState() == N5EnemyForce.ForceState.ATTACK, 10f));
         Run("drag 360 500 380 700");
         Assert.True(RunUntil(() => Player.GetState() == N5UnitPlayer.PlayerState.WAIT, 2f));
         Run("drag 360 700 360 450 0.2");
@@ -192,10 +192,10 @@ public class NormalGameTests : GameTest
         {
             List<N5UnitBlock> now = Blocks();
             // Only bombs killed while the rows stand still (not moved in the quarter second).
-            if (Enemy.GetState() != N5EnemyForce.bu.ATTACK)
+            if (Enemy.GetState() != N5EnemyForce.ForceState.ATTACK)
                 pending.Clear();
             foreach (KeyValuePair<N5UnitBlock, Dictionary<N5UnitBlock, int>> bomb in around)
-                if (!now.Contains(bomb.Key) && bomb.Key.tileZ < 9 && bomb.Value.Count > 0 && Enemy.GetState() == N5EnemyForce.bu.ATTACK)
+                if (!now.Contains(bomb.Key) && bomb.Key.tileZ < 9 && bomb.Value.Count > 0 && Enemy.GetState() == N5EnemyForce.ForceState.ATTACK)
                     pending.Add(new KeyValuePair<int, Dictionary<N5UnitBlock, int>>(Host.FrameCount + 30, bomb.Value));
             foreach (KeyValuePair<int, Dictionary<N5UnitBlock, int>> due in pending.FindAll(p => p.Key <= Host.FrameCount))
             {
@@ -257,8 +257,8 @@ public class NormalGameTests : GameTest
     {
         StartNormalGame(StrongPrincess);
         Assert.Equal("50", Master.textPricessHP.text);
-        ShootUntil(() => Master.GetState() == N5GameMaster.cu.BREAK);
-        Assert.True(RunUntil(() => Master.GetState() == N5GameMaster.cu.BREAK, 30f));
+        ShootUntil(() => Master.GetState() == N5GameMaster.GameState.BREAK);
+        Assert.True(RunUntil(() => Master.GetState() == N5GameMaster.GameState.BREAK, 30f));
         Assert.True(RunUntil(() => Master.clearRoot.activeSelf, 5f));
         Assert.Equal(1, N5Application.Static.saveData.maxWave);
         Assert.Equal(2, N5Inven.Static.waveRecent);
@@ -269,14 +269,14 @@ public class NormalGameTests : GameTest
         Assert.Equal(gems + N5Config.Static.storeGemNumberProductFree, N5Inven.Static.haveGem);
 
         Run("click N5GameMaster.ON_CLICK_NEXT_WAVE");
-        Assert.True(RunUntil(() => Enemy.GetState() == N5EnemyForce.bu.ATTACK, 30f));
+        Assert.True(RunUntil(() => Enemy.GetState() == N5EnemyForce.ForceState.ATTACK, 30f));
         Assert.Equal("2", Master.textWave.text);
         Assert.Contains(Blocks(), b => b.typeMob == N5UnitBlock.Type.NORMAL && Hp(b) == 12);
 
         // Data/boss has a row for wave 2: once its stages are cleared the boss comes (HP 30, row 3)
         // and summons ENEMY_01 with HP from 2 to 5.
-        ShootUntil(() => Enemy.GetState() >= N5EnemyForce.bu.B_SPAWN || Master.GetState() != N5GameMaster.cu.ON_GAME);
-        Assert.True(RunUntil(() => Blocks().Exists(b => b.typeMob == N5UnitBlock.Type.BOSS) && Enemy.GetState() >= N5EnemyForce.bu.B_SPAWN, 5f),
+        ShootUntil(() => Enemy.GetState() >= N5EnemyForce.ForceState.B_SPAWN || Master.GetState() != N5GameMaster.GameState.ON_GAME);
+        Assert.True(RunUntil(() => Blocks().Exists(b => b.typeMob == N5UnitBlock.Type.BOSS) && Enemy.GetState() >= N5EnemyForce.ForceState.B_SPAWN, 5f),
             Enemy.GetState() + " " + Master.GetState() + " " + Master.textLine.text + " " + Master.textPricessHP.text);
         N5UnitBlock boss = Blocks().Find(b => b.typeMob == N5UnitBlock.Type.BOSS);
         Assert.Equal(3, boss.tileZ);
@@ -291,7 +291,7 @@ public class NormalGameTests : GameTest
 
         // The boss's reward_gem (5) flies up from the gem count as +5.
         gems = N5Inven.Static.haveGem;
-        ShootUntil(() => Enemy.GetState() == N5EnemyForce.bu.B_END || Master.GetState() != N5GameMaster.cu.ON_GAME);
+        ShootUntil(() => Enemy.GetState() == N5EnemyForce.ForceState.B_END || Master.GetState() != N5GameMaster.GameState.ON_GAME);
         Text flying = null;
         Assert.True(RunUntil(() => (flying = Master.textHaveGemInGame.GetComponentInChildren<N5UIDigitEffect>()?.textDigit) != null, 10f));
         Assert.Equal("+5", flying.text);
@@ -320,13 +320,13 @@ public class NormalGameTests : GameTest
     public void HpZeroEndsTheGameShowsTheResultAndKeepsTheBestWave()
     {
         StartNormalGame(() => N5Application.Static.saveData.maxWave = 4);
-        Assert.True(RunUntil(() => Master.GetState() == N5GameMaster.cu.END, 900f));
+        Assert.True(RunUntil(() => Master.GetState() == N5GameMaster.GameState.END, 900f));
         Assert.Equal("0", Master.textPricessHP.text);
-        Assert.Equal(N5EnemyForce.bu.END, Enemy.GetState());
+        Assert.Equal(N5EnemyForce.ForceState.END, Enemy.GetState());
         Assert.True(RunUntil(() => Master.resultRoot.activeSelf, 6f));
         Assert.Equal("1", Master.textResultStageNo.text);
         Assert.Equal("4", Master.textResultStageNoBest.text);
-        Assert.True(RunUntil(() => Master.GetState() == N5GameMaster.cu.IDLE, 10f));
+        Assert.True(RunUntil(() => Master.GetState() == N5GameMaster.GameState.IDLE, 10f));
         Assert.Empty(Host.Exceptions);
 
         Run("quit");
@@ -410,7 +410,7 @@ public class NormalGameTests : GameTest
         };
         for (; shot < 20 && !(clone && jump && transfer && critical != null); shot++)
         {
-            RunUntil(() => Blocks().Count > 0 && Enemy.GetState() == N5EnemyForce.bu.ATTACK, 10f);
+            RunUntil(() => Blocks().Count > 0 && Enemy.GetState() == N5EnemyForce.ForceState.ATTACK, 10f);
             ShootAt(Blocks().Find(b => b.tileZ == Blocks().ConvertAll(x => x.tileZ).Max()), watch);
         }
         // BUFF_FORTRESS: 20043 joins the power of the three weakest normal knights to its own, plus

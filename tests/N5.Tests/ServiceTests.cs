@@ -26,7 +26,7 @@ public class ServiceTests : GameTest
     {
         for (int shot = 0; shot < 150 && !Gm.resultRoot.activeSelf; shot++)
         {
-            if (Gm.GetState() == N5GameMaster.cu.BREAK)
+            if (Gm.GetState() == N5GameMaster.GameState.BREAK)
                 Run("click N5GameMaster.ON_CLICK_NEXT_WAVE", "wait 8");
             Run("drag 360 500 " + (200 + shot * 37 % 320) + " 700", "wait 4");
         }
@@ -106,7 +106,7 @@ public class ServiceTests : GameTest
         Assert.True(dialog.buttonPlayWithAd.interactable);
         Assert.EndsWith(":21", dialog.textPlayWithAd.text);
         Run("click N5UIDialogPlay.ON_CLICK_START_WITH_AD", "wait 12");
-        Assert.Equal(N5GameMaster.cu.ON_GAME, Gm.GetState());
+        Assert.Equal(N5GameMaster.GameState.ON_GAME, Gm.GetState());
         Assert.Equal("21", Gm.textWave.text);
 
         int tips = N5Application.Static.saveData.tipSkillDisplay1;
@@ -133,26 +133,26 @@ public class ServiceTests : GameTest
         N5UIDialogPlay.oncePlayed = false;
         Boot("S1_Load", 12f);
         Run("click N5GameMaster.ON_CLICK_START", "wait 12");
-        Assert.Equal(N5GameMaster.cu.ON_GAME, Gm.GetState());
+        Assert.Equal(N5GameMaster.GameState.ON_GAME, Gm.GetState());
 
         Run("click N5GameMaster.ON_CLICK_PAUSE", "wait 1");
         Assert.True(Gm.pauseRoot.activeSelf);
         Run("click N5UIPopupPause.ON_CLICK_EXIT", "wait 3");
         Assert.False(Gm.pauseRoot.activeSelf);
-        Assert.Equal(N5GameMaster.cu.IDLE, Gm.GetState());
+        Assert.Equal(N5GameMaster.GameState.IDLE, Gm.GetState());
 
         string said = Said("click N5GameMaster.ON_CLICK_START", "wait 1");
         Assert.Contains("ShowInterstitialVideo", said);
         Run("wait 12");
-        Assert.Equal(N5GameMaster.cu.ON_GAME, Gm.GetState());
+        Assert.Equal(N5GameMaster.GameState.ON_GAME, Gm.GetState());
 
         PlayUntilGameOver();
         Run("wait 1");
-        Assert.Equal(N5GameMaster.cu.IDLE, Gm.GetState());
+        Assert.Equal(N5GameMaster.GameState.IDLE, Gm.GetState());
         Run("click N5GameMaster.ON_CLICK_EXIT", "wait 1");
         Assert.False(Gm.resultRoot.activeSelf);
         Assert.True(Gm.startRoot.activeSelf);
-        Assert.Equal(N5GameMaster.cu.IDLE, Gm.GetState());
+        Assert.Equal(N5GameMaster.GameState.IDLE, Gm.GetState());
         Assert.Empty(Host.Exceptions);
     }
 
@@ -166,7 +166,7 @@ public class ServiceTests : GameTest
         Run("click N5GameMaster.ON_CLICK_CONTINUE", "wait 12");
         // Wave 3 ends as when its last row falls (how soon that happens is the random enemies' part):
         // the best wave, 2 waves done, goes to the leaderboard.
-        Gm.SetNextState(N5GameMaster.cu.BREAK);
+        Gm.SetNextState(N5GameMaster.GameState.BREAK);
         Assert.Contains("ReportScore Success.. - 2", Said("wait 3"));
         Assert.Equal(2, N5Application.Static.saveData.maxWave);
         IAchievement[] achievements = null;
