@@ -54,17 +54,17 @@ public class LsObjectPool : MonoBehaviour
         {
             foreach (List<GameObject> listObject in dicObject.Values)
             {
-                foreach (GameObject gameObject in listObject)
+                foreach (GameObject pooledObject in listObject)
                 {
-                    LsObjectLastAccessTime accessTime = gameObject.GetComponent<LsObjectLastAccessTime>();
+                    LsObjectLastAccessTime accessTime = pooledObject.GetComponent<LsObjectLastAccessTime>();
                     // Destroys a free instance that has been idle for more than 180 real seconds,
                     // but never the last one in its list. The break leaves the inner loop right
                     // after the list changes, because continuing the foreach after Remove would
                     // throw. As a result, at most one instance per type is destroyed each second.
-                    if (accessTime && gameObject.activeSelf == false && listObject.Count > 1 && Time.realtimeSinceStartup - accessTime.lastAccessTime > 180)
+                    if (accessTime && pooledObject.activeSelf == false && listObject.Count > 1 && Time.realtimeSinceStartup - accessTime.lastAccessTime > 180)
                     {
-                        listObject.Remove(gameObject);
-                        GameObject.Destroy(gameObject);
+                        listObject.Remove(pooledObject);
+                        GameObject.Destroy(pooledObject);
                         break;
                     }
                 }
@@ -78,11 +78,11 @@ public class LsObjectPool : MonoBehaviour
     {
         List<string> listPrefabName = new List<string>();
         GameObject[] arrayPrefab = Resources.LoadAll<GameObject>(prefabPath);
-        foreach (GameObject prefab2 in arrayPrefab)
+        foreach (GameObject prefab in arrayPrefab)
         {
             // Uses Dictionary.Add, so two prefabs with the same name throw.
-            dicPrefab.Add(prefab2.name, prefab2);
-            listPrefabName.Add(prefab2.name);
+            dicPrefab.Add(prefab.name, prefab);
+            listPrefabName.Add(prefab.name);
         }
 
         foreach (string prefabName in listPrefabName)
@@ -141,9 +141,9 @@ public class LsObjectPool : MonoBehaviour
             dicObject.Add(inType, new List<GameObject>());
             dicObjectActive.Add(inType, new List<GameObject>());
 
-            GameObject gameObject = new GameObject(inType.ToString());
-            gameObject.transform.parent = this.transform;
-            dicTypeRoot[inType] = gameObject;
+            GameObject typeRoot = new GameObject(inType.ToString());
+            typeRoot.transform.parent = this.transform;
+            dicTypeRoot[inType] = typeRoot;
         }
 
         List<GameObject> list = dicObject[inType];
@@ -273,9 +273,9 @@ public class LsObjectPool : MonoBehaviour
     {
         dicPrefab.Clear();
         GameObject[] arrayPrefab = Resources.LoadAll<GameObject>(prefabPath);
-        foreach (GameObject prefab2 in arrayPrefab)
+        foreach (GameObject prefab in arrayPrefab)
         {
-            dicPrefab.Add(prefab2.name, prefab2);
+            dicPrefab.Add(prefab.name, prefab);
         }
     }
 }
