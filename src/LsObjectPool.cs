@@ -125,7 +125,7 @@ public class LsObjectPool : MonoBehaviour
 
     private void AdjustRendererSetting(GameObject inTarget)
     {
-        Renderer[] listRenderer = inTarget.GetComponentsInChildren<Renderer>() as Renderer[];
+        Renderer[] listRenderer = inTarget.GetComponentsInChildren<Renderer>();
         foreach (Renderer renderer in listRenderer)
         {
             renderer.useLightProbes = false;
@@ -141,7 +141,7 @@ public class LsObjectPool : MonoBehaviour
             dicObject.Add(inType, new List<GameObject>());
             dicObjectActive.Add(inType, new List<GameObject>());
 
-            GameObject typeRoot = new GameObject(inType.ToString());
+            GameObject typeRoot = new GameObject(inType);
             typeRoot.transform.parent = this.transform;
             dicTypeRoot[inType] = typeRoot;
         }
