@@ -33,11 +33,11 @@ public class LsCSVLoader
   protected void Load(string path, int columnKey, bool addMode = false)
   {
     TextAsset binAsset = Resources.Load(path) as TextAsset;
-    string point = binAsset.text;
+    string text = binAsset.text;
 
     // Splitting on \n and \r separately turns every CRLF line break into an empty line. Those
     // lines are skipped below because their key cell is empty or missing.
-    string[] lines = Regex.Split(point, @"\n|\r");
+    string[] lines = Regex.Split(text, @"\n|\r");
     string[] vars = Regex.Split(lines[0], SPLIT_RE);
 
     if (addMode == false)
