@@ -401,8 +401,8 @@ namespace UnityEngine
                     Disable(mb);
                 comp.destroyed = true;
                 comp.gameObject.components.Remove(comp);
-                if (comp is MonoBehaviour m2)
-                    behaviours.Remove(m2);
+                if (comp is MonoBehaviour behaviour)
+                    behaviours.Remove(behaviour);
             }
             else
             {
