@@ -105,7 +105,7 @@ public class N5UnitKnightJail : N5UnitBlock
 		{
 			return;
 		}
-		if (Time.realtimeSinceStartup - this.prevCollideTime > 0.1f)
+		if (Time.realtimeSinceStartup - this.prevCollideTime > constCollideSkipTime)
 		{
 			N5FxControl.PlayOnce("CFXM_Hit_NormalMob", inCollider.contacts[0].point, 0.5f);
 			this.prevCollideTime = Time.realtimeSinceStartup;
@@ -145,11 +145,11 @@ public class N5UnitKnightJail : N5UnitBlock
 		});
 		if (this.spawnKnight)
 		{
-			int num = this.DetermineKnightIdByChance();
+			int knightId = this.DetermineKnightIdByChance();
 			LsEventListener.Broadcast("EVENT_SPAWN_KNIGHT_IN_FIELD", new object[]
 			{
 				this.transformCache.position,
-				num
+				knightId
 			});
 		}
 		foreach (N5FxControl n5FxControl in this.arrayFx)
@@ -167,12 +167,12 @@ public class N5UnitKnightJail : N5UnitBlock
 	private IEnumerator CRASH_WALL_STATE()
 	{
 		LsUtiliTween.RemoveTweenRecursive(base.gameObject);
-		float num = 100f;
+		float spin = 100f;
 		this.rigidBodyCache.isKinematic = false;
 		this.rigidBodyCache.useGravity = true;
 		this.rigidBodyCache.velocity = new Vector3(0f, 1f, 1f) * 60f;
-		this.rigidBodyCache.angularVelocity = new Vector3(0f, num, 0f);
-		this.rigidBodyCache.maxAngularVelocity = num;
+		this.rigidBodyCache.angularVelocity = new Vector3(0f, spin, 0f);
+		this.rigidBodyCache.maxAngularVelocity = spin;
 		LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", new object[]
 		{
 			SOUND_FX.MOB_DEATH
@@ -188,114 +188,114 @@ public class N5UnitKnightJail : N5UnitBlock
 
 	public int DetermineKnightIdByChance()
 	{
-		int num = (int)(this.spawnPercent_10001 * 100f);
-		int num2 = (int)(this.spawnPercent_10002 * 100f) + num;
-		int num3 = (int)(this.spawnPercent_10003 * 100f) + num2;
-		int num4 = (int)(this.spawnPercent_10004 * 100f) + num3;
-		int num5 = (int)(this.spawnPercent_10005 * 100f) + num4;
-		int num6 = (int)(this.spawnPercent_20001 * 100f) + num5;
-		int num7 = (int)(this.spawnPercent_20002 * 100f) + num6;
-		int num8 = (int)(this.spawnPercent_20003 * 100f) + num7;
-		int num9 = (int)(this.spawnPercent_20004 * 100f) + num8;
-		int num10 = (int)(this.spawnPercent_20005 * 100f) + num9;
-		int num11 = (int)(this.spawnPercent_20011 * 100f) + num10;
-		int num12 = (int)(this.spawnPercent_20012 * 100f) + num11;
-		int num13 = (int)(this.spawnPercent_20013 * 100f) + num12;
-		int num14 = (int)(this.spawnPercent_20014 * 100f) + num13;
-		int num15 = (int)(this.spawnPercent_20015 * 100f) + num14;
-		int num16 = (int)(this.spawnPercent_20021 * 100f) + num15;
-		int num17 = (int)(this.spawnPercent_20022 * 100f) + num16;
-		int num18 = (int)(this.spawnPercent_20023 * 100f) + num17;
-		int num19 = (int)(this.spawnPercent_20024 * 100f) + num18;
-		int num20 = (int)(this.spawnPercent_20025 * 100f) + num19;
-		int num21 = (int)(this.spawnPercent_20031 * 100f) + num20;
-		int num22 = (int)(this.spawnPercent_20032 * 100f) + num21;
-		int num23 = UnityEngine.Random.Range(0, int.MaxValue) % 10000;
-		if (num23 < num)
+		int upTo10001 = (int)(this.spawnPercent_10001 * 100f);
+		int upTo10002 = (int)(this.spawnPercent_10002 * 100f) + upTo10001;
+		int upTo10003 = (int)(this.spawnPercent_10003 * 100f) + upTo10002;
+		int upTo10004 = (int)(this.spawnPercent_10004 * 100f) + upTo10003;
+		int upTo10005 = (int)(this.spawnPercent_10005 * 100f) + upTo10004;
+		int upTo20001 = (int)(this.spawnPercent_20001 * 100f) + upTo10005;
+		int upTo20002 = (int)(this.spawnPercent_20002 * 100f) + upTo20001;
+		int upTo20003 = (int)(this.spawnPercent_20003 * 100f) + upTo20002;
+		int upTo20004 = (int)(this.spawnPercent_20004 * 100f) + upTo20003;
+		int upTo20005 = (int)(this.spawnPercent_20005 * 100f) + upTo20004;
+		int upTo20011 = (int)(this.spawnPercent_20011 * 100f) + upTo20005;
+		int upTo20012 = (int)(this.spawnPercent_20012 * 100f) + upTo20011;
+		int upTo20013 = (int)(this.spawnPercent_20013 * 100f) + upTo20012;
+		int upTo20014 = (int)(this.spawnPercent_20014 * 100f) + upTo20013;
+		int upTo20015 = (int)(this.spawnPercent_20015 * 100f) + upTo20014;
+		int upTo20021 = (int)(this.spawnPercent_20021 * 100f) + upTo20015;
+		int upTo20022 = (int)(this.spawnPercent_20022 * 100f) + upTo20021;
+		int upTo20023 = (int)(this.spawnPercent_20023 * 100f) + upTo20022;
+		int upTo20024 = (int)(this.spawnPercent_20024 * 100f) + upTo20023;
+		int upTo20025 = (int)(this.spawnPercent_20025 * 100f) + upTo20024;
+		int upTo20031 = (int)(this.spawnPercent_20031 * 100f) + upTo20025;
+		int upTo20032 = (int)(this.spawnPercent_20032 * 100f) + upTo20031;
+		int roll = UnityEngine.Random.Range(0, int.MaxValue) % 10000;
+		if (roll < upTo10001)
 		{
 			return 10001;
 		}
-		if (num23 < num2)
+		if (roll < upTo10002)
 		{
 			return 10002;
 		}
-		if (num23 < num3)
+		if (roll < upTo10003)
 		{
 			return 10003;
 		}
-		if (num23 < num4)
+		if (roll < upTo10004)
 		{
 			return 10004;
 		}
-		if (num23 < num5)
+		if (roll < upTo10005)
 		{
 			return 10005;
 		}
-		if (num23 < num6)
+		if (roll < upTo20001)
 		{
 			return 20001;
 		}
-		if (num23 < num7)
+		if (roll < upTo20002)
 		{
 			return 20002;
 		}
-		if (num23 < num8)
+		if (roll < upTo20003)
 		{
 			return 20003;
 		}
-		if (num23 < num9)
+		if (roll < upTo20004)
 		{
 			return 20004;
 		}
-		if (num23 < num10)
+		if (roll < upTo20005)
 		{
 			return 20005;
 		}
-		if (num23 < num11)
+		if (roll < upTo20011)
 		{
 			return 20011;
 		}
-		if (num23 < num12)
+		if (roll < upTo20012)
 		{
 			return 20012;
 		}
-		if (num23 < num13)
+		if (roll < upTo20013)
 		{
 			return 20013;
 		}
-		if (num23 < num14)
+		if (roll < upTo20014)
 		{
 			return 20014;
 		}
-		if (num23 < num15)
+		if (roll < upTo20015)
 		{
 			return 20015;
 		}
-		if (num23 < num16)
+		if (roll < upTo20021)
 		{
 			return 20021;
 		}
-		if (num23 < num17)
+		if (roll < upTo20022)
 		{
 			return 20022;
 		}
-		if (num23 < num18)
+		if (roll < upTo20023)
 		{
 			return 20023;
 		}
-		if (num23 < num19)
+		if (roll < upTo20024)
 		{
 			return 20024;
 		}
-		if (num23 < num20)
+		if (roll < upTo20025)
 		{
 			return 20025;
 		}
-		if (num23 < num21)
+		if (roll < upTo20031)
 		{
 			return 20031;
 		}
-		if (num23 < num22)
+		if (roll < upTo20032)
 		{
 			return 20032;
 		}
