@@ -45,18 +45,18 @@ public class N5UnitRedirector : N5UnitBlock
 
 	private void OnTriggerEnter(Collider other)
 	{
-		Rigidbody component = other.gameObject.GetComponent<Rigidbody>();
-		N5UnitMyBase component2 = component ? component.GetComponent<N5UnitMyBase>() : null;
-		if (component && component2)
+		Rigidbody body = other.gameObject.GetComponent<Rigidbody>();
+		N5UnitMyBase knight = body ? body.GetComponent<N5UnitMyBase>() : null;
+		if (body && knight)
 		{
-			Vector3 position = component.position;
+			Vector3 position = body.position;
 			// The redirect point keeps the unit's own height and takes the tile's x and z.
-			component2.Redirect(transformCache.forward, new Vector3(transformCache.position.x, position.y, transformCache.position.z));
+			knight.Redirect(transformCache.forward, new Vector3(transformCache.position.x, position.y, transformCache.position.z));
 			TweenScale tweenScale = TweenScale.Begin(graphicRoot, 0.1f, scaleBackupGraphic);
 			// The graphic bounces from 92.5% of its stored scale back to full size.
 			tweenScale.from = scaleBackupGraphic * 0.925f;
 			tweenScale.method = UITweener.Method.BounceOut;
-			if (Time.realtimeSinceStartup - prevCollideTime > 0.1f)
+			if (Time.realtimeSinceStartup - prevCollideTime > constCollideSkipTime)
 			{
 				N5FxControl.PlayOnce("CFXM_Hit_NormalMob", position, 0.5f);
 				prevCollideTime = Time.realtimeSinceStartup;
@@ -86,14 +86,14 @@ public class N5UnitRedirector : N5UnitBlock
 	private IEnumerator CRASH_WALL_STATE()
 	{
 		LsUtiliTween.RemoveTweenRecursive(base.gameObject);
-		float num = 100f;
+		float spin = 100f;
 		rigidBodyCache.isKinematic = false;
 		rigidBodyCache.useGravity = true;
 		// Launches up and forward at about 84.9 units per second (60 times the square root of 2),
 		// spinning at 100 radians per second.
 		rigidBodyCache.velocity = new Vector3(0f, 1f, 1f) * 60f;
-		rigidBodyCache.angularVelocity = new Vector3(0f, num, 0f);
-		rigidBodyCache.maxAngularVelocity = num;
+		rigidBodyCache.angularVelocity = new Vector3(0f, spin, 0f);
+		rigidBodyCache.maxAngularVelocity = spin;
 		LsEventListener.Broadcast("EVENT_REMOVE_FROM_TILE_BUFFER", this);
 		yield return new WaitForSeconds(2.5f);
 		LsObjectPool.Static.Return(base.gameObject);
