@@ -43,11 +43,11 @@ public class N5UnitCannonBall : N5Unit<N5UnitCannonBall.BallState>
 		{
 			return;
 		}
-		N5UnitBlock component = other.GetComponent<N5UnitBlock>();
-		if (component && component.gameObject.activeSelf)
+		N5UnitBlock block = other.GetComponent<N5UnitBlock>();
+		if (block && block.gameObject.activeSelf)
 		{
-			component.Damage(this.attackDamage, N5UnitBlock.DamagedBy.NORMAL);
-			component.DisplayDamageDigit(this.attackDamage, 0.5f);
+			block.Damage(this.attackDamage, N5UnitBlock.DamagedBy.NORMAL);
+			block.DisplayDamageDigit(this.attackDamage, 0.5f);
 		}
 		this.SetNextState(N5UnitCannonBall.BallState.EXPLODE);
 	}
@@ -73,17 +73,17 @@ public class N5UnitCannonBall : N5Unit<N5UnitCannonBall.BallState>
 	protected IEnumerator FLY_STATE()
 	{
 		this.rigidCache.velocity = this.BallisticVelocity(this.targetBlock.transform, this.fireAngle);
-		Vector3 normalized = (this.targetBlock.transform.position - base.transform.position).normalized;
-		normalized.y = 0f;
-		normalized = Vector3.Cross(normalized, -Vector3.up);
-		normalized = normalized.normalized;
+		Vector3 spinAxis = (this.targetBlock.transform.position - base.transform.position).normalized;
+		spinAxis.y = 0f;
+		spinAxis = Vector3.Cross(spinAxis, -Vector3.up);
+		spinAxis = spinAxis.normalized;
 		this.rigidCache.maxAngularVelocity = 15f;
-		this.rigidCache.angularVelocity = normalized * 15f;
-		float deltaTime = 0f;
+		this.rigidCache.angularVelocity = spinAxis * 15f;
+		float flyTime = 0f;
 		while (this.m_State == N5UnitCannonBall.BallState.FLY)
 		{
-			deltaTime += Time.deltaTime;
-			if (deltaTime > 5f)
+			flyTime += Time.deltaTime;
+			if (flyTime > 5f)
 			{
 				this.SetNextState(N5UnitCannonBall.BallState.DEATH);
 			}
@@ -111,14 +111,14 @@ public class N5UnitCannonBall : N5Unit<N5UnitCannonBall.BallState>
 
 	private Vector3 BallisticVelocity(Transform target, float angle)
 	{
-		Vector3 vector = target.position - base.transform.position;
-		float y = vector.y;
-		vector.y = 0f;
-		float d = vector.magnitude;
-		float f = angle * 0.017453292f;
-		vector.y = d * Mathf.Tan(f);
-		d += y / Mathf.Tan(f);
-		float d2 = Mathf.Sqrt(d * Physics.gravity.magnitude / Mathf.Sin(2f * f));
-		return d2 * vector.normalized;
+		Vector3 toTarget = target.position - base.transform.position;
+		float height = toTarget.y;
+		toTarget.y = 0f;
+		float distance = toTarget.magnitude;
+		float radians = angle * Mathf.Deg2Rad;
+		toTarget.y = distance * Mathf.Tan(radians);
+		distance += height / Mathf.Tan(radians);
+		float speed = Mathf.Sqrt(distance * Physics.gravity.magnitude / Mathf.Sin(2f * radians));
+		return speed * toTarget.normalized;
 	}
 }
