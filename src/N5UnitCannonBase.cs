@@ -64,12 +64,12 @@ public class N5UnitCannonBase : N5Unit<N5UnitCannonBase.CannonState>
 
 	protected void WriteCannonDigit(List<N5Inven.CannonBall> listBall)
 	{
-		int num = 0;
+		int totalDamage = 0;
 		foreach (N5Inven.CannonBall cannonBall in listBall)
 		{
-			num += N5Config.Static.arrayCannonBallDamageFromLevel[cannonBall.level];
+			totalDamage += N5Config.Static.arrayCannonBallDamageFromLevel[cannonBall.level];
 		}
-		this.textBallCount.text = num.ToString();
+		this.textBallCount.text = totalDamage.ToString();
 	}
 
 	protected System.Collections.IEnumerator IDLE_STATE()
@@ -77,7 +77,7 @@ public class N5UnitCannonBase : N5Unit<N5UnitCannonBase.CannonState>
 		while (this.m_State == N5UnitCannonBase.CannonState.IDLE)
 		{
 			Quaternion to = Quaternion.LookRotation(Vector3.forward.normalized, Vector3.up);
-			base.transform.rotation = Quaternion.Slerp(base.transform.rotation, to, Time.deltaTime * 5f);
+			base.transform.rotation = Quaternion.Slerp(base.transform.rotation, to, Time.deltaTime * constRotationLerpRatio);
 			yield return null;
 		}
 		N5Inven.Cannon cannonFromSlot = N5Inven.Static.GetCannonFromSlot(this.cannonSlot);
@@ -93,11 +93,11 @@ public class N5UnitCannonBase : N5Unit<N5UnitCannonBase.CannonState>
 	{
 		while (this.m_State == N5UnitCannonBase.CannonState.LOOKAT)
 		{
-			Vector3 vector = this.targetBlock.transform.position - base.transform.position;
-			vector.y = 0f;
-			Quaternion quaternion = Quaternion.LookRotation(vector.normalized, Vector3.up);
-			base.transform.rotation = Quaternion.Slerp(base.transform.rotation, quaternion, Time.deltaTime * 5f);
-			if (quaternion == base.transform.rotation)
+			Vector3 toTarget = this.targetBlock.transform.position - base.transform.position;
+			toTarget.y = 0f;
+			Quaternion lookRotation = Quaternion.LookRotation(toTarget.normalized, Vector3.up);
+			base.transform.rotation = Quaternion.Slerp(base.transform.rotation, lookRotation, Time.deltaTime * constRotationLerpRatio);
+			if (lookRotation == base.transform.rotation)
 			{
 				this.SetNextState(N5UnitCannonBase.CannonState.FIRE);
 				break;
