@@ -74,10 +74,10 @@ public class N5UnitCannon : N5UnitCannonBase
 					this.SetNextState(N5UnitCannonBase.CannonState.SEARCH);
 					break;
 				}
-				Vector3 vector = this.targetBlock.transform.position - base.transform.position;
-				vector.y = 0f;
-				Quaternion rotation = Quaternion.LookRotation(vector.normalized, Vector3.up);
-				base.transform.rotation = Quaternion.Slerp(base.transform.rotation, rotation, Time.deltaTime * 5f);
+				Vector3 toTarget = this.targetBlock.transform.position - base.transform.position;
+				toTarget.y = 0f;
+				Quaternion rotation = Quaternion.LookRotation(toTarget.normalized, Vector3.up);
+				base.transform.rotation = Quaternion.Slerp(base.transform.rotation, rotation, Time.deltaTime * constRotationLerpRatio);
 				if (this.listCannonBallCopy.Count > 0)
 				{
 					int level = this.listCannonBallCopy[0].level;
@@ -88,9 +88,8 @@ public class N5UnitCannon : N5UnitCannonBase
 					GameObject go = LsObjectPool.Static.Take(poolName);
 					go.SetActive(true);
 					go.transform.position = this.transformCache.position + this.positionOffset;
-					N5UnitCannonBall component = go.GetComponent<N5UnitCannonBall>();
-					float nAngle = N5Config.Static.cannonFireAngle;
-					component.Fire(this.targetBlock, nAngle, nDamage);
+					N5UnitCannonBall cannonBall = go.GetComponent<N5UnitCannonBall>();
+					cannonBall.Fire(this.targetBlock, N5Config.Static.cannonFireAngle, nDamage);
 					this.particleFire.Clear(true);
 					this.particleFire.Play(true);
 					this.animControl.SetTrigger("attack");
@@ -116,10 +115,10 @@ public class N5UnitCannon : N5UnitCannonBase
 		N5UnitBlock[,] arrayEnemyForce = this.enemyForce.GetEnemyForceArray();
 		this.targetBlock = null;
 		List<N5UnitBlock> listBlock = new List<N5UnitBlock>();
-		int j = 9;
+		int j = N5EnemyForce.constTileNumberDepth - 1;
 		while (j >= 0)
 		{
-			for (int i = 0; i < 6; i++)
+			for (int i = 0; i < N5EnemyForce.constTileNumberWidth; i++)
 			{
 				if (arrayEnemyForce[i, j])
 				{
@@ -136,7 +135,7 @@ public class N5UnitCannon : N5UnitCannonBase
 			if (this.targetBlock)
 			{
 				listBlock.Clear();
-				for (int l = 0; l < 6; l++)
+				for (int l = 0; l < N5EnemyForce.constTileNumberWidth; l++)
 				{
 					this.targetBlock = arrayEnemyForce[l, j];
 					if (this.targetBlock)
