@@ -55,7 +55,7 @@ public class N5SkeletonAnimator : MonoBehaviour
 		{
 			return;
 		}
-		float num = 0f;
+		float playDuration = 0f;
 		for (int i = 0; i < arrayAnimation.Length; i++)
 		{
 			arrayAnimation[i].Reset();
@@ -64,19 +64,19 @@ public class N5SkeletonAnimator : MonoBehaviour
 				arrayAnimation[i].gameObject.SetActive(true);
 			}
 			float duration = arrayAnimation[i].skeletonDataAsset.GetSkeletonData(true).FindAnimation(arrayAnimation[i].AnimationName).duration;
-			if (duration > num)
+			if (duration > playDuration)
 			{
-				num = duration;
+				playDuration = duration;
 			}
 		}
 		if (playTime > 0f)
 		{
-			num = playTime;
+			playDuration = playTime;
 		}
 		StopCoroutine("CoroutineStop");
 		if (base.gameObject.activeInHierarchy)
 		{
-			StartCoroutine("CoroutineStop", num);
+			StartCoroutine("CoroutineStop", playDuration);
 		}
 		isReserved = false;
 	}
