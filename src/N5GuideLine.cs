@@ -89,7 +89,7 @@ public class N5GuideLine : LsState<N5GuideLine.GuideState> {
             inDegree = -maxDegree;
         }
 
-        float length = Mathf.Tan(0.017453292f * inDegree);
+        float length = Mathf.Tan(Mathf.Deg2Rad * inDegree);
         aimDirection = new Vector3(length, 0, 1).normalized;
     }
 
@@ -139,8 +139,8 @@ public class N5GuideLine : LsState<N5GuideLine.GuideState> {
                 Vector3 endPosition = raycastHit.point + raycastHit.normal * unitRadius;
                 Vector3 reflectDir = Vector3.Reflect(aimDirection, raycastHit.normal);
 
-                float d = lineLength - raycastHit.distance;
-                float numValidDot = lineLength - d - unitRadius * 1.5f;
+                float lengthPastHit = lineLength - raycastHit.distance;
+                float numValidDot = lineLength - lengthPastHit - unitRadius * 1.5f;
 
                 for (int i = 0; i < numberOfDot; ++i)
                 {
