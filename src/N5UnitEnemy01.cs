@@ -40,7 +40,7 @@ public class N5UnitEnemy01 : N5UnitBlock
 		{
 			return;
 		}
-		if (Time.realtimeSinceStartup - this.prevCollideTime > 0.25f)
+		if (Time.realtimeSinceStartup - this.prevCollideTime > constCollideSkipTime)
 		{
 			N5FxControl.PlayOnce("CFXM_Hit_NormalMob", inCollider.contacts[0].point, 0.5f);
 			this.prevCollideTime = Time.realtimeSinceStartup;
@@ -113,7 +113,7 @@ public class N5UnitEnemy01 : N5UnitBlock
 
 	private IEnumerator CRASH_WALL_STATE()
 	{
-		Vector3 effectPosition = this.transformCache.position - this.transformCache.forward * 3.5f + this.transformCache.up * 5f - this.transformCache.right * (float)(this.sizeOfTileX - 1) * 0.5f;
+		Vector3 effectPosition = this.transformCache.position - this.transformCache.forward * 3.5f + this.transformCache.up * 5f - this.transformCache.right * (this.sizeOfTileX - 1) * 0.5f;
 		N5FxControl.PlayOnce("CFXM_Explosion", effectPosition, 0.5f);
 		LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", new object[]
 		{

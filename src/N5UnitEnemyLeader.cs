@@ -87,7 +87,7 @@ public class N5UnitEnemyLeader : N5UnitBlock
 
 	private IEnumerator CRASH_WALL_STATE()
 	{
-		Vector3 EFFECT_POS = this.transformCache.position - this.transformCache.forward * 3.5f + this.transformCache.up * 5f - this.transformCache.right * (float)(this.sizeOfTileX - 1) * 0.5f;
+		Vector3 EFFECT_POS = this.transformCache.position - this.transformCache.forward * 3.5f + this.transformCache.up * 5f - this.transformCache.right * (this.sizeOfTileX - 1) * 0.5f;
 		N5FxControl.PlayOnce("CFXM_Explosion", EFFECT_POS, 0.5f);
 		LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", new object[]
 		{
