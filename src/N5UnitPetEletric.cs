@@ -79,9 +79,9 @@ public class N5UnitPetEletric : N5UnitPetBase
 		N5UnitBlock[,] arrayBlock = enemyForce.GetEnemyForceArray ();
 
 		targetBlock = null;
-		for( int y = 9; y >= 0 ; y-- )
+		for( int y = N5EnemyForce.constTileNumberDepth - 1; y >= 0 ; y-- )
 		{
-			for( int x = 0; x < 6; x++ )
+			for( int x = 0; x < N5EnemyForce.constTileNumberWidth; x++ )
 			{
 				if (arrayBlock [x, y])
 				{
