@@ -223,14 +223,12 @@ public class N5UnitMyBase : N5Unit<N5UnitMyBase.STATE>
 
 	public bool IsSpecialKnight()
 	{
-		bool result = (dicSkill.Keys.Count > 0);
-		return result;
+		return dicSkill.Keys.Count > 0;
 	}
 
 	public bool HaveSkill(SkillType inSkill)
 	{
-		bool result = dicSkill.ContainsKey (inSkill);
-		return result;
+		return dicSkill.ContainsKey (inSkill);
 	}
 
 	public int GetSkillValue_1(SkillType inSkill)
