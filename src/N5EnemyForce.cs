@@ -343,16 +343,14 @@ public class N5EnemyForce : LsState< N5EnemyForce.ForceState > {
 	/// floor(2.25) = 2. Positions left of leftTop give negative values, and nothing is clamped.
 	/// </summary>
 	public int CalculateTileX( float xPosition ){
-		int result = Mathf.FloorToInt( (xPosition - leftTop.position.x) / constTileWidth );
-		return result;
+		return Mathf.FloorToInt( (xPosition - leftTop.position.x) / constTileWidth );
 	}
 
 	/// <summary>
 	/// Measures along -z, so points nearer the base give a larger tile z.
 	/// </summary>
 	public int CalculateTileZ( float zPosition ){
-		int result = Mathf.FloorToInt( ( leftTop.position.z - zPosition ) / constTileDepth );
-		return result;
+		return Mathf.FloorToInt( ( leftTop.position.z - zPosition ) / constTileDepth );
 	}
 
 	/// <summary>
@@ -518,9 +516,7 @@ public class N5EnemyForce : LsState< N5EnemyForce.ForceState > {
 
 	N5UnitRedirector CreateRedirector( string inType ){
 		GameObject enemyObject = LsObjectPool.Static.Take(inType);
-		N5UnitRedirector result = enemyObject.GetComponent<N5UnitRedirector>();
-
-		return result;
+		return enemyObject.GetComponent<N5UnitRedirector>();
 	}
 
 	/// <summary>
