@@ -785,9 +785,9 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.PlayerState>
         yield return null;
 
       // 발사 연출 머 이런거는 여기.
-      var fireAngle = guideLine.GetCurrentAimDirection();
+      var aimDirection = guideLine.GetCurrentAimDirection();
       unitMyBase.gameObject.SetActive(true);
-      unitMyBase.Fire(fireAngle, moveSpeedupSum);
+      unitMyBase.Fire(aimDirection, moveSpeedupSum);
       unitMyBase.transform.position = arrowMark.transform.position;
       listUnitFired.Add(unitMyBase);      
 
