@@ -145,7 +145,7 @@ public static class N5Prefabs
         block.listShield = new List<N5UnitBlock.ShieldDirection>();
         go.AddComponent<Rigidbody>();
         BoxCollider box = go.AddComponent<BoxCollider>();
-        box.size = new Vector3(sizeX * 4f - 0.2f, 4f, sizeZ * 4f - 0.2f);
+        box.size = new Vector3(sizeX * N5EnemyForce.constTileWidth - 0.2f, 4f, sizeZ * N5EnemyForce.constTileDepth - 0.2f);
         box.center = new Vector3(0f, 2f, 0f);
 
         block.graphicRoot = Child("graphicRoot", go.transform, Vector3.zero);

@@ -46,7 +46,7 @@ public class N5SpellFireball : N5Spell
         for (int tileZ = 10; tileZ >= 0; tileZ--)
         {
             GameObject newObject = LsObjectPool.Static.Take("CFXM_Spell_Fire");
-            Vector3 localPosition = new Vector3(tileX * 4.0f + 2.0f, 0, -tileZ * 4.0f + 2.0f);
+            Vector3 localPosition = new Vector3(tileX * N5EnemyForce.constTileWidth + 2.0f, 0, -tileZ * N5EnemyForce.constTileDepth + 2.0f);
             newObject.transform.position = enemyForce.leftTop.position + localPosition + tilePositionOffset;
             newObject.SetActive(true);
             listFireball.Add(newObject);

@@ -26,7 +26,7 @@ public class N5SpellSpearTrap : N5Spell {
 
 	void EVENT_RECENT_SPEAR_POSITION_X(int inTileX) {
 		Vector3 position = objectTrap.transform.position;
-		position.x = enemyForce.leftTop.position.x + inTileX * 4 + 2;
+		position.x = enemyForce.leftTop.position.x + inTileX * N5EnemyForce.constTileWidth + 2;
 		objectTrap.transform.position = position;
 		demageTileX = inTileX;
 	}
