@@ -65,10 +65,10 @@ public class N5DataConfig : XMLParserIf
 		{
 			var imageURL = crossImageURL;
 			
-			var s1 = Time.realtimeSinceStartup;
+			var timeStart = Time.realtimeSinceStartup;
 			var www = new WWW (imageURL);
 			
-			if (Time.realtimeSinceStartup - s1 > 5f) 
+			if (Time.realtimeSinceStartup - timeStart > 5f) 
 			{
 				yield break;
 			}
@@ -118,10 +118,10 @@ public class N5DataConfig : XMLParserIf
 	
 	IEnumerator CoroutineDownloadApplinkImage(Texture2D textureGet, string imageURL)
 	{
-		var s1 = Time.realtimeSinceStartup;
+		var timeStart = Time.realtimeSinceStartup;
 		var www = new WWW (imageURL);
 		
-		if (Time.realtimeSinceStartup - s1 > 5f) 
+		if (Time.realtimeSinceStartup - timeStart > 5f) 
 		{
 			yield break;
 		}
@@ -153,13 +153,13 @@ public class N5DataConfig : XMLParserIf
 				knightGC[row] = 0f;
 			}
 
-			foreach (var ga in gcDataList) 
+			foreach (var attribute in gcDataList) 
 			{
-				var r = int.Parse(ga.name.Replace("p", string.Empty));
-				var vol = float.Parse(ga.value, System.Globalization.CultureInfo.InvariantCulture);
+				var knightId = int.Parse(attribute.name.Replace("p", string.Empty));
+				var gcValue = float.Parse(attribute.value, System.Globalization.CultureInfo.InvariantCulture);
 
-				if (knightGC.ContainsKey(r)) {
-					knightGC[r] = vol;
+				if (knightGC.ContainsKey(knightId)) {
+					knightGC[knightId] = gcValue;
 				}
 			}
 
