@@ -14,7 +14,7 @@ public class N5Application : MonoBehaviour {
 
 	public static Vector2 ScreenRatioInEditor ()
 	{
-		return new Vector2 (Screen.width / 720f, Screen.height / 1280f);
+		return new Vector2 (Screen.width / (float)APP_SCREEN_WIDTH, Screen.height / (float)APP_SCREEN_HEIGHT);
 	}
 
 	// Use this for initialization
