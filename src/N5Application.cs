@@ -153,9 +153,9 @@ public class N5Application : MonoBehaviour {
 		if (arrayData != null) {
 
 			// 성공했으므로 byte[]를 string json 포맷형태로 변환
-			string key = System.Text.Encoding.Default.GetString (arrayData);
+			string dataString = System.Text.Encoding.Default.GetString (arrayData);
 
-			bool isSuccess = saveData.StringToData (key);
+			bool isSuccess = saveData.StringToData (dataString);
 			LsEventListener.Broadcast ("EVENT_BACKUP_LOAD", isSuccess);
 		} else {
 			// arrayData가 null이면 실패했다
