@@ -72,8 +72,8 @@ public class N5CSVParserStage : LsCSVLoader {
 
 		Debug.LogWarning ("Read Stage Data.");
 
-		int sum = 1;
-		List<int> waveListTemp = new List<int> ();
+		int levelQuick = 1;
+		List<int> waveListQuick = new List<int> ();
 		foreach (string key in dicPageAll.Keys)
 		{
 			int id = int.Parse (key);
@@ -137,18 +137,18 @@ public class N5CSVParserStage : LsCSVLoader {
 
 				if (data.level >= 181) {
 					if (data.level % N5Config.Static.quickModeSkipStage == 0 ||  data.boss_level > 0 || data.bossmini_level > 0) {
-						Data q_data = new Data (data);
-						q_data.level = sum;
-						dicDataQuick.Add (q_data.level, q_data);
-						waveListTemp.Add (q_data.level);
-						sum++;
+						Data dataQuick = new Data (data);
+						dataQuick.level = levelQuick;
+						dicDataQuick.Add (dataQuick.level, dataQuick);
+						waveListQuick.Add (dataQuick.level);
+						levelQuick++;
 					} 
 				}
 			} catch (Exception) {
 				Debug.LogError ("N5CSVParserStage.Read - " + id);
 			}
 		}
-		dicWaveQuick.Add (1, waveListTemp);
+		dicWaveQuick.Add (1, waveListQuick);
 
 		readDone = true;
 	}
@@ -185,12 +185,12 @@ public class N5CSVParserStage : LsCSVLoader {
 	// 로드된 stage 갯수를 리턴하는 것이 아닌 마지막 wave를 리턴하는것임
 	public int GetFinalWaveNumber ()
 	{
-		int sum = -1;
+		int finalWave = -1;
 		foreach (int no in GetDictionaryWave ().Keys) {
-			if (no > sum)
-				sum = no;
+			if (no > finalWave)
+				finalWave = no;
 		}
-		return sum;
+		return finalWave;
 	}
 	
 	public List<int> GetWaveList (int waveNo)
