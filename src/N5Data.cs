@@ -141,7 +141,7 @@ public class N5Data : MonoBehaviour
 			{
 				yield return null;
 
-				LsEventListener.Broadcast ("EVENT_READ_TABLE", (float)readCount / (float)parser.GetPageAll ().Count);
+				LsEventListener.Broadcast ("EVENT_READ_TABLE", (float)readCount / parser.GetPageAll ().Count);
 			}
 		}
 
@@ -712,7 +712,7 @@ public class N5Data : MonoBehaviour
 	{
 		int upgradeID = Static.GetUpgradeFromKnightTable (inID);
 		int power = GetPowerFromKnightTable (inID);
-		return power + Mathf.RoundToInt ((float)Static.GetUpgradePower (upgradeID, inLevel) * (float)power * 0.01f);
+		return power + Mathf.RoundToInt ((float)Static.GetUpgradePower (upgradeID, inLevel) * power * 0.01f);
 	}
 
 	public int GetDeltaPowerFromKnightTable(int inID, int inLevel)
@@ -867,14 +867,14 @@ public class N5Data : MonoBehaviour
 	{
 		int upgradeID = Static.GetUpgradeFromKnightTable (inID);
 		int skillValue = Static.GetSkillValue (inID, "skill_value1");
-		return skillValue + Mathf.RoundToInt (0.001f + (float)Static.GetUpgradeSkillValue_P1 (upgradeID, inLevel) * (float)skillValue * 0.01f);
+		return skillValue + Mathf.RoundToInt (0.001f + (float)Static.GetUpgradeSkillValue_P1 (upgradeID, inLevel) * skillValue * 0.01f);
 	}
 
 	public int GetSkillValue2(int inID, int inLevel)
 	{
 		int upgradeID = Static.GetUpgradeFromKnightTable (inID);
 		int skillValue = Static.GetSkillValue (inID, "skill_value2");
-		return skillValue + Mathf.RoundToInt (0.001f + (float)Static.GetUpgradeSkillValue_P2 (upgradeID, inLevel) * (float)skillValue * 0.01f);
+		return skillValue + Mathf.RoundToInt (0.001f + (float)Static.GetUpgradeSkillValue_P2 (upgradeID, inLevel) * skillValue * 0.01f);
 	}
 
 	public int GetSkillType_2(int inID)
@@ -886,14 +886,14 @@ public class N5Data : MonoBehaviour
 	{
 		int upgradeID = Static.GetUpgradeFromKnightTable (inID);
 		int skillValue = Static.GetSkillValue (inID, "skill_value1_2");
-		return skillValue + Mathf.RoundToInt ((float)Static.GetUpgradeSkillValue_P1_2 (upgradeID, inLevel) * (float)skillValue * 0.01f);
+		return skillValue + Mathf.RoundToInt ((float)Static.GetUpgradeSkillValue_P1_2 (upgradeID, inLevel) * skillValue * 0.01f);
 	}
 
 	public int GetSkillValue2_2(int inID, int inLevel)
 	{
 		int upgradeID = Static.GetUpgradeFromKnightTable (inID);
 		int skillValue = Static.GetSkillValue (inID, "skill_value2_2");
-		return skillValue + Mathf.RoundToInt ((float)Static.GetUpgradeSkillValue_P2_2 (upgradeID, inLevel) * (float)skillValue * 0.01f);
+		return skillValue + Mathf.RoundToInt ((float)Static.GetUpgradeSkillValue_P2_2 (upgradeID, inLevel) * skillValue * 0.01f);
 	}
 
 	public int GetNameFromKnightTable(int inID)
