@@ -166,10 +166,10 @@ public class N5Data : MonoBehaviour
 	{
 		bool isValidPopup = dataConfig.isActiveAppLink && dataConfig.textureAppLink;
 
-		string countString = PlayerPrefs.GetString ("_APPLINK_NO_POPUP_24HOURS01", null);
-		if(!string.IsNullOrEmpty(countString))
+		string noPopupTime = PlayerPrefs.GetString ("_APPLINK_NO_POPUP_24HOURS01", null);
+		if(!string.IsNullOrEmpty(noPopupTime))
 		{
-			var before = System.DateTime.Parse(countString, System.Globalization.CultureInfo.InvariantCulture);
+			var before = System.DateTime.Parse(noPopupTime, System.Globalization.CultureInfo.InvariantCulture);
 			var diff = System.DateTime.Now - before;
 
 			isValidPopup &= diff.TotalSeconds > 86400d;
@@ -195,15 +195,15 @@ public class N5Data : MonoBehaviour
 		}
 
 		bool isValidPopup;
-		string countString;
+		string noPopupTime;
 
 		// 3
 		isValidPopup = dataConfig.isActiveNewArrive03;
 
-		countString = PlayerPrefs.GetString ("_NEW_ARRIVE_NO_POPUP_24HOURS03", null);
-		if(!string.IsNullOrEmpty(countString))
+		noPopupTime = PlayerPrefs.GetString ("_NEW_ARRIVE_NO_POPUP_24HOURS03", null);
+		if(!string.IsNullOrEmpty(noPopupTime))
 		{
-			var before = System.DateTime.Parse(countString, System.Globalization.CultureInfo.InvariantCulture);
+			var before = System.DateTime.Parse(noPopupTime, System.Globalization.CultureInfo.InvariantCulture);
 			var diff = System.DateTime.Now - before;
 
 			isValidPopup &= diff.TotalSeconds > 86400d;
@@ -223,10 +223,10 @@ public class N5Data : MonoBehaviour
 		// 2
 		isValidPopup = dataConfig.isActiveNewArrive02;
 
-		countString = PlayerPrefs.GetString ("_NEW_ARRIVE_NO_POPUP_24HOURS02", null);
-		if(!string.IsNullOrEmpty(countString))
+		noPopupTime = PlayerPrefs.GetString ("_NEW_ARRIVE_NO_POPUP_24HOURS02", null);
+		if(!string.IsNullOrEmpty(noPopupTime))
 		{
-			var before = System.DateTime.Parse(countString, System.Globalization.CultureInfo.InvariantCulture);
+			var before = System.DateTime.Parse(noPopupTime, System.Globalization.CultureInfo.InvariantCulture);
 			var diff = System.DateTime.Now - before;
 
 			isValidPopup &= diff.TotalSeconds > 86400d;
@@ -246,10 +246,10 @@ public class N5Data : MonoBehaviour
 		// 1
 		isValidPopup = dataConfig.isActiveNewArrive01;
 
-		countString = PlayerPrefs.GetString ("_NEW_ARRIVE_NO_POPUP_24HOURS01", null);
-		if(!string.IsNullOrEmpty(countString))
+		noPopupTime = PlayerPrefs.GetString ("_NEW_ARRIVE_NO_POPUP_24HOURS01", null);
+		if(!string.IsNullOrEmpty(noPopupTime))
 		{
-			var before = System.DateTime.Parse(countString, System.Globalization.CultureInfo.InvariantCulture);
+			var before = System.DateTime.Parse(noPopupTime, System.Globalization.CultureInfo.InvariantCulture);
 			var diff = System.DateTime.Now - before;
 
 			isValidPopup &= diff.TotalSeconds > 86400d;
@@ -322,9 +322,9 @@ public class N5Data : MonoBehaviour
 
 		// Iterate through the app list so we can get more info than just the presence of it
 		AndroidJavaObject appList = packageManager.Call<AndroidJavaObject>("getInstalledPackages", 0);
-		int num = appList.Call<int>("size"); 
+		int packageCount = appList.Call<int>("size"); 
 
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < packageCount; i++)
 		{
 			AndroidJavaObject appInfo = appList.Call<AndroidJavaObject>("get", i);
 			string packageNew = appInfo.Get<string>("packageName");
