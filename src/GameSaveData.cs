@@ -411,13 +411,13 @@ public class GameSaveData
                         // lengths are ignored. Dictionary.Add throws if a key repeats, including
                         // across two upgrade sections.
                         string[] keyArray = Regex.Split(split[0], seperatorSub);
-                        string[] value = Regex.Split(split[1], seperatorSub);
-                        if (keyArray.Length > 0 && keyArray.Length == value.Length)
+                        string[] valueArray = Regex.Split(split[1], seperatorSub);
+                        if (keyArray.Length > 0 && keyArray.Length == valueArray.Length)
                         {
-                            for (int key = 0; key < keyArray.Length; key++)
+                            for (int k = 0; k < keyArray.Length; k++)
                             {
-                                var intKey = int.Parse(keyArray[key]);
-                                var intVal = int.Parse(value[key]);
+                                var intKey = int.Parse(keyArray[k]);
+                                var intVal = int.Parse(valueArray[k]);
 
                                 unitLevelDic.Add(intKey, intVal);
                             }
