@@ -577,16 +577,16 @@ public class GameSaveData
 
                 tag += seperatorSub;
 
-                int count1 = 0;
+                int ballIndex = 0;
                 var ballList = item.GetBallList();
-                foreach (var item1 in ballList)
+                foreach (var ball in ballList)
                 {
-                    tag += item1.level.ToString();
-                    if (count1 < ballList.Count - 1)
+                    tag += ball.level.ToString();
+                    if (ballIndex < ballList.Count - 1)
                     {
                         tag += seperatorSub;
                     }
-                    count1++;
+                    ballIndex++;
                 }
 
                 if (count < cannonList.Count - 1)
@@ -957,22 +957,22 @@ public class GameSaveData
                 {
                     if (!string.IsNullOrEmpty(slotSplit[i]))
                     {
-                        N5Inven.Cannon result = new N5Inven.Cannon(int.Parse(slotSplit[i]));
+                        N5Inven.Cannon cannon = new N5Inven.Cannon(int.Parse(slotSplit[i]));
 
-                        List<N5Inven.CannonBall> childBallList = result.GetBallList();
+                        List<N5Inven.CannonBall> childBallList = cannon.GetBallList();
 
-                        var ballSplit1 = Regex.Split(ballSplit[i], seperatorSub);
-                        for (int k = 0; k < ballSplit1.Length; k++)     //  하위.
+                        var levelSplit = Regex.Split(ballSplit[i], seperatorSub);
+                        for (int k = 0; k < levelSplit.Length; k++)     //  하위.
                         {
-                            if (!string.IsNullOrEmpty(ballSplit1[k]))
+                            if (!string.IsNullOrEmpty(levelSplit[k]))
                             {
-                                N5Inven.CannonBall ball = new N5Inven.CannonBall(int.Parse(ballSplit1[k]));
+                                N5Inven.CannonBall ball = new N5Inven.CannonBall(int.Parse(levelSplit[k]));
                                 childBallList.Add(ball);
                             }
                         }
 
                         // A cannon is added even when its ball list came back empty, as it was saved.
-                        cannonList.Add(result);
+                        cannonList.Add(cannon);
 
                     }
                 }
