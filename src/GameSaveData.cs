@@ -279,16 +279,16 @@ public class GameSaveData
 
         // Section 0 holds the core fields, and later sections are the tagged blocks, e.g.
         // "12@#3400@#5000@#30@#7@#1001@@1002@#2001@T#_TAG_KNIGHT_UPGRADE@#1001@#3@T#_TAG_CANNON@#1@@2@@4".
-        string[] split0 = Regex.Split(inDataString, seperatorTop);
+        string[] splitTop = Regex.Split(inDataString, seperatorTop);
 
         //  val count check.
 
-        if (split0.Length < 1)
+        if (splitTop.Length < 1)
         {
             return false;
         }
 
-        inDataString = split0[0];
+        inDataString = splitTop[0];
 
         // Level, experience and gold are required. Gems, wave, units and reserve units are
         // optional and are read in that order.
@@ -389,13 +389,13 @@ public class GameSaveData
         cannonList = N5Inven.Static.GetCannonList();
         cannonList.Clear();
 
-        if (split0.Length >= 2)
+        if (splitTop.Length >= 2)
         {
             // 기사 업그레이드.
 
-            for (int i = 1; i < split0.Length; i++)
+            for (int i = 1; i < splitTop.Length; i++)
             {
-                string tokenTop = split0[i];
+                string tokenTop = splitTop[i];
 
                 // After this branch tokenTop has lost its tag, so the cannon check below does not
                 // match the same section again.
@@ -832,9 +832,9 @@ public class GameSaveData
             {
                 if (item.Length > 1)
                 {
-                    int data = int.Parse(item);
+                    int unitId = int.Parse(item);
 
-                    unitList.Add(new N5Inven.Unit(data));
+                    unitList.Add(new N5Inven.Unit(unitId));
                 }
             }
         }
@@ -858,9 +858,9 @@ public class GameSaveData
             {
                 if (item.Length > 1)
                 {
-                    int data = int.Parse(item);
+                    int unitId = int.Parse(item);
 
-                    unitList.Add(new N5Inven.Unit(data));
+                    unitList.Add(new N5Inven.Unit(unitId));
                 }
             }
         }
