@@ -103,8 +103,7 @@ public class GameSaveData
         retString += seperator;
 
         // Written in the invariant culture's date format, which DateTime.Parse in FromString reads.
-        DateTime nowTime = DateTime.Now;
-        retString += nowTime.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        retString += DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture);
         retString += seperator;
 
         retString += clearWaveTimes.ToString();
@@ -611,9 +610,7 @@ public class GameSaveData
     /// </summary>
     public void SaveToPlayerPrefs()
     {
-        string inString = this.ToStringForSave();
-
-        GameSaveData.SetString(GameSaveData.saveFileName, inString);
+        GameSaveData.SetString(GameSaveData.saveFileName, this.ToStringForSave());
 
         SetString("_PRINCESS_LEVEL", "" + N5Inven.Static.princessLevel);
         SetString("_PRINCESS_EXP", "" + N5Inven.Static.princessExp);
@@ -1006,8 +1003,7 @@ public class GameSaveData
     {
         string result = null;
 
-        DateTime nowTime = DateTime.Now;
-        double elapsed = (nowTime - lastAdDisplay).TotalSeconds;
+        double elapsed = (DateTime.Now - lastAdDisplay).TotalSeconds;
         double remainTime = N5Config.Static.adDisplayInterval - elapsed;
         if (remainTime > 0)
         {
