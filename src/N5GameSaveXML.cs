@@ -84,9 +84,9 @@ public static class N5GameSaveXML
     public static string SerializeObject<T>(this T toSerialize)
     {
         MemoryStream memoryStream = new MemoryStream();
-        XmlSerializer xs = new XmlSerializer(toSerialize.GetType());
+        XmlSerializer serializer = new XmlSerializer(toSerialize.GetType());
         XmlTextWriter xmlTextWriter = new XmlTextWriter(memoryStream, Encoding.UTF8);
-        xs.Serialize(xmlTextWriter, toSerialize);
+        serializer.Serialize(xmlTextWriter, toSerialize);
         return UTF8Encoding.UTF8.GetString(memoryStream.ToArray());
     }
 
@@ -144,15 +144,15 @@ public static class N5GameSaveXML
     public static string Utf8ToUtf16(string utf8String)
     {
         byte[] bytes = System.Text.Encoding.Default.GetBytes(utf8String);
-        byte[] b = System.Text.Encoding.Convert(System.Text.Encoding.UTF8, System.Text.Encoding.Unicode, bytes);
-        return System.Text.Encoding.Unicode.GetString(b);
+        byte[] utf16Bytes = System.Text.Encoding.Convert(System.Text.Encoding.UTF8, System.Text.Encoding.Unicode, bytes);
+        return System.Text.Encoding.Unicode.GetString(utf16Bytes);
     }
 
 
 
     public static System.Collections.IEnumerator Upload()
     {
-        byte[] dataByte2 = Encoding.Unicode.GetBytes("This is some test data");
+        byte[] dataBytes = Encoding.Unicode.GetBytes("This is some test data");
 
         yield break;
     }
@@ -160,19 +160,19 @@ public static class N5GameSaveXML
 
     public static void SaveToXMLFile(string inXmlData)
     {
-        FileInfo t = new FileInfo(Path.Combine(Application.dataPath, "save_game_xml.xml"));
-        StreamWriter Tex;
-        if (!t.Exists)
+        FileInfo file = new FileInfo(Path.Combine(Application.dataPath, "save_game_xml.xml"));
+        StreamWriter writer;
+        if (!file.Exists)
         {
-            Tex = t.CreateText();
+            writer = file.CreateText();
         }
         else
         {
-            t.Delete();
-            Tex = t.CreateText();
+            file.Delete();
+            writer = file.CreateText();
         }
-        Tex.Write(inXmlData);
-        Tex.Close();
+        writer.Write(inXmlData);
+        writer.Close();
         Debug.Log("File written.");
     }
 
