@@ -87,13 +87,13 @@ public class XMLParserIf
             // they never match.
             if (elementCast == m_ElementRoot)
             {
-                XMLElement elementCastCh = InElement.Children[i] as XMLElement;
-                if (elementCastCh != null)
+                XMLElement childElement = InElement.Children[i] as XMLElement;
+                if (childElement != null)
                 {
-                    string stringKey = MakeKey(elementCastCh);
+                    string stringKey = MakeKey(childElement);
                     if (!m_DircyElementRootLayer.ContainsKey(stringKey.ToUpper()))
                     {
-                        m_DircyElementRootLayer.Add(stringKey.ToUpper(), elementCastCh);
+                        m_DircyElementRootLayer.Add(stringKey.ToUpper(), childElement);
                     }
                     else
                     {
@@ -170,9 +170,9 @@ public class XMLParserIf
         {
             list = new List<string>();
 
-            foreach (XMLAttribute rComp in listAttr)
+            foreach (XMLAttribute attr in listAttr)
             {
-                list.Add(rComp.value);
+                list.Add(attr.value);
             }
         }
         return list;
