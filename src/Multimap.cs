@@ -74,7 +74,7 @@ public class Multimap<K, V> : IEnumerable, IEnumerable<KeyValuePair<K, ICollecti
 
     System.Collections.Generic.IEnumerator<KeyValuePair<K, ICollection<V>>> System.Collections.Generic.IEnumerable<KeyValuePair<K, ICollection<V>>>.GetEnumerator()
     {
-        return (System.Collections.Generic.IEnumerator<KeyValuePair<K, ICollection<V>>>) _items.GetEnumerator();
+        return _items.GetEnumerator();
     }
 
     #endregion
