@@ -103,8 +103,7 @@ public class GameSaveData
         retString += seperator;
 
         // Written in the invariant culture's date format, which DateTime.Parse in FromString reads.
-        DateTime nowTime = DateTime.Now;
-        retString += nowTime.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        retString += DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture);
         retString += seperator;
 
         retString += clearWaveTimes.ToString();
@@ -279,16 +278,16 @@ public class GameSaveData
 
         // Section 0 holds the core fields, and later sections are the tagged blocks, e.g.
         // "12@#3400@#5000@#30@#7@#1001@@1002@#2001@T#_TAG_KNIGHT_UPGRADE@#1001@#3@T#_TAG_CANNON@#1@@2@@4".
-        string[] split0 = Regex.Split(inDataString, seperatorTop);
+        string[] splitTop = Regex.Split(inDataString, seperatorTop);
 
         //  val count check.
 
-        if (split0.Length < 1)
+        if (splitTop.Length < 1)
         {
             return false;
         }
 
-        inDataString = split0[0];
+        inDataString = splitTop[0];
 
         // Level, experience and gold are required. Gems, wave, units and reserve units are
         // optional and are read in that order.
@@ -389,13 +388,13 @@ public class GameSaveData
         cannonList = N5Inven.Static.GetCannonList();
         cannonList.Clear();
 
-        if (split0.Length >= 2)
+        if (splitTop.Length >= 2)
         {
             // 기사 업그레이드.
 
-            for (int i = 1; i < split0.Length; i++)
+            for (int i = 1; i < splitTop.Length; i++)
             {
-                string tokenTop = split0[i];
+                string tokenTop = splitTop[i];
 
                 // After this branch tokenTop has lost its tag, so the cannon check below does not
                 // match the same section again.
@@ -411,13 +410,13 @@ public class GameSaveData
                         // lengths are ignored. Dictionary.Add throws if a key repeats, including
                         // across two upgrade sections.
                         string[] keyArray = Regex.Split(split[0], seperatorSub);
-                        string[] value = Regex.Split(split[1], seperatorSub);
-                        if (keyArray.Length > 0 && keyArray.Length == value.Length)
+                        string[] valueArray = Regex.Split(split[1], seperatorSub);
+                        if (keyArray.Length > 0 && keyArray.Length == valueArray.Length)
                         {
-                            for (int key = 0; key < keyArray.Length; key++)
+                            for (int k = 0; k < keyArray.Length; k++)
                             {
-                                var intKey = int.Parse(keyArray[key]);
-                                var intVal = int.Parse(value[key]);
+                                var intKey = int.Parse(keyArray[k]);
+                                var intVal = int.Parse(valueArray[k]);
 
                                 unitLevelDic.Add(intKey, intVal);
                             }
@@ -577,16 +576,16 @@ public class GameSaveData
 
                 tag += seperatorSub;
 
-                int count1 = 0;
+                int ballIndex = 0;
                 var ballList = item.GetBallList();
-                foreach (var item1 in ballList)
+                foreach (var ball in ballList)
                 {
-                    tag += item1.level.ToString();
-                    if (count1 < ballList.Count - 1)
+                    tag += ball.level.ToString();
+                    if (ballIndex < ballList.Count - 1)
                     {
                         tag += seperatorSub;
                     }
-                    count1++;
+                    ballIndex++;
                 }
 
                 if (count < cannonList.Count - 1)
@@ -611,9 +610,7 @@ public class GameSaveData
     /// </summary>
     public void SaveToPlayerPrefs()
     {
-        string inString = this.ToStringForSave();
-
-        GameSaveData.SetString(GameSaveData.saveFileName, inString);
+        GameSaveData.SetString(GameSaveData.saveFileName, this.ToStringForSave());
 
         SetString("_PRINCESS_LEVEL", "" + N5Inven.Static.princessLevel);
         SetString("_PRINCESS_EXP", "" + N5Inven.Static.princessExp);
@@ -832,9 +829,9 @@ public class GameSaveData
             {
                 if (item.Length > 1)
                 {
-                    int data = int.Parse(item);
+                    int unitId = int.Parse(item);
 
-                    unitList.Add(new N5Inven.Unit(data));
+                    unitList.Add(new N5Inven.Unit(unitId));
                 }
             }
         }
@@ -858,9 +855,9 @@ public class GameSaveData
             {
                 if (item.Length > 1)
                 {
-                    int data = int.Parse(item);
+                    int unitId = int.Parse(item);
 
-                    unitList.Add(new N5Inven.Unit(data));
+                    unitList.Add(new N5Inven.Unit(unitId));
                 }
             }
         }
@@ -957,22 +954,22 @@ public class GameSaveData
                 {
                     if (!string.IsNullOrEmpty(slotSplit[i]))
                     {
-                        N5Inven.Cannon result = new N5Inven.Cannon(int.Parse(slotSplit[i]));
+                        N5Inven.Cannon cannon = new N5Inven.Cannon(int.Parse(slotSplit[i]));
 
-                        List<N5Inven.CannonBall> childBallList = result.GetBallList();
+                        List<N5Inven.CannonBall> childBallList = cannon.GetBallList();
 
-                        var ballSplit1 = Regex.Split(ballSplit[i], seperatorSub);
-                        for (int k = 0; k < ballSplit1.Length; k++)     //  하위.
+                        var levelSplit = Regex.Split(ballSplit[i], seperatorSub);
+                        for (int k = 0; k < levelSplit.Length; k++)     //  하위.
                         {
-                            if (!string.IsNullOrEmpty(ballSplit1[k]))
+                            if (!string.IsNullOrEmpty(levelSplit[k]))
                             {
-                                N5Inven.CannonBall ball = new N5Inven.CannonBall(int.Parse(ballSplit1[k]));
+                                N5Inven.CannonBall ball = new N5Inven.CannonBall(int.Parse(levelSplit[k]));
                                 childBallList.Add(ball);
                             }
                         }
 
                         // A cannon is added even when its ball list came back empty, as it was saved.
-                        cannonList.Add(result);
+                        cannonList.Add(cannon);
 
                     }
                 }
@@ -1006,8 +1003,7 @@ public class GameSaveData
     {
         string result = null;
 
-        DateTime nowTime = DateTime.Now;
-        double elapsed = (nowTime - lastAdDisplay).TotalSeconds;
+        double elapsed = (DateTime.Now - lastAdDisplay).TotalSeconds;
         double remainTime = N5Config.Static.adDisplayInterval - elapsed;
         if (remainTime > 0)
         {

@@ -14,7 +14,7 @@ public class N5Application : MonoBehaviour {
 
 	public static Vector2 ScreenRatioInEditor ()
 	{
-		return new Vector2 (Screen.width / 720f, Screen.height / 1280f);
+		return new Vector2 (Screen.width / (float)APP_SCREEN_WIDTH, Screen.height / (float)APP_SCREEN_HEIGHT);
 	}
 
 	// Use this for initialization
@@ -153,9 +153,9 @@ public class N5Application : MonoBehaviour {
 		if (arrayData != null) {
 
 			// 성공했으므로 byte[]를 string json 포맷형태로 변환
-			string key = System.Text.Encoding.Default.GetString (arrayData);
+			string dataString = System.Text.Encoding.Default.GetString (arrayData);
 
-			bool isSuccess = saveData.StringToData (key);
+			bool isSuccess = saveData.StringToData (dataString);
 			LsEventListener.Broadcast ("EVENT_BACKUP_LOAD", isSuccess);
 		} else {
 			// arrayData가 null이면 실패했다

@@ -141,7 +141,7 @@ public class N5Data : MonoBehaviour
 			{
 				yield return null;
 
-				LsEventListener.Broadcast ("EVENT_READ_TABLE", (float)readCount / (float)parser.GetPageAll ().Count);
+				LsEventListener.Broadcast ("EVENT_READ_TABLE", (float)readCount / parser.GetPageAll ().Count);
 			}
 		}
 
@@ -166,10 +166,10 @@ public class N5Data : MonoBehaviour
 	{
 		bool isValidPopup = dataConfig.isActiveAppLink && dataConfig.textureAppLink;
 
-		string countString = PlayerPrefs.GetString ("_APPLINK_NO_POPUP_24HOURS01", null);
-		if(!string.IsNullOrEmpty(countString))
+		string noPopupTime = PlayerPrefs.GetString ("_APPLINK_NO_POPUP_24HOURS01", null);
+		if(!string.IsNullOrEmpty(noPopupTime))
 		{
-			var before = System.DateTime.Parse(countString, System.Globalization.CultureInfo.InvariantCulture);
+			var before = System.DateTime.Parse(noPopupTime, System.Globalization.CultureInfo.InvariantCulture);
 			var diff = System.DateTime.Now - before;
 
 			isValidPopup &= diff.TotalSeconds > 86400d;
@@ -195,15 +195,15 @@ public class N5Data : MonoBehaviour
 		}
 
 		bool isValidPopup;
-		string countString;
+		string noPopupTime;
 
 		// 3
 		isValidPopup = dataConfig.isActiveNewArrive03;
 
-		countString = PlayerPrefs.GetString ("_NEW_ARRIVE_NO_POPUP_24HOURS03", null);
-		if(!string.IsNullOrEmpty(countString))
+		noPopupTime = PlayerPrefs.GetString ("_NEW_ARRIVE_NO_POPUP_24HOURS03", null);
+		if(!string.IsNullOrEmpty(noPopupTime))
 		{
-			var before = System.DateTime.Parse(countString, System.Globalization.CultureInfo.InvariantCulture);
+			var before = System.DateTime.Parse(noPopupTime, System.Globalization.CultureInfo.InvariantCulture);
 			var diff = System.DateTime.Now - before;
 
 			isValidPopup &= diff.TotalSeconds > 86400d;
@@ -223,10 +223,10 @@ public class N5Data : MonoBehaviour
 		// 2
 		isValidPopup = dataConfig.isActiveNewArrive02;
 
-		countString = PlayerPrefs.GetString ("_NEW_ARRIVE_NO_POPUP_24HOURS02", null);
-		if(!string.IsNullOrEmpty(countString))
+		noPopupTime = PlayerPrefs.GetString ("_NEW_ARRIVE_NO_POPUP_24HOURS02", null);
+		if(!string.IsNullOrEmpty(noPopupTime))
 		{
-			var before = System.DateTime.Parse(countString, System.Globalization.CultureInfo.InvariantCulture);
+			var before = System.DateTime.Parse(noPopupTime, System.Globalization.CultureInfo.InvariantCulture);
 			var diff = System.DateTime.Now - before;
 
 			isValidPopup &= diff.TotalSeconds > 86400d;
@@ -246,10 +246,10 @@ public class N5Data : MonoBehaviour
 		// 1
 		isValidPopup = dataConfig.isActiveNewArrive01;
 
-		countString = PlayerPrefs.GetString ("_NEW_ARRIVE_NO_POPUP_24HOURS01", null);
-		if(!string.IsNullOrEmpty(countString))
+		noPopupTime = PlayerPrefs.GetString ("_NEW_ARRIVE_NO_POPUP_24HOURS01", null);
+		if(!string.IsNullOrEmpty(noPopupTime))
 		{
-			var before = System.DateTime.Parse(countString, System.Globalization.CultureInfo.InvariantCulture);
+			var before = System.DateTime.Parse(noPopupTime, System.Globalization.CultureInfo.InvariantCulture);
 			var diff = System.DateTime.Now - before;
 
 			isValidPopup &= diff.TotalSeconds > 86400d;
@@ -322,9 +322,9 @@ public class N5Data : MonoBehaviour
 
 		// Iterate through the app list so we can get more info than just the presence of it
 		AndroidJavaObject appList = packageManager.Call<AndroidJavaObject>("getInstalledPackages", 0);
-		int num = appList.Call<int>("size"); 
+		int packageCount = appList.Call<int>("size"); 
 
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < packageCount; i++)
 		{
 			AndroidJavaObject appInfo = appList.Call<AndroidJavaObject>("get", i);
 			string packageNew = appInfo.Get<string>("packageName");
@@ -712,7 +712,7 @@ public class N5Data : MonoBehaviour
 	{
 		int upgradeID = Static.GetUpgradeFromKnightTable (inID);
 		int power = GetPowerFromKnightTable (inID);
-		return power + Mathf.RoundToInt ((float)Static.GetUpgradePower (upgradeID, inLevel) * (float)power * 0.01f);
+		return power + Mathf.RoundToInt ((float)Static.GetUpgradePower (upgradeID, inLevel) * power * 0.01f);
 	}
 
 	public int GetDeltaPowerFromKnightTable(int inID, int inLevel)
@@ -867,14 +867,14 @@ public class N5Data : MonoBehaviour
 	{
 		int upgradeID = Static.GetUpgradeFromKnightTable (inID);
 		int skillValue = Static.GetSkillValue (inID, "skill_value1");
-		return skillValue + Mathf.RoundToInt (0.001f + (float)Static.GetUpgradeSkillValue_P1 (upgradeID, inLevel) * (float)skillValue * 0.01f);
+		return skillValue + Mathf.RoundToInt (0.001f + (float)Static.GetUpgradeSkillValue_P1 (upgradeID, inLevel) * skillValue * 0.01f);
 	}
 
 	public int GetSkillValue2(int inID, int inLevel)
 	{
 		int upgradeID = Static.GetUpgradeFromKnightTable (inID);
 		int skillValue = Static.GetSkillValue (inID, "skill_value2");
-		return skillValue + Mathf.RoundToInt (0.001f + (float)Static.GetUpgradeSkillValue_P2 (upgradeID, inLevel) * (float)skillValue * 0.01f);
+		return skillValue + Mathf.RoundToInt (0.001f + (float)Static.GetUpgradeSkillValue_P2 (upgradeID, inLevel) * skillValue * 0.01f);
 	}
 
 	public int GetSkillType_2(int inID)
@@ -886,14 +886,14 @@ public class N5Data : MonoBehaviour
 	{
 		int upgradeID = Static.GetUpgradeFromKnightTable (inID);
 		int skillValue = Static.GetSkillValue (inID, "skill_value1_2");
-		return skillValue + Mathf.RoundToInt ((float)Static.GetUpgradeSkillValue_P1_2 (upgradeID, inLevel) * (float)skillValue * 0.01f);
+		return skillValue + Mathf.RoundToInt ((float)Static.GetUpgradeSkillValue_P1_2 (upgradeID, inLevel) * skillValue * 0.01f);
 	}
 
 	public int GetSkillValue2_2(int inID, int inLevel)
 	{
 		int upgradeID = Static.GetUpgradeFromKnightTable (inID);
 		int skillValue = Static.GetSkillValue (inID, "skill_value2_2");
-		return skillValue + Mathf.RoundToInt ((float)Static.GetUpgradeSkillValue_P2_2 (upgradeID, inLevel) * (float)skillValue * 0.01f);
+		return skillValue + Mathf.RoundToInt ((float)Static.GetUpgradeSkillValue_P2_2 (upgradeID, inLevel) * skillValue * 0.01f);
 	}
 
 	public int GetNameFromKnightTable(int inID)
