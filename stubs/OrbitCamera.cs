@@ -10,7 +10,7 @@ public class OrbitCamera : MonoBehaviour
     public bool pauseUpdate = false;
 
     // The zoom is the orbit distance: the game zooms in by setting it below the current
-    // distance and back out by raising it again (N5GameMaster.5.cs CoroutineBossAlert).
+    // distance and back out by raising it again (N5GameMaster.LevelupAndSkills.cs CoroutineBossAlert).
     public float GetZoom()
     {
         return _distance;
