@@ -10,13 +10,13 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 	{
 		if (m_State == N5GameMaster.GameState.ON_GAME)
 		{
-			Vector3 temp_timerMark_localPosition = imageTimerMark.transform.localPosition;
+			Vector3 timerMarkPosition = imageTimerMark.transform.localPosition;
 			
 			if (inTime < 0f)
 			{
 				imageMobMoveTimer.fillAmount = 0f;
-				temp_timerMark_localPosition.x = 280f;
-				imageTimerMark.transform.localPosition = temp_timerMark_localPosition;
+				timerMarkPosition.x = 280f;
+				imageTimerMark.transform.localPosition = timerMarkPosition;
 				imageTimerMarkRed.gameObject.SetActive(true);
 				TweenScale tScale = TweenScale.Begin(imageTimerMarkRed.gameObject, 0.35f, Vector3.one);
 				tScale.from = Vector3.one * 1.35f;
@@ -34,11 +34,11 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 			else
 			{
 				// non-filled remain time
-				float temp_timerMark_zeroFilledRatio = 1f - (inTime / inDuration);
-				imageMobMoveTimer.fillAmount = temp_timerMark_zeroFilledRatio;
+				float elapsedRatio = 1f - (inTime / inDuration);
+				imageMobMoveTimer.fillAmount = elapsedRatio;
 				textTimeLineRemain.text = string.Format("{0:F1}", inTime);
-				temp_timerMark_localPosition.x = temp_timerMark_zeroFilledRatio * 280f;
-				imageTimerMark.transform.localPosition = temp_timerMark_localPosition;
+				timerMarkPosition.x = elapsedRatio * 280f;
+				imageTimerMark.transform.localPosition = timerMarkPosition;
 				
 				if(imageTimerMarkRed.gameObject.activeSelf)
 				{
@@ -71,8 +71,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 	void EVENT_REFRESH_UI()
 	{
-		int temp_N5Inven_Static_GetHaveKnight = N5Inven.Static.GetHaveKnight();
-		int temp_N5Data_Static_GetMaxKnightLevelTable = N5Data.Static.GetMaxKnightLevelTable(N5Inven.Static.princessLevel);
+		int haveKnight = N5Inven.Static.GetHaveKnight();
+		int maxKnight = N5Data.Static.GetMaxKnightLevelTable(N5Inven.Static.princessLevel);
 
 		SetDigitWithScaling(N5Inven.Static.haveGem, textHaveGem); // 상점 영석 갯수
 		SetDigitWithScaling(N5Inven.Static.haveGold, textHaveGold); // 상점 골드 갯수
@@ -81,12 +81,12 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 		SetDigitWithScaling(N5Inven.Static.haveGold, textKnightManageGoldHave); // 추가 구매 팝업 골드 갯수
 		SetDigitWithScaling(N5Inven.Static.haveGem, textKnightManageGemHave); // 추가 구매 팝업 영석 갯수
 		
-		textHave.text = temp_N5Inven_Static_GetHaveKnight.ToString(); // 캐논수/전체
-		textHaveMax.text = temp_N5Data_Static_GetMaxKnightLevelTable.ToString(); // 캐논수/전체
-		Color turtleImageColor = new Color(1f, 0.973f, 0.824f);
-		textHave.color = temp_N5Inven_Static_GetHaveKnight <= temp_N5Data_Static_GetMaxKnightLevelTable ? turtleImageColor : Color.red; // 캐논수/전체
-		textHaveSlash.color = temp_N5Inven_Static_GetHaveKnight <= temp_N5Data_Static_GetMaxKnightLevelTable ? turtleImageColor : Color.red; // 캐논수/전체
-		textHaveMax.color = temp_N5Inven_Static_GetHaveKnight <= temp_N5Data_Static_GetMaxKnightLevelTable ? turtleImageColor : Color.red; // 캐논수/전체
+		textHave.text = haveKnight.ToString(); // 캐논수/전체
+		textHaveMax.text = maxKnight.ToString(); // 캐논수/전체
+		Color numberColor = new Color(1f, 0.973f, 0.824f);
+		textHave.color = haveKnight <= maxKnight ? numberColor : Color.red; // 캐논수/전체
+		textHaveSlash.color = haveKnight <= maxKnight ? numberColor : Color.red; // 캐논수/전체
+		textHaveMax.color = haveKnight <= maxKnight ? numberColor : Color.red; // 캐논수/전체
 		
 		SetDigitWithScaling(N5Inven.Static.haveGold, textGold);
 		
@@ -97,8 +97,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 		textExpCurrent.text = N5Inven.Static.princessExp.ToString(); // 현재 경험치
 		textExpTarget.text = nextExp.ToString(); // 레벨당 경험치
 		
-		int temp_N5Inven_Static_GetAttackPower = N5Inven.Static.GetAttackPower();
-		textKnightManagePower.text = "<color=#ffffff>PWR </color><color=#FFF8D2>"+temp_N5Inven_Static_GetAttackPower.ToString() + "</color>"; // 공격력
+		textKnightManagePower.text = "<color=#ffffff>PWR </color><color=#FFF8D2>"+N5Inven.Static.GetAttackPower().ToString() + "</color>"; // 공격력
 		
 		
 		SetDigitWithScaling(N5Inven.Static.GetSpellCostThunder(), textSkill1);
@@ -135,11 +134,11 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 			yield return null;
 		}
 
-		GameSaveData temp_N5Application_Static_saveData = N5Application.Static.saveData;
-		if(currentWave == 2 && currentLine == 3 && temp_N5Application_Static_saveData.guideUseSpearDisplay < N5Config.Static.displaySpearUseGuideCount)	
+		GameSaveData gameSaveData = N5Application.Static.saveData;
+		if(currentWave == 2 && currentLine == 3 && gameSaveData.guideUseSpearDisplay < N5Config.Static.displaySpearUseGuideCount)	
 		{
 			rootGuideSkillSpear.SetActive(true);
-			temp_N5Application_Static_saveData.guideUseSpearDisplay++;
+			gameSaveData.guideUseSpearDisplay++;
 			
 			N5Inven.Static.haveGem += N5Config.Static.spellCostGemSpearTrap;
 			
@@ -175,11 +174,11 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 		
 		currentStage = inStage;
 		currentLine = currentStage - N5Data.Static.GetStartStageFromWave(currentWave) + 1;
-		int temp_N5Data_Static_GetWaveLength = N5Data.Static.GetWaveLength(currentWave);
-		currentLine = currentLine <= temp_N5Data_Static_GetWaveLength ? currentLine : temp_N5Data_Static_GetWaveLength;
+		int waveLength = N5Data.Static.GetWaveLength(currentWave);
+		currentLine = currentLine <= waveLength ? currentLine : waveLength;
 		textLine.text = currentLine.ToString(); // msg line 
 		textWaveLineCurrent.text = currentLine.ToString(); // content line
-		textWaveLineEnd.text = temp_N5Data_Static_GetWaveLength.ToString(); // content line
+		textWaveLineEnd.text = waveLength.ToString(); // content line
 		textStageQMode.text = currentStage.ToString(); // QMode stage
 		
 		needUpdateSkillButton = true;
@@ -199,8 +198,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 	
 	void EVENT_ALL_CLEAR()
 	{
-		int localAmount = Mathf.RoundToInt((float)stageGoldSum * N5Config.Static.allClearRewardForGoldSum);
-		EVENT_ADD_GOLD(localAmount, true, true);
+		EVENT_ADD_GOLD(Mathf.RoundToInt((float)stageGoldSum * N5Config.Static.allClearRewardForGoldSum), true, true);
 	}
 	
 	void EVENT_UI_MSG_GOOD(Vector3 inPosition)
@@ -271,15 +269,14 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 	
 	void EVENT_ADD_EXP(int inAddExp, Vector3 inFromPosition)
 	{
-		int temp_N5Inven_Static_princessLevel = N5Inven.Static.princessLevel;
-		long temp_N5Inven_Static_princessExp = N5Inven.Static.princessExp;
+		int princessLevel = N5Inven.Static.princessLevel;
 		
-		long currBase = N5Data.Static.GetExpFromLevelTable(temp_N5Inven_Static_princessLevel);
-		long nextBase = N5Data.Static.GetExpFromLevelTable(temp_N5Inven_Static_princessLevel + 1);
-		long prevBase = (temp_N5Inven_Static_princessLevel > 1) ? N5Data.Static.GetExpFromLevelTable(temp_N5Inven_Static_princessLevel - 1) : 0L;
+		long currBase = N5Data.Static.GetExpFromLevelTable(princessLevel);
+		long nextBase = N5Data.Static.GetExpFromLevelTable(princessLevel + 1);
+		long prevBase = (princessLevel > 1) ? N5Data.Static.GetExpFromLevelTable(princessLevel - 1) : 0L;
 		
 		// 한계 경험치치에 도달 했을 시
-		if(temp_N5Inven_Static_princessExp + inAddExp >= currBase)
+		if(N5Inven.Static.princessExp + inAddExp >= currBase)
 		{
 			if(nextBase < 0L) // 다음 경험치 테이블이 끝났다면 더 이상 오르지 않음
 			{
@@ -341,9 +338,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 	
 	void EVENT_STORE_BUY_GEM(int slotIndex)
 	{
-		int localCntGem = LsIApManager.Static.GetGiveGemFromGemStoreTotal(slotIndex);
-		StartCoroutine("CoruotineEffectAddGem", localCntGem);
-		N5Inven.Static.haveGem += localCntGem;
+		int giveGem = LsIApManager.Static.GetGiveGemFromGemStoreTotal(slotIndex);
+		StartCoroutine("CoruotineEffectAddGem", giveGem);
+		N5Inven.Static.haveGem += giveGem;
 		
 		N5Application.Static.Save();
 
@@ -467,10 +464,10 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 		RefreshCannonDamage();
 		
 		// 버튼 레벨업
-		UnityEngine.UI.Text tempText = arrayButtonCannonSlot[inSlot].GetComponentInChildren<UnityEngine.UI.Text>();
-		if(!!tempText)
+		UnityEngine.UI.Text textDamage = arrayButtonCannonSlot[inSlot].GetComponentInChildren<UnityEngine.UI.Text>();
+		if(!!textDamage)
 		{
-			PlayEffectTextScaleByNGUITween(Vector3.one, tempText, 1.35f, 0f);
+			PlayEffectTextScaleByNGUITween(Vector3.one, textDamage, 1.35f, 0f);
 		}
 		PlayEffectTextScaleByNGUITween(Vector3.one, textKnightPower, 1.35f, 0f);
 	}
@@ -661,10 +658,10 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 	
 	IEnumerator PREFARE_STATE()
 	{
-		GameObject temp_playerObject = LsObjectPool.Static.Take("PLAYER");
-		playerScript = temp_playerObject.GetComponent<N5UnitPlayer>();
+		GameObject playerObject = LsObjectPool.Static.Take("PLAYER");
+		playerScript = playerObject.GetComponent<N5UnitPlayer>();
 		playerScript.transform.position = transformSpawnPlayer.position;
-		temp_playerObject.SetActive(true);
+		playerObject.SetActive(true);
 
 		playerScript.PlaceCannon(); // Spawn Player Cannon
 		playerScript.HideCannonDamageDigit(true);
