@@ -228,7 +228,7 @@ public partial class N5GameMaster
 
 		foreach (N5Inven.CannonBall ball in listBall)
 		{
-			var cannonBall = GameObject.Instantiate(cannonBallTemplate) as GameObject;
+			var cannonBall = GameObject.Instantiate(cannonBallTemplate);
 			cannonBall.transform.SetParent(cannonBallContents.transform, false);
 			N5UIListItemCannonball ballListItem = cannonBall.GetComponent<N5UIListItemCannonball>();
 			cannonBall.SetActive(true);
@@ -247,7 +247,7 @@ public partial class N5GameMaster
 
 		for (int aCount = ballCount; aCount < N5Config.Static.cannonCannonballHaveMax; aCount++)
 		{
-			var cannonBall = GameObject.Instantiate(cannonBallTemplate) as GameObject;
+			var cannonBall = GameObject.Instantiate(cannonBallTemplate);
 			cannonBall.transform.SetParent(cannonBallContents.transform, false);
 			N5UIListItemCannonball ballListItem = cannonBall.GetComponent<N5UIListItemCannonball>();
 
@@ -442,7 +442,7 @@ public partial class N5GameMaster
 				listKnightHaveID.Contains(knightID) == false &&
 				N5Data.Static.GetReqLevelFromKnightTable(knightID) <= N5Inven.Static.princessLevel)
 			{
-				GameObject knight = GameObject.Instantiate(knightTemplateSpecial) as GameObject;
+				GameObject knight = GameObject.Instantiate(knightTemplateSpecial);
 				knight.transform.SetParent(knightContents.transform, false);
 				N5UIListItemKnight aListitemKnight = knight.GetComponent<N5UIListItemKnight>();
 
@@ -511,7 +511,7 @@ public partial class N5GameMaster
 				continue;
 
 			bool isSpecial = N5Data.Static.IsTypeFromKnightTable("sp", knightID);
-			GameObject knight = GameObject.Instantiate(isSpecial == false ? knightTemplate : knightTemplateSpecial) as GameObject;
+			GameObject knight = GameObject.Instantiate(isSpecial == false ? knightTemplate : knightTemplateSpecial);
 			knight.transform.SetParent(knightContents.transform, false);
 			N5UIListItemKnight aListitemKnight = knight.GetComponent<N5UIListItemKnight>();
 			if (aListitemKnight != null)
@@ -588,7 +588,7 @@ public partial class N5GameMaster
 
 			if (display && !listKnightHaveID.Contains(knightID) && reqLevel)
 			{
-				GameObject knight = GameObject.Instantiate(knightTemplateSpecial) as GameObject;
+				GameObject knight = GameObject.Instantiate(knightTemplateSpecial);
 				knight.transform.SetParent(knightContents.transform, false);
 				N5UIListItemKnight aListitemKnight = knight.GetComponent<N5UIListItemKnight>();
 
@@ -656,7 +656,7 @@ public partial class N5GameMaster
 
 			if (display == true)
 			{
-				GameObject knight = GameObject.Instantiate(knightTemplate) as GameObject;
+				GameObject knight = GameObject.Instantiate(knightTemplate);
 				knight.transform.SetParent(knightContents.transform, false);
 				N5UIListItemKnight aListitemKnight = knight.GetComponent<N5UIListItemKnight>();
 

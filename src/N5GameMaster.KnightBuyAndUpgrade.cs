@@ -230,8 +230,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState> {
 
         kinghtGetRecentID = knightId;
 
-        textUpgradeDoneAttackPrev.text = N5Data.Static.GetPowerFromKnightTable(knightId, (int)levelBefore).ToString();
-        textUpgradeDoneAttack.text = N5Data.Static.GetPowerFromKnightTable(knightId, (int)levelAfter).ToString();
+        textUpgradeDoneAttackPrev.text = N5Data.Static.GetPowerFromKnightTable(knightId, levelBefore).ToString();
+        textUpgradeDoneAttack.text = N5Data.Static.GetPowerFromKnightTable(knightId, levelAfter).ToString();
 
         int textTable;
         bool show = N5Data.Static.GetSkillType(knightId) > 0;
@@ -465,9 +465,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState> {
             } else {
                 N5Inven.Static.haveGem -= N5Data.Static.GetPriceGemFromKnightTable(knightID);
 
-                SetDigitWithScaling((long)N5Inven.Static.haveGem, textHaveGemInGame);
+                SetDigitWithScaling(N5Inven.Static.haveGem, textHaveGemInGame);
                 PlayEffectTextScaleByNGUITween(originalLocalScaleGold, textHaveGemInGame, 1.25f, 0.0f);
-                SetDigitWithScaling((long)N5Inven.Static.haveGem, textKnightManageGemHave);
+                SetDigitWithScaling(N5Inven.Static.haveGem, textKnightManageGemHave);
                 PlayEffectTextScaleByNGUITween(originalLocalScaleGold, textKnightManageGemHave, 1.25f, 0.0f);
 
                 AddDigitEffectNormal(textKnightManageGemHave.transform, N5Data.Static.GetPriceGemFromKnightTable(knightID), "-");

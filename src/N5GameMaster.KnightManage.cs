@@ -564,13 +564,13 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
         buttonStoreGoldWatchAd.interactable = LsAdHelper.Static.IsThereAds();
         imageStoreGoldWatchAd.color = !LsAdHelper.Static.IsThereAds() ? Color.gray : Color.white;
 
-        SetDigitWithScaling((long)N5Inven.Static.haveGem, textStoreGoldHaveGem);
-        SetDigitWithScaling((long)N5Inven.Static.haveGold, textStoreGoldHaveGold);
-        SetDigitWithScaling((long)N5Config.Static.storeGOLDNumberProductFree, textStoreGoldNumberFree);
-        SetDigitWithScaling((long)LsIApManager.Static.GetGiveGoldFromGoldStore(0), textStoreGoldChangeGold0);
-        SetDigitWithScaling((long)LsIApManager.Static.GetGiveGoldFromGoldStore(1), textStoreGoldChangeGold1);
-        SetDigitWithScaling((long)LsIApManager.Static.GetGiveGoldFromGoldStore(2), textStoreGoldChangeGold2);
-        SetDigitWithScaling((long)LsIApManager.Static.GetGiveGoldFromGoldStore(3), textStoreGoldChangeGold3);
+        SetDigitWithScaling(N5Inven.Static.haveGem, textStoreGoldHaveGem);
+        SetDigitWithScaling(N5Inven.Static.haveGold, textStoreGoldHaveGold);
+        SetDigitWithScaling(N5Config.Static.storeGOLDNumberProductFree, textStoreGoldNumberFree);
+        SetDigitWithScaling(LsIApManager.Static.GetGiveGoldFromGoldStore(0), textStoreGoldChangeGold0);
+        SetDigitWithScaling(LsIApManager.Static.GetGiveGoldFromGoldStore(1), textStoreGoldChangeGold1);
+        SetDigitWithScaling(LsIApManager.Static.GetGiveGoldFromGoldStore(2), textStoreGoldChangeGold2);
+        SetDigitWithScaling(LsIApManager.Static.GetGiveGoldFromGoldStore(3), textStoreGoldChangeGold3);
         
         textStoreGoldUseGem0.text = LsIApManager.Static.GetUseGemFromGoldStore(0).ToString();
         textStoreGoldUseGem1.text = LsIApManager.Static.GetUseGemFromGoldStore(1).ToString();
@@ -706,8 +706,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
         storeGoldRoot.SetActive(false);
         N5SceneManager.Static.UnregisterClose(ON_CLICK_STORE_GOLD_CLOSE);
 
-        SetDigitWithScaling((long)N5Inven.Static.haveGem, textStoreGemHaveGem);
-        SetDigitWithScaling((long)N5Inven.Static.haveGold, textStoreGemHaveGold);
+        SetDigitWithScaling(N5Inven.Static.haveGem, textStoreGemHaveGem);
+        SetDigitWithScaling(N5Inven.Static.haveGold, textStoreGemHaveGold);
         textStoreGemNumberFree.text = N5Config.Static.storeGemNumberProductFree.ToString();
         textStoreGemNumber0.text = LsIApManager.Static.GetGiveGemFromGemStore(0).ToString();
         textStoreGemNumber1.text = LsIApManager.Static.GetGiveGemFromGemStore(1).ToString();
@@ -787,10 +787,10 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
         {
             N5Inven.Static.haveGem += N5Config.Static.storeGemNumberProductFree;
             N5Application.Static.Save();
-            SetDigitWithScaling((long)N5Inven.Static.haveGem, textStoreGemHaveGem);
-            SetDigitWithScaling((long)N5Inven.Static.haveGold, textStoreGemHaveGold);
-            SetDigitWithScaling((long)N5Inven.Static.haveGem, textStoreGoldHaveGem);
-            SetDigitWithScaling((long)N5Inven.Static.haveGold, textStoreGoldHaveGold);
+            SetDigitWithScaling(N5Inven.Static.haveGem, textStoreGemHaveGem);
+            SetDigitWithScaling(N5Inven.Static.haveGold, textStoreGemHaveGold);
+            SetDigitWithScaling(N5Inven.Static.haveGem, textStoreGoldHaveGem);
+            SetDigitWithScaling(N5Inven.Static.haveGold, textStoreGoldHaveGold);
             EVENT_REFRESH_UI();
             StartCoroutine("CoruotineEffectAddGem", N5Config.Static.storeGemNumberProductFree);
 

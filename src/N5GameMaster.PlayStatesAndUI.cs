@@ -386,7 +386,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 	private IEnumerator END_STATE()
 	{
-        if ((GameMode)gameMode == GameMode.NORMAL)
+        if (gameMode == GameMode.NORMAL)
             N5Inven.Static.waveRecent = currentWave;
 		N5Application.Static.SaveGameRecent();
 

@@ -830,7 +830,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 		N5Application.Static.Save ();
 
-		SetDigitWithScaling ((long)N5Inven.Static.haveGem, textHaveGem);
+		SetDigitWithScaling (N5Inven.Static.haveGem, textHaveGem);
 
 		EVENT_REFRESH_UI ();
 
@@ -859,7 +859,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 		N5UIDigitEffect digitEffect = temp.GetComponent<N5UIDigitEffect> ();
 
-		SetDigitWithScaling ((long)inDamage, digitEffect.textDigit);
+		SetDigitWithScaling (inDamage, digitEffect.textDigit);
 
 		digitEffect.textDigit.text = digitEffect.textDigit.text.Insert (0, "-");
 		digitEffect.StartEffect (false);

@@ -43,10 +43,10 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
             N5Application.Static.Save();
             
             // SET DIGIT
-            SetDigitWithScaling((long)N5Inven.Static.haveGem, textStoreGemHaveGem);
-            SetDigitWithScaling((long)N5Inven.Static.haveGold, textStoreGemHaveGold);
-            SetDigitWithScaling((long)N5Inven.Static.haveGem, textStoreGoldHaveGem);
-            SetDigitWithScaling((long)N5Inven.Static.haveGold, textStoreGoldHaveGold);
+            SetDigitWithScaling(N5Inven.Static.haveGem, textStoreGemHaveGem);
+            SetDigitWithScaling(N5Inven.Static.haveGold, textStoreGemHaveGold);
+            SetDigitWithScaling(N5Inven.Static.haveGem, textStoreGoldHaveGem);
+            SetDigitWithScaling(N5Inven.Static.haveGold, textStoreGoldHaveGold);
 
             EVENT_REFRESH_UI();
             StartCoroutine("CoroutineEffectAddGold", N5Config.Static.storeGOLDNumberProductFree);
@@ -72,10 +72,10 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
             N5Application.Static.Save();
 
             // SET DIGIT
-            SetDigitWithScaling((long)N5Inven.Static.haveGem, textStoreGemHaveGem);
-            SetDigitWithScaling((long)N5Inven.Static.haveGold, textStoreGemHaveGold);
-            SetDigitWithScaling((long)N5Inven.Static.haveGem, textStoreGoldHaveGem);
-            SetDigitWithScaling((long)N5Inven.Static.haveGold, textStoreGoldHaveGold);
+            SetDigitWithScaling(N5Inven.Static.haveGem, textStoreGemHaveGem);
+            SetDigitWithScaling(N5Inven.Static.haveGold, textStoreGemHaveGold);
+            SetDigitWithScaling(N5Inven.Static.haveGem, textStoreGoldHaveGem);
+            SetDigitWithScaling(N5Inven.Static.haveGold, textStoreGoldHaveGold);
 
             EVENT_REFRESH_UI();
             StartCoroutine("CoruotineEffectAddGem", N5Config.Static.storeGemNumberProductFree);

@@ -175,7 +175,7 @@ public class N5UIListItemCannonball : MonoBehaviour
         else
         {
             rootBuy.SetActive( true );
-            N5GameMaster.SetDigitWithScaling((long)N5Config.Static.cannonCannonballBuyPrice, textBuyPrice);
+            N5GameMaster.SetDigitWithScaling(N5Config.Static.cannonCannonballBuyPrice, textBuyPrice);
         }
 
         sprite = Resources.Load<Sprite>( "Sprites/cannon/cannonBall" + string.Format( "{0:D2}", level ) );
