@@ -446,7 +446,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState> {
         Vector3 attackPosition = objectSpearMark.transform.position;
 
         // 공격 타일
-        int tileX = (int)Mathf.Floor((playerScript.transform.position.x - enemyForce.leftTop.position.x) / 4.0f);
+        int tileX = (int)Mathf.Floor((playerScript.transform.position.x - enemyForce.leftTop.position.x) / N5EnemyForce.constTileWidth);
         return enemyForce.IsThereAnyMonsterOnSpearTrap(tileX) &&            
             canSkillSpearPerWave &&
             N5Application.Static.CanUseSpear() &&
@@ -542,8 +542,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState> {
                 if (canSpellSpear && !objectSpearMark.activeSelf) {
                     objectSpearMark.SetActive(true);
                     Vector3 gaugePos = objectSpearMark.transform.position;
-                    int tileX = (int)Mathf.Floor((playerScript.transform.position.x - enemyForce.leftTop.position.x) / 4.0f);
-                    gaugePos.x = enemyForce.leftTop.position.x + tileX * 4.0f + 2.0f;
+                    int tileX = (int)Mathf.Floor((playerScript.transform.position.x - enemyForce.leftTop.position.x) / N5EnemyForce.constTileWidth);
+                    gaugePos.x = enemyForce.leftTop.position.x + tileX * N5EnemyForce.constTileWidth + 2.0f;
                     objectSpearMark.transform.position = gaugePos;
                     LsEventListener.Broadcast("EVENT_RECENT_SPEAR_POSITION_X", tileX);
                 }
@@ -739,17 +739,17 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState> {
         onFireballMark = true;
 
         // 오브젝트 풀에게 타일을 준다.
-        int tileX = (int)Mathf.Floor((playerScript.transform.position.x - enemyForce.leftTop.position.x) / 4.0f);
+        int tileX = (int)Mathf.Floor((playerScript.transform.position.x - enemyForce.leftTop.position.x) / N5EnemyForce.constTileWidth);
         Vector3 tilePositionOffset = new Vector3(0.0f, 0.1f, 0.0f);
 
         // 리스트 초기화
         listFireballMarkTemp.Clear();
 
         // 10 ~ 0 
-        for (int tileZ = 10; tileZ >= 0; tileZ--) {
+        for (int tileZ = N5EnemyForce.constTileNumberDepth; tileZ >= 0; tileZ--) {
             // 오브젝트 풀에게 타일을 준다.
             GameObject tile_activation = LsObjectPool.Static.Take("tile_over");
-            Vector3 pos = new Vector3(tileX * 4.0f + 2.0f, 0.0f, -(float)tileZ * 4.0f + 2.0f);
+            Vector3 pos = new Vector3(tileX * N5EnemyForce.constTileWidth + 2.0f, 0.0f, -(float)tileZ * N5EnemyForce.constTileDepth + 2.0f);
             tile_activation.transform.position = enemyForce.leftTop.position + pos + tilePositionOffset;
             tile_activation.SetActive(true);
             listFireballMarkTemp.Add(tile_activation);

@@ -300,7 +300,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 		}
 
 		N5UnitBlock target = null;
-		for (int index = 0; index < 6; ++index)
+		for (int index = 0; index < N5EnemyForce.constTileNumberWidth; ++index)
 		{
 			target = enemyForce.GetMonster(index, 1);
 			if (target)
