@@ -852,9 +852,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
             {
                 int totalDamage = 0;
                 List<N5Inven.CannonBall> listCannonball = item.GetBallList();
-                foreach (N5Inven.CannonBall item1 in listCannonball)
+                foreach (N5Inven.CannonBall ball in listCannonball)
                 {
-                    totalDamage += N5Config.Static.arrayCannonBallDamageFromLevel[item1.level];
+                    totalDamage += N5Config.Static.arrayCannonBallDamageFromLevel[ball.level];
                 }
 
                 textDamage.text = totalDamage.ToString();

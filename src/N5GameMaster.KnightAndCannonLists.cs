@@ -35,12 +35,9 @@ public partial class N5GameMaster
 
 		RefreshKnightManagePowerSection();
 
-		N5Inven.Unit unit;
 		int count;
-		foreach (N5Inven.Unit uu in listInven)
+		foreach (N5Inven.Unit unit in listInven)
 		{
-			unit = uu;
-
 			count = 0;
 			if (dicKnightHaveID.ContainsKey(unit.tableID) == true)
 			{
@@ -59,10 +56,8 @@ public partial class N5GameMaster
 				listKnightHaveID.Add(unit.tableID);
 		}
 
-		foreach (N5Inven.Unit uu in N5Inven.Static.GetUnitListReserve())
+		foreach (N5Inven.Unit unit in N5Inven.Static.GetUnitListReserve())
 		{
-			unit = uu;
-
 			count = 0;
 			if (dicKnightHaveIDReserve.ContainsKey(unit.tableID) == true)
 			{
@@ -155,10 +150,10 @@ public partial class N5GameMaster
 
 			var srcScale = arrayImageCannonSlot[cannon.cannonSlot].transform.localScale;
 
-			var tt = TweenScale.Begin(arrayImageCannonSlot[cannon.cannonSlot].gameObject, 0.2f, srcScale);
-			tt.from = srcScale * 1.5f;
-			tt.style = UITweener.Style.Once;
-			tt.method = UITweener.Method.BounceIn;
+			var tween = TweenScale.Begin(arrayImageCannonSlot[cannon.cannonSlot].gameObject, 0.2f, srcScale);
+			tween.from = srcScale * 1.5f;
+			tween.style = UITweener.Style.Once;
+			tween.method = UITweener.Method.BounceIn;
 
 			float timeStart = UnityEngine.Time.realtimeSinceStartup;
 			while (UnityEngine.Time.realtimeSinceStartup - timeStart < 0.1f)
@@ -431,13 +426,13 @@ public partial class N5GameMaster
 		{
 			int knightID = int.Parse(knightString);
 
-			bool dataIdIsZero = N5Data.Static.GetDisplayLevelKnight(knightID) > 0;
-			if (dataIdIsZero && listKnightHaveID.Contains(knightID) == false && N5Data.Static.IsNewUnlockedSpecial(knightID, N5Inven.Static.princessLevel))
+			bool displayInTable = N5Data.Static.GetDisplayLevelKnight(knightID) > 0;
+			if (displayInTable && listKnightHaveID.Contains(knightID) == false && N5Data.Static.IsNewUnlockedSpecial(knightID, N5Inven.Static.princessLevel))
 			{
 				textKnightDisplaySpecialNewArrive.gameObject.SetActive(true);
 			}
 
-			if (dataIdIsZero &&
+			if (displayInTable &&
 				IsDisplayByType(knightDisplay, knightID) == true &&
 				listKnightHaveID.Contains(knightID) == false &&
 				N5Data.Static.GetReqLevelFromKnightTable(knightID) <= N5Inven.Static.princessLevel)
@@ -576,12 +571,12 @@ public partial class N5GameMaster
 		{
 			int knightID = int.Parse(knightString);
 
-			bool dataIdIsZero = N5Data.Static.GetDisplayLevelKnight(knightID) > 0;
-			if (dataIdIsZero && listKnightHaveID.Contains(knightID) == false && N5Data.Static.IsNewUnlockedSpecial(knightID, N5Inven.Static.princessLevel)) {
+			bool displayInTable = N5Data.Static.GetDisplayLevelKnight(knightID) > 0;
+			if (displayInTable && listKnightHaveID.Contains(knightID) == false && N5Data.Static.IsNewUnlockedSpecial(knightID, N5Inven.Static.princessLevel)) {
 				textKnightDisplaySpecialNewArrive.gameObject.SetActive(true);
 			}
 
-			bool display = dataIdIsZero && IsDisplayByType(knightDisplay, knightID) == true && !dicListItemKnight.ContainsKey(knightID);
+			bool display = displayInTable && IsDisplayByType(knightDisplay, knightID) == true && !dicListItemKnight.ContainsKey(knightID);
 
 			bool reqLevel = N5Data.Static.GetReqLevelFromKnightTable(knightID) > N5Inven.Static.princessLevel && N5Data.Static.GetReqLevelFromKnightTable(knightID) < N5Inven.Static.princessLevel + 16;
 			reqLevel = reqLevel || N5Data.Static.IsNewArriveKnight(knightID);
@@ -648,9 +643,9 @@ public partial class N5GameMaster
 		{
 			int knightID = int.Parse(columnString);
 
-			bool dataIdIsZero = N5Data.Static.GetDisplayLevelKnight(knightID) > 0;
+			bool displayInTable = N5Data.Static.GetDisplayLevelKnight(knightID) > 0;
 
-			bool display = dataIdIsZero && IsDisplayByType(knightDisplay, knightID) == true && knightID != 99999 && knightID != N5Config.Static.defaultKnightId;
+			bool display = displayInTable && IsDisplayByType(knightDisplay, knightID) == true && knightID != 99999 && knightID != N5Config.Static.defaultKnightId;
 			display = display && !listKnightHaveID.Contains(knightID);
 			display = display && !N5Data.Static.IsTypeFromKnightTable("sp", knightID);
 

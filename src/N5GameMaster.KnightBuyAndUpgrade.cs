@@ -177,21 +177,21 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState> {
 
         N5SceneManager.Static.RegisterClose(ON_CLICK_KNIGHT_GET_SPECIAL_CONFIRM);
 
-        int nameTable = N5Data.Static.GetNameFromKnightTable(knightId);
-        textGetSpecialName.text = N5Data.Static.GetString(nameTable);
+        int textTable = N5Data.Static.GetNameFromKnightTable(knightId);
+        textGetSpecialName.text = N5Data.Static.GetString(textTable);
 
         int attackPower = N5Data.Static.GetPowerFromKnightTable(knightId);
         textGetSpecialAttack.text = attackPower.ToString();
 
         if (textGetSpecialDesc) {
-            nameTable = N5Data.Static.GetSkillDescFromKnightTable(knightId);
-            textGetSpecialDesc.text = N5Data.Static.GetString(nameTable, N5Data.Static.GetSkillValue1(knightId, 0), N5Data.Static.GetSkillValue2(knightId, 0));
+            textTable = N5Data.Static.GetSkillDescFromKnightTable(knightId);
+            textGetSpecialDesc.text = N5Data.Static.GetString(textTable, N5Data.Static.GetSkillValue1(knightId, 0), N5Data.Static.GetSkillValue2(knightId, 0));
         }
 
         if (textGetSpecialDesc2) {
             if (N5Data.Static.GetSkillType_2(knightId) > 0) {
-                nameTable = N5Data.Static.GetSkillDescFromKnightTable2(knightId);
-                textGetSpecialDesc2.text = N5Data.Static.GetString(nameTable, N5Data.Static.GetSkillValue1_2(knightId, 0), N5Data.Static.GetSkillValue2_2(knightId, 0));
+                textTable = N5Data.Static.GetSkillDescFromKnightTable2(knightId);
+                textGetSpecialDesc2.text = N5Data.Static.GetString(textTable, N5Data.Static.GetSkillValue1_2(knightId, 0), N5Data.Static.GetSkillValue2_2(knightId, 0));
 
                 textGetSpecialDesc2.enabled = true;
             } else {

@@ -31,12 +31,12 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
                 {
                     listKnightHaveID.Sort((int leftId, int rightId) =>
                     {
-                        bool leftFlag = N5Data.Static.IsTypeFromKnightTable("sp", leftId);
-                        bool rightFlag = N5Data.Static.IsTypeFromKnightTable("sp", rightId);
+                        bool leftSpecial = N5Data.Static.IsTypeFromKnightTable("sp", leftId);
+                        bool rightSpecial = N5Data.Static.IsTypeFromKnightTable("sp", rightId);
 
-                        if (leftFlag != rightFlag)
+                        if (leftSpecial != rightSpecial)
                         {
-                            if (rightFlag)
+                            if (rightSpecial)
                             {
                                 return -1;
                             }
@@ -162,9 +162,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
         }
 
         int totalCur = GetTotalInKnightManager();
-        Color waveNumberColor = new Color(1, 248.0f / 255, 210.0f / 255);
-        textKnightNumberTotal.color = totalCur <= maxKnight ? waveNumberColor : Color.red;
-        textKnightNumber.color = totalCur <= maxKnight ? waveNumberColor : Color.red;
+        Color numberColor = new Color(1, 248.0f / 255, 210.0f / 255);
+        textKnightNumberTotal.color = totalCur <= maxKnight ? numberColor : Color.red;
+        textKnightNumber.color = totalCur <= maxKnight ? numberColor : Color.red;
         buttonKnightManageDelete.interactable = totalCur > maxKnight && knightDisplay == KnightDisplay.NORMAL;
     }
 
@@ -228,13 +228,13 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
                 haveNumber += cannonballList.Count;
             }
 
-            int maxCillanBalls = cannonList.Count * N5Config.Static.cannonCannonballHaveMax;
+            int maxCannonBalls = cannonList.Count * N5Config.Static.cannonCannonballHaveMax;
             textKnightPower.text = damageSum.ToString();
-            textKnightNumberTotal.text = maxCillanBalls.ToString();
-            textKnightNumber.text = haveNumber <= maxCillanBalls ? haveNumber.ToString() : maxCillanBalls.ToString();
-            Color waveNumberColor = new Color(1, 248.0f / 255, 210.0f / 255);
-            textKnightNumberTotal.color = waveNumberColor;
-            textKnightNumber.color = waveNumberColor;
+            textKnightNumberTotal.text = maxCannonBalls.ToString();
+            textKnightNumber.text = haveNumber <= maxCannonBalls ? haveNumber.ToString() : maxCannonBalls.ToString();
+            Color numberColor = new Color(1, 248.0f / 255, 210.0f / 255);
+            textKnightNumberTotal.color = numberColor;
+            textKnightNumber.color = numberColor;
         }
         else
         {
@@ -247,9 +247,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
             textKnightPower.text = knightPowerOnManage.ToString();
             textKnightNumberTotal.text = maxKnight.ToString();
             textKnightNumber.text = haveKnight.ToString();
-            Color waveNumberColor = new Color(1, 248.0f / 255, 210.0f / 255);
-            textKnightNumberTotal.color = haveKnight <= maxKnight ? waveNumberColor : Color.red;
-            textKnightNumber.color = haveKnight <= maxKnight ? waveNumberColor : Color.red;
+            Color numberColor = new Color(1, 248.0f / 255, 210.0f / 255);
+            textKnightNumberTotal.color = haveKnight <= maxKnight ? numberColor : Color.red;
+            textKnightNumber.color = haveKnight <= maxKnight ? numberColor : Color.red;
         }
     }
 

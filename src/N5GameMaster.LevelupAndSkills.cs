@@ -155,7 +155,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState> {
         textLevelupNext.text = "" + levelOld;
 
         // 벨류 현재
-        int powerSkill = N5Data.Static.GetPowerFromLevelTable_Skill1(levelOld);
+        int powerSkill1 = N5Data.Static.GetPowerFromLevelTable_Skill1(levelOld);
         int powerSkill2 = N5Data.Static.GetPowerFromLevelTable_Skill2(levelOld);
 
         // 벨류 넥스트
@@ -163,7 +163,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState> {
         int powerSkill2Next = N5Data.Static.GetPowerFromLevelTable_Skill2(levelNext);
 
         // 초기화
-        textLevelupValueSkill1.text = "" + powerSkill;
+        textLevelupValueSkill1.text = "" + powerSkill1;
         textLevelupValueSkill2.text = "" + powerSkill2;
         textLevelupValueSkill1Next.text = "" + powerSkill1Next;
         textLevelupValueSkill2Next.text = "" + powerSkill2Next;
@@ -207,7 +207,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState> {
         while (Time.realtimeSinceStartup - timeStart < 0.5f) yield return null;
 
         // Thunder 효과 Arrow가 보이도록 한다.
-        if (powerSkill1Next > powerSkill) {
+        if (powerSkill1Next > powerSkill1) {
             textLevelupDesc1.gameObject.SetActive(true);
             PlayEffectTextScaleByNGUITween(Vector3.one, textLevelupDesc1, 1.35f, 0.0f);
 
@@ -666,11 +666,11 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState> {
                 if (percent < 0) percent = 0;
 
                 // N5Config.Static.percentKnightManageImage0 ~ * 100 % 영역에서 백분율로 색이 바뀐다. ( 250 ~ )
-                float color = (float)percent / (float)(N5Config.Static.percentKnightManageImage2 - N5Config.Static.percentKnightManageImage0);
-                color = Mathf.Clamp01(color);
+                float colorRatio = (float)percent / (float)(N5Config.Static.percentKnightManageImage2 - N5Config.Static.percentKnightManageImage0);
+                colorRatio = Mathf.Clamp01(colorRatio);
                 Color targetColor = Color.white;
-                targetColor.g = 1.0f - color;
-                targetColor.b = 1.0f - color;
+                targetColor.g = 1.0f - colorRatio;
+                targetColor.b = 1.0f - colorRatio;
 
                 // Image 변경
                 GameObject lastSelect = null;
@@ -696,9 +696,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState> {
                 //선택
                 if (lastSelect && !lastSelect.activeSelf) {
                     lastSelect.SetActive(true);
-                    TweenColor component = lastSelect.GetComponent<TweenColor>();
-                    if (component) {
-                        component.to = targetColor;
+                    TweenColor tweenColor = lastSelect.GetComponent<TweenColor>();
+                    if (tweenColor) {
+                        tweenColor.to = targetColor;
                     }
                 }
 

@@ -313,13 +313,13 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 		{
 			Vector3 tramsPosition = target.transform.position;
 
-			Vector3 screenPosition1 = Camera.main.WorldToScreenPoint(tramsPosition);
+			Vector3 targetScreenPosition = Camera.main.WorldToScreenPoint(tramsPosition);
 
 			tramsPosition = playerScript.transform.position;
 
-			Vector3 screenPosition2 = Camera.main.WorldToScreenPoint(tramsPosition);
+			Vector3 playerScreenPosition = Camera.main.WorldToScreenPoint(tramsPosition);
 
-			Vector3 targetDirection = (screenPosition1 - screenPosition2).normalized;
+			Vector3 targetDirection = (targetScreenPosition - playerScreenPosition).normalized;
 
 			while (true)
 			{

@@ -334,7 +334,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 			if (newRecord)
 			{
-				bool localSendUnitScore = ((currentLine / 10) > (N5Inven.Static.challengeRecent1 / 10));
+				bool sendUnitScore = ((currentLine / 10) > (N5Inven.Static.challengeRecent1 / 10));
 				if (LsGPGS.Static != null)
 				{
 					LsGPGS.Static.ReportScoreChallengeNewbie(currentLine);
@@ -342,7 +342,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 				N5Inven.Static.challengeRecent1 = currentLine;
 
-				if (localSendUnitScore)
+				if (sendUnitScore)
 				{
 					SendUnitCustomEventChallenge("challenge_newbie", (N5Inven.Static.challengeRecent1 / 10) * 10);
 				}
@@ -356,7 +356,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 			if (newRecord)
 			{
-				bool localSendUnitScore = ((currentLine / 10) > (N5Inven.Static.challengeRecent2 / 10));
+				bool sendUnitScore = ((currentLine / 10) > (N5Inven.Static.challengeRecent2 / 10));
 				if (LsGPGS.Static != null)
 				{
 					LsGPGS.Static.ReportScoreChallengeBronze(currentLine);
@@ -364,7 +364,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 				N5Inven.Static.challengeRecent2 = currentLine;
 
-				if (localSendUnitScore)
+				if (sendUnitScore)
 				{
 					SendUnitCustomEventChallenge("challenge_bronze", (N5Inven.Static.challengeRecent2 / 10) * 10);
 				}
@@ -378,7 +378,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 			if (newRecord)
 			{
-				bool localSendUnitScore = ((currentLine / 10) > (N5Inven.Static.challengeRecent3 / 10));
+				bool sendUnitScore = ((currentLine / 10) > (N5Inven.Static.challengeRecent3 / 10));
 				if (LsGPGS.Static != null)
 				{
 					LsGPGS.Static.ReportScoreChallengeSilver(currentLine);
@@ -386,7 +386,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 				N5Inven.Static.challengeRecent3 = currentLine;
 
-				if (localSendUnitScore)
+				if (sendUnitScore)
 				{
 					SendUnitCustomEventChallenge("challenge_silver", (N5Inven.Static.challengeRecent3 / 10) * 10);
 				}
@@ -400,7 +400,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 			if (newRecord)
 			{
-				bool localSendUnitScore = ((currentLine / 10) > (N5Inven.Static.challengeRecent4 / 10));
+				bool sendUnitScore = ((currentLine / 10) > (N5Inven.Static.challengeRecent4 / 10));
 				if (LsGPGS.Static != null)
 				{
 					LsGPGS.Static.ReportScoreChallengeGold(currentLine);
@@ -408,7 +408,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 				N5Inven.Static.challengeRecent4 = currentLine;
 
-				if (localSendUnitScore)
+				if (sendUnitScore)
 				{
 					SendUnitCustomEventChallenge("challenge_gold", (N5Inven.Static.challengeRecent4 / 10) * 10);
 				}
@@ -422,7 +422,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 			if (newRecord)
 			{
-				bool localSendUnitScore = ((currentLine / 10) > (N5Inven.Static.challengeRecent5 / 10));
+				bool sendUnitScore = ((currentLine / 10) > (N5Inven.Static.challengeRecent5 / 10));
 				if (LsGPGS.Static != null)
 				{
 					LsGPGS.Static.ReportScoreChallengeStar(currentLine);
@@ -430,7 +430,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 				N5Inven.Static.challengeRecent5 = currentLine;
 
-				if (localSendUnitScore)
+				if (sendUnitScore)
 				{
 					SendUnitCustomEventChallenge("challenge_diamond", (N5Inven.Static.challengeRecent5 / 10) * 10);
 				}
