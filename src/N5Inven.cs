@@ -10,7 +10,7 @@ public class N5Inven : MonoBehaviour {
     private PelvovelGuard.CSecureVar<long> securePrincessExp = new PelvovelGuard.CSecureVar<long>(0L);
     private PelvovelGuard.CSecureVar<long> secureGold = new PelvovelGuard.CSecureVar<long>(0L);
     private PelvovelGuard.CSecureVar<int> secureGem = new PelvovelGuard.CSecureVar<int>(0);
-    private PelvovelGuard.CSecureVar<int> secureMaxWave = new PelvovelGuard.CSecureVar<int>(1);
+    private PelvovelGuard.CSecureVar<int> secureWaveRecent = new PelvovelGuard.CSecureVar<int>(1);
 
     private PelvovelGuard.CSecureVar<int> secureChallengeRecent1 = new PelvovelGuard.CSecureVar<int>(1);
     private PelvovelGuard.CSecureVar<int> secureChallengeRecent2 = new PelvovelGuard.CSecureVar<int>(1);
@@ -62,8 +62,8 @@ public class N5Inven : MonoBehaviour {
 
     public int waveRecent
     {
-        get { return secureMaxWave.Get(); }
-        set { secureMaxWave.Set(value); }
+        get { return secureWaveRecent.Get(); }
+        set { secureWaveRecent.Set(value); }
     }
 
     public int challengeRecent1
@@ -98,7 +98,7 @@ public class N5Inven : MonoBehaviour {
 
     public class Unit
     {
-        private PelvovelGuard.CSecureVar<int> secureLevel = new PelvovelGuard.CSecureVar<int>();
+        private PelvovelGuard.CSecureVar<int> secureTableId = new PelvovelGuard.CSecureVar<int>();
         public Unit(int inTableId)
         {
             this.tableID = inTableId;
@@ -106,8 +106,8 @@ public class N5Inven : MonoBehaviour {
 
         public int tableID
         {
-            get { return secureLevel.Get(); }
-            set { secureLevel.Set(value); }
+            get { return secureTableId.Get(); }
+            set { secureTableId.Set(value); }
         }
     }
 
