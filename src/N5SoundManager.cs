@@ -26,12 +26,12 @@ public class N5SoundManager : MonoBehaviour
         enableMusic = inEnable;
         PlayerPrefs.SetInt("ENABLE_MUSIC", enableMusic == false ? 0 : 1);
 
-        foreach (AudioSource arrayAudioSource in arrayComponentBGM)
+        foreach (AudioSource audioSource in arrayComponentBGM)
         {
             if (enableMusic == true)
-                arrayAudioSource.UnPause();
+                audioSource.UnPause();
             else
-                arrayAudioSource.Pause();
+                audioSource.Pause();
         }
     }
     public void EnableEffect(bool inEnable)

@@ -103,15 +103,15 @@ public class N5UIDialogUpgrade : MonoBehaviour {
 			textAfter1.enabled = true;
 			int skillValue1 = N5Data.Static.GetSkillValue1(knightId, levelCurrent);
 			int skillValue2 = N5Data.Static.GetSkillValue2(knightId, levelCurrent);
-			int skillValue3 = N5Data.Static.GetSkillValue1(knightId, levelCurrent+1);
-			int skillValue4 = N5Data.Static.GetSkillValue2(knightId, levelCurrent+1);
+			int skillValue1After = N5Data.Static.GetSkillValue1(knightId, levelCurrent+1);
+			int skillValue2After = N5Data.Static.GetSkillValue2(knightId, levelCurrent+1);
 
 			textBefore1.text = N5Data.Static.GetString(N5Data.Static.GetSkillDescFromKnightTable(knightId), 
 			                                           skillValue1, 
 			                                           skillValue2);
 			textAfter1.text = N5Data.Static.GetString(N5Data.Static.GetSkillDescFromKnightTable(knightId), 
-			                                          skillValue3, 
-			                                          skillValue4);
+			                                          skillValue1After, 
+			                                          skillValue2After);
 		}
 		else {
 			textBefore1.enabled = false;
@@ -126,15 +126,15 @@ public class N5UIDialogUpgrade : MonoBehaviour {
 			textAfter2.enabled = true;
 			int skillValue1 = N5Data.Static.GetSkillValue1_2(knightId, levelCurrent);
 			int skillValue2 = N5Data.Static.GetSkillValue2_2(knightId, levelCurrent);
-			int skillValue3 = N5Data.Static.GetSkillValue1_2(knightId, levelCurrent+1);
-			int skillValue4 = N5Data.Static.GetSkillValue2_2(knightId, levelCurrent+1);
+			int skillValue1After = N5Data.Static.GetSkillValue1_2(knightId, levelCurrent+1);
+			int skillValue2After = N5Data.Static.GetSkillValue2_2(knightId, levelCurrent+1);
 
 			textBefore2.text = N5Data.Static.GetString(N5Data.Static.GetSkillDescFromKnightTable2(knightId), 
 			                                           skillValue1, 
 			                                           skillValue2);
 			textAfter2.text = N5Data.Static.GetString(N5Data.Static.GetSkillDescFromKnightTable2(knightId), 
-			                                          skillValue3, 
-			                                          skillValue4);
+			                                          skillValue1After, 
+			                                          skillValue2After);
 		}
 		else {
 			textBefore2.enabled = false;

@@ -32,9 +32,7 @@ public class N5UIScore : MonoBehaviour
 		this.addScore = inScore;
 		this.textScore.text = this.addScore.ToString();
 		
-		Hashtable hash = null;
-
-		Hashtable iTweenParam = LsUtiliTween.AddHash_position(hash, inEndPos);
+		Hashtable iTweenParam = LsUtiliTween.AddHash_position(null, inEndPos);
 		iTweenParam = LsUtiliTween.AddHash_time(iTweenParam, inDuration);
 		iTweenParam = LsUtiliTween.AddHash_easetype(iTweenParam, iTween.EaseType.easeInExpo);
 		iTweenParam = LsUtiliTween.AddHash_oncomplete(iTweenParam, "OnCompleteFly");
