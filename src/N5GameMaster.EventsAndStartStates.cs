@@ -404,9 +404,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 		N5Inven.Static.haveGem -= LsIApManager.Static.GetUseGemFromGoldStore(slotIndex);
 		N5Application.Static.Save();
 
-		int tempPopupGold = LsIApManager.Static.GetGiveGoldFromGoldStore(slotIndex);
-
-		StartCoroutine("CoroutineEffectAddGold", tempPopupGold);
+		StartCoroutine("CoroutineEffectAddGold", LsIApManager.Static.GetGiveGoldFromGoldStore(slotIndex));
 
 		buttonSkill3.interactable = false;
 		needUpdateSkillButton = true;
@@ -870,10 +868,10 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 		}
 		
 		imageGameStart.gameObject.SetActive(true);
-		Hashtable tempHash = LsUtiliTween.AddHash_scale(null, imageGameStart.transform.localScale * 0.1f );
-		tempHash = LsUtiliTween.AddHash_time(tempHash, 0.5f);
-		tempHash = LsUtiliTween.AddHash_easetype(tempHash, iTween.EaseType.easeOutElastic);
-		iTween.ScaleFrom(imageGameStart.gameObject, tempHash);
+		Hashtable hash = LsUtiliTween.AddHash_scale(null, imageGameStart.transform.localScale * 0.1f );
+		hash = LsUtiliTween.AddHash_time(hash, 0.5f);
+		hash = LsUtiliTween.AddHash_easetype(hash, iTween.EaseType.easeOutElastic);
+		iTween.ScaleFrom(imageGameStart.gameObject, hash);
 			
 		yield return new WaitForSeconds(1f);
 		

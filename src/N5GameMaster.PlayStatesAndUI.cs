@@ -676,17 +676,17 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 	GameObject AddDigitEffectNormal(Transform inParent, int addAmount, string insert = "+")
     {
-		GameObject eachGo = LsObjectPool.Static.Take("DIGIT_EFFECT_YELLOW_NORMAL");
-		eachGo.SetActive(true);
-		eachGo.transform.SetParent(inParent, false);
+		GameObject digitObject = LsObjectPool.Static.Take("DIGIT_EFFECT_YELLOW_NORMAL");
+		digitObject.SetActive(true);
+		digitObject.transform.SetParent(inParent, false);
 
-		N5UIDigitEffect uiDigitEf = eachGo.GetComponent<N5UIDigitEffect>();
+		N5UIDigitEffect uiDigitEf = digitObject.GetComponent<N5UIDigitEffect>();
 		SetDigitWithScaling(addAmount, uiDigitEf.textDigit);
 
         uiDigitEf.textDigit.text = uiDigitEf.textDigit.text.Insert(0, insert);
 
 		uiDigitEf.StartEffect(false);
-		return eachGo;
+		return digitObject;
 		
 	}
 }

@@ -664,11 +664,11 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 	void FlytoUnitAdd(Vector3 inFrom, int unitTableID)
 	{
-		GameObject temp = LsObjectPool.Static.Take ("ADD_UNIT");
-		temp.SetActive (true);
-		temp.transform.SetParent (scoreRoot, false);
+		GameObject flyObject = LsObjectPool.Static.Take ("ADD_UNIT");
+		flyObject.SetActive (true);
+		flyObject.transform.SetParent (scoreRoot, false);
 
-		N5UIFlyto flyUnit = temp.GetComponent<N5UIFlyto> ();
+		N5UIFlyto flyUnit = flyObject.GetComponent<N5UIFlyto> ();
 		flyUnit.Fly (textHave.transform.position, inFrom, 1.0f, 2.0f, CallbackFlytoAddUnit, unitTableID);
 	}
 
@@ -683,11 +683,11 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 	void FlytoAddExp(Vector3 inFrom, int inExp)
 	{
-		GameObject temp = LsObjectPool.Static.Take ("AD_DIGIT");
-		temp.SetActive (true);
-		temp.transform.SetParent (scoreRoot, false);
+		GameObject flyObject = LsObjectPool.Static.Take ("AD_DIGIT");
+		flyObject.SetActive (true);
+		flyObject.transform.SetParent (scoreRoot, false);
 
-		N5UIFlyto flyExp = temp.GetComponent<N5UIFlyto> ();
+		N5UIFlyto flyExp = flyObject.GetComponent<N5UIFlyto> ();
 		flyExp.textFly.text = "+" + inExp.ToString ();
 
 		Vector3 startPosition = LsUtil.CameraRayIntersectFromWorld (Camera.main, gameRoot.transform, inFrom);
@@ -851,13 +851,13 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 			LsEventListener.Broadcast ("EVENT_END_OF_GAME");
 		}
 
-		GameObject temp = LsObjectPool.Static.Take ("DIGIT_EFFECT_RED");
-		temp.SetActive(true);
+		GameObject digitObject = LsObjectPool.Static.Take ("DIGIT_EFFECT_RED");
+		digitObject.SetActive(true);
 
-		temp.transform.SetParent (textPricessHP.transform, false);
-		temp.transform.localPosition = Vector3.zero;
+		digitObject.transform.SetParent (textPricessHP.transform, false);
+		digitObject.transform.localPosition = Vector3.zero;
 
-		N5UIDigitEffect digitEffect = temp.GetComponent<N5UIDigitEffect> ();
+		N5UIDigitEffect digitEffect = digitObject.GetComponent<N5UIDigitEffect> ();
 
 		SetDigitWithScaling (inDamage, digitEffect.textDigit);
 
