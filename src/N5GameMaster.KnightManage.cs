@@ -31,12 +31,12 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
                 {
                     listKnightHaveID.Sort((int leftId, int rightId) =>
                     {
-                        bool leftFlag = N5Data.Static.IsTypeFromKnightTable("sp", leftId);
-                        bool rightFlag = N5Data.Static.IsTypeFromKnightTable("sp", rightId);
+                        bool leftSpecial = N5Data.Static.IsTypeFromKnightTable("sp", leftId);
+                        bool rightSpecial = N5Data.Static.IsTypeFromKnightTable("sp", rightId);
 
-                        if (leftFlag != rightFlag)
+                        if (leftSpecial != rightSpecial)
                         {
-                            if (rightFlag)
+                            if (rightSpecial)
                             {
                                 return -1;
                             }
@@ -162,9 +162,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
         }
 
         int totalCur = GetTotalInKnightManager();
-        Color waveNumberColor = new Color(1, 248.0f / 255, 210.0f / 255);
-        textKnightNumberTotal.color = totalCur <= maxKnight ? waveNumberColor : Color.red;
-        textKnightNumber.color = totalCur <= maxKnight ? waveNumberColor : Color.red;
+        Color numberColor = new Color(1, 248.0f / 255, 210.0f / 255);
+        textKnightNumberTotal.color = totalCur <= maxKnight ? numberColor : Color.red;
+        textKnightNumber.color = totalCur <= maxKnight ? numberColor : Color.red;
         buttonKnightManageDelete.interactable = totalCur > maxKnight && knightDisplay == KnightDisplay.NORMAL;
     }
 
@@ -228,13 +228,13 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
                 haveNumber += cannonballList.Count;
             }
 
-            int maxCillanBalls = cannonList.Count * N5Config.Static.cannonCannonballHaveMax;
+            int maxCannonBalls = cannonList.Count * N5Config.Static.cannonCannonballHaveMax;
             textKnightPower.text = damageSum.ToString();
-            textKnightNumberTotal.text = maxCillanBalls.ToString();
-            textKnightNumber.text = haveNumber <= maxCillanBalls ? haveNumber.ToString() : maxCillanBalls.ToString();
-            Color waveNumberColor = new Color(1, 248.0f / 255, 210.0f / 255);
-            textKnightNumberTotal.color = waveNumberColor;
-            textKnightNumber.color = waveNumberColor;
+            textKnightNumberTotal.text = maxCannonBalls.ToString();
+            textKnightNumber.text = haveNumber <= maxCannonBalls ? haveNumber.ToString() : maxCannonBalls.ToString();
+            Color numberColor = new Color(1, 248.0f / 255, 210.0f / 255);
+            textKnightNumberTotal.color = numberColor;
+            textKnightNumber.color = numberColor;
         }
         else
         {
@@ -247,9 +247,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
             textKnightPower.text = knightPowerOnManage.ToString();
             textKnightNumberTotal.text = maxKnight.ToString();
             textKnightNumber.text = haveKnight.ToString();
-            Color waveNumberColor = new Color(1, 248.0f / 255, 210.0f / 255);
-            textKnightNumberTotal.color = haveKnight <= maxKnight ? waveNumberColor : Color.red;
-            textKnightNumber.color = haveKnight <= maxKnight ? waveNumberColor : Color.red;
+            Color numberColor = new Color(1, 248.0f / 255, 210.0f / 255);
+            textKnightNumberTotal.color = haveKnight <= maxKnight ? numberColor : Color.red;
+            textKnightNumber.color = haveKnight <= maxKnight ? numberColor : Color.red;
         }
     }
 
@@ -564,13 +564,13 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
         buttonStoreGoldWatchAd.interactable = LsAdHelper.Static.IsThereAds();
         imageStoreGoldWatchAd.color = !LsAdHelper.Static.IsThereAds() ? Color.gray : Color.white;
 
-        SetDigitWithScaling((long)N5Inven.Static.haveGem, textStoreGoldHaveGem);
-        SetDigitWithScaling((long)N5Inven.Static.haveGold, textStoreGoldHaveGold);
-        SetDigitWithScaling((long)N5Config.Static.storeGOLDNumberProductFree, textStoreGoldNumberFree);
-        SetDigitWithScaling((long)LsIApManager.Static.GetGiveGoldFromGoldStore(0), textStoreGoldChangeGold0);
-        SetDigitWithScaling((long)LsIApManager.Static.GetGiveGoldFromGoldStore(1), textStoreGoldChangeGold1);
-        SetDigitWithScaling((long)LsIApManager.Static.GetGiveGoldFromGoldStore(2), textStoreGoldChangeGold2);
-        SetDigitWithScaling((long)LsIApManager.Static.GetGiveGoldFromGoldStore(3), textStoreGoldChangeGold3);
+        SetDigitWithScaling(N5Inven.Static.haveGem, textStoreGoldHaveGem);
+        SetDigitWithScaling(N5Inven.Static.haveGold, textStoreGoldHaveGold);
+        SetDigitWithScaling(N5Config.Static.storeGOLDNumberProductFree, textStoreGoldNumberFree);
+        SetDigitWithScaling(LsIApManager.Static.GetGiveGoldFromGoldStore(0), textStoreGoldChangeGold0);
+        SetDigitWithScaling(LsIApManager.Static.GetGiveGoldFromGoldStore(1), textStoreGoldChangeGold1);
+        SetDigitWithScaling(LsIApManager.Static.GetGiveGoldFromGoldStore(2), textStoreGoldChangeGold2);
+        SetDigitWithScaling(LsIApManager.Static.GetGiveGoldFromGoldStore(3), textStoreGoldChangeGold3);
         
         textStoreGoldUseGem0.text = LsIApManager.Static.GetUseGemFromGoldStore(0).ToString();
         textStoreGoldUseGem1.text = LsIApManager.Static.GetUseGemFromGoldStore(1).ToString();
@@ -706,8 +706,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
         storeGoldRoot.SetActive(false);
         N5SceneManager.Static.UnregisterClose(ON_CLICK_STORE_GOLD_CLOSE);
 
-        SetDigitWithScaling((long)N5Inven.Static.haveGem, textStoreGemHaveGem);
-        SetDigitWithScaling((long)N5Inven.Static.haveGold, textStoreGemHaveGold);
+        SetDigitWithScaling(N5Inven.Static.haveGem, textStoreGemHaveGem);
+        SetDigitWithScaling(N5Inven.Static.haveGold, textStoreGemHaveGold);
         textStoreGemNumberFree.text = N5Config.Static.storeGemNumberProductFree.ToString();
         textStoreGemNumber0.text = LsIApManager.Static.GetGiveGemFromGemStore(0).ToString();
         textStoreGemNumber1.text = LsIApManager.Static.GetGiveGemFromGemStore(1).ToString();
@@ -787,10 +787,10 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
         {
             N5Inven.Static.haveGem += N5Config.Static.storeGemNumberProductFree;
             N5Application.Static.Save();
-            SetDigitWithScaling((long)N5Inven.Static.haveGem, textStoreGemHaveGem);
-            SetDigitWithScaling((long)N5Inven.Static.haveGold, textStoreGemHaveGold);
-            SetDigitWithScaling((long)N5Inven.Static.haveGem, textStoreGoldHaveGem);
-            SetDigitWithScaling((long)N5Inven.Static.haveGold, textStoreGoldHaveGold);
+            SetDigitWithScaling(N5Inven.Static.haveGem, textStoreGemHaveGem);
+            SetDigitWithScaling(N5Inven.Static.haveGold, textStoreGemHaveGold);
+            SetDigitWithScaling(N5Inven.Static.haveGem, textStoreGoldHaveGem);
+            SetDigitWithScaling(N5Inven.Static.haveGold, textStoreGoldHaveGold);
             EVENT_REFRESH_UI();
             StartCoroutine("CoruotineEffectAddGem", N5Config.Static.storeGemNumberProductFree);
 

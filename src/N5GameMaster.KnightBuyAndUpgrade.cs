@@ -177,21 +177,21 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState> {
 
         N5SceneManager.Static.RegisterClose(ON_CLICK_KNIGHT_GET_SPECIAL_CONFIRM);
 
-        int nameTable = N5Data.Static.GetNameFromKnightTable(knightId);
-        textGetSpecialName.text = N5Data.Static.GetString(nameTable);
+        int textTable = N5Data.Static.GetNameFromKnightTable(knightId);
+        textGetSpecialName.text = N5Data.Static.GetString(textTable);
 
         int attackPower = N5Data.Static.GetPowerFromKnightTable(knightId);
         textGetSpecialAttack.text = attackPower.ToString();
 
         if (textGetSpecialDesc) {
-            nameTable = N5Data.Static.GetSkillDescFromKnightTable(knightId);
-            textGetSpecialDesc.text = N5Data.Static.GetString(nameTable, N5Data.Static.GetSkillValue1(knightId, 0), N5Data.Static.GetSkillValue2(knightId, 0));
+            textTable = N5Data.Static.GetSkillDescFromKnightTable(knightId);
+            textGetSpecialDesc.text = N5Data.Static.GetString(textTable, N5Data.Static.GetSkillValue1(knightId, 0), N5Data.Static.GetSkillValue2(knightId, 0));
         }
 
         if (textGetSpecialDesc2) {
             if (N5Data.Static.GetSkillType_2(knightId) > 0) {
-                nameTable = N5Data.Static.GetSkillDescFromKnightTable2(knightId);
-                textGetSpecialDesc2.text = N5Data.Static.GetString(nameTable, N5Data.Static.GetSkillValue1_2(knightId, 0), N5Data.Static.GetSkillValue2_2(knightId, 0));
+                textTable = N5Data.Static.GetSkillDescFromKnightTable2(knightId);
+                textGetSpecialDesc2.text = N5Data.Static.GetString(textTable, N5Data.Static.GetSkillValue1_2(knightId, 0), N5Data.Static.GetSkillValue2_2(knightId, 0));
 
                 textGetSpecialDesc2.enabled = true;
             } else {
@@ -230,8 +230,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState> {
 
         kinghtGetRecentID = knightId;
 
-        textUpgradeDoneAttackPrev.text = N5Data.Static.GetPowerFromKnightTable(knightId, (int)levelBefore).ToString();
-        textUpgradeDoneAttack.text = N5Data.Static.GetPowerFromKnightTable(knightId, (int)levelAfter).ToString();
+        textUpgradeDoneAttackPrev.text = N5Data.Static.GetPowerFromKnightTable(knightId, levelBefore).ToString();
+        textUpgradeDoneAttack.text = N5Data.Static.GetPowerFromKnightTable(knightId, levelAfter).ToString();
 
         int textTable;
         bool show = N5Data.Static.GetSkillType(knightId) > 0;
@@ -465,9 +465,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState> {
             } else {
                 N5Inven.Static.haveGem -= N5Data.Static.GetPriceGemFromKnightTable(knightID);
 
-                SetDigitWithScaling((long)N5Inven.Static.haveGem, textHaveGemInGame);
+                SetDigitWithScaling(N5Inven.Static.haveGem, textHaveGemInGame);
                 PlayEffectTextScaleByNGUITween(originalLocalScaleGold, textHaveGemInGame, 1.25f, 0.0f);
-                SetDigitWithScaling((long)N5Inven.Static.haveGem, textKnightManageGemHave);
+                SetDigitWithScaling(N5Inven.Static.haveGem, textKnightManageGemHave);
                 PlayEffectTextScaleByNGUITween(originalLocalScaleGold, textKnightManageGemHave, 1.25f, 0.0f);
 
                 AddDigitEffectNormal(textKnightManageGemHave.transform, N5Data.Static.GetPriceGemFromKnightTable(knightID), "-");

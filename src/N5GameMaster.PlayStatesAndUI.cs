@@ -300,7 +300,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 		}
 
 		N5UnitBlock target = null;
-		for (int index = 0; index < 6; ++index)
+		for (int index = 0; index < N5EnemyForce.constTileNumberWidth; ++index)
 		{
 			target = enemyForce.GetMonster(index, 1);
 			if (target)
@@ -313,13 +313,13 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 		{
 			Vector3 tramsPosition = target.transform.position;
 
-			Vector3 screenPosition1 = Camera.main.WorldToScreenPoint(tramsPosition);
+			Vector3 targetScreenPosition = Camera.main.WorldToScreenPoint(tramsPosition);
 
 			tramsPosition = playerScript.transform.position;
 
-			Vector3 screenPosition2 = Camera.main.WorldToScreenPoint(tramsPosition);
+			Vector3 playerScreenPosition = Camera.main.WorldToScreenPoint(tramsPosition);
 
-			Vector3 targetDirection = (screenPosition1 - screenPosition2).normalized;
+			Vector3 targetDirection = (targetScreenPosition - playerScreenPosition).normalized;
 
 			while (true)
 			{
@@ -386,7 +386,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 	private IEnumerator END_STATE()
 	{
-        if ((GameMode)gameMode == GameMode.NORMAL)
+        if (gameMode == GameMode.NORMAL)
             N5Inven.Static.waveRecent = currentWave;
 		N5Application.Static.SaveGameRecent();
 
@@ -676,17 +676,17 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 	GameObject AddDigitEffectNormal(Transform inParent, int addAmount, string insert = "+")
     {
-		GameObject eachGo = LsObjectPool.Static.Take("DIGIT_EFFECT_YELLOW_NORMAL");
-		eachGo.SetActive(true);
-		eachGo.transform.SetParent(inParent, false);
+		GameObject digitObject = LsObjectPool.Static.Take("DIGIT_EFFECT_YELLOW_NORMAL");
+		digitObject.SetActive(true);
+		digitObject.transform.SetParent(inParent, false);
 
-		N5UIDigitEffect uiDigitEf = eachGo.GetComponent<N5UIDigitEffect>();
+		N5UIDigitEffect uiDigitEf = digitObject.GetComponent<N5UIDigitEffect>();
 		SetDigitWithScaling(addAmount, uiDigitEf.textDigit);
 
         uiDigitEf.textDigit.text = uiDigitEf.textDigit.text.Insert(0, insert);
 
 		uiDigitEf.StartEffect(false);
-		return eachGo;
+		return digitObject;
 		
 	}
 }

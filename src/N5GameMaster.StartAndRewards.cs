@@ -334,7 +334,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 			if (newRecord)
 			{
-				bool localSendUnitScore = ((currentLine / 10) > (N5Inven.Static.challengeRecent1 / 10));
+				bool sendUnitScore = ((currentLine / 10) > (N5Inven.Static.challengeRecent1 / 10));
 				if (LsGPGS.Static != null)
 				{
 					LsGPGS.Static.ReportScoreChallengeNewbie(currentLine);
@@ -342,7 +342,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 				N5Inven.Static.challengeRecent1 = currentLine;
 
-				if (localSendUnitScore)
+				if (sendUnitScore)
 				{
 					SendUnitCustomEventChallenge("challenge_newbie", (N5Inven.Static.challengeRecent1 / 10) * 10);
 				}
@@ -356,7 +356,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 			if (newRecord)
 			{
-				bool localSendUnitScore = ((currentLine / 10) > (N5Inven.Static.challengeRecent2 / 10));
+				bool sendUnitScore = ((currentLine / 10) > (N5Inven.Static.challengeRecent2 / 10));
 				if (LsGPGS.Static != null)
 				{
 					LsGPGS.Static.ReportScoreChallengeBronze(currentLine);
@@ -364,7 +364,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 				N5Inven.Static.challengeRecent2 = currentLine;
 
-				if (localSendUnitScore)
+				if (sendUnitScore)
 				{
 					SendUnitCustomEventChallenge("challenge_bronze", (N5Inven.Static.challengeRecent2 / 10) * 10);
 				}
@@ -378,7 +378,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 			if (newRecord)
 			{
-				bool localSendUnitScore = ((currentLine / 10) > (N5Inven.Static.challengeRecent3 / 10));
+				bool sendUnitScore = ((currentLine / 10) > (N5Inven.Static.challengeRecent3 / 10));
 				if (LsGPGS.Static != null)
 				{
 					LsGPGS.Static.ReportScoreChallengeSilver(currentLine);
@@ -386,7 +386,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 				N5Inven.Static.challengeRecent3 = currentLine;
 
-				if (localSendUnitScore)
+				if (sendUnitScore)
 				{
 					SendUnitCustomEventChallenge("challenge_silver", (N5Inven.Static.challengeRecent3 / 10) * 10);
 				}
@@ -400,7 +400,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 			if (newRecord)
 			{
-				bool localSendUnitScore = ((currentLine / 10) > (N5Inven.Static.challengeRecent4 / 10));
+				bool sendUnitScore = ((currentLine / 10) > (N5Inven.Static.challengeRecent4 / 10));
 				if (LsGPGS.Static != null)
 				{
 					LsGPGS.Static.ReportScoreChallengeGold(currentLine);
@@ -408,7 +408,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 				N5Inven.Static.challengeRecent4 = currentLine;
 
-				if (localSendUnitScore)
+				if (sendUnitScore)
 				{
 					SendUnitCustomEventChallenge("challenge_gold", (N5Inven.Static.challengeRecent4 / 10) * 10);
 				}
@@ -422,7 +422,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 			if (newRecord)
 			{
-				bool localSendUnitScore = ((currentLine / 10) > (N5Inven.Static.challengeRecent5 / 10));
+				bool sendUnitScore = ((currentLine / 10) > (N5Inven.Static.challengeRecent5 / 10));
 				if (LsGPGS.Static != null)
 				{
 					LsGPGS.Static.ReportScoreChallengeStar(currentLine);
@@ -430,7 +430,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 				N5Inven.Static.challengeRecent5 = currentLine;
 
-				if (localSendUnitScore)
+				if (sendUnitScore)
 				{
 					SendUnitCustomEventChallenge("challenge_diamond", (N5Inven.Static.challengeRecent5 / 10) * 10);
 				}
@@ -664,11 +664,11 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 	void FlytoUnitAdd(Vector3 inFrom, int unitTableID)
 	{
-		GameObject temp = LsObjectPool.Static.Take ("ADD_UNIT");
-		temp.SetActive (true);
-		temp.transform.SetParent (scoreRoot, false);
+		GameObject flyObject = LsObjectPool.Static.Take ("ADD_UNIT");
+		flyObject.SetActive (true);
+		flyObject.transform.SetParent (scoreRoot, false);
 
-		N5UIFlyto flyUnit = temp.GetComponent<N5UIFlyto> ();
+		N5UIFlyto flyUnit = flyObject.GetComponent<N5UIFlyto> ();
 		flyUnit.Fly (textHave.transform.position, inFrom, 1.0f, 2.0f, CallbackFlytoAddUnit, unitTableID);
 	}
 
@@ -683,11 +683,11 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 	void FlytoAddExp(Vector3 inFrom, int inExp)
 	{
-		GameObject temp = LsObjectPool.Static.Take ("AD_DIGIT");
-		temp.SetActive (true);
-		temp.transform.SetParent (scoreRoot, false);
+		GameObject flyObject = LsObjectPool.Static.Take ("AD_DIGIT");
+		flyObject.SetActive (true);
+		flyObject.transform.SetParent (scoreRoot, false);
 
-		N5UIFlyto flyExp = temp.GetComponent<N5UIFlyto> ();
+		N5UIFlyto flyExp = flyObject.GetComponent<N5UIFlyto> ();
 		flyExp.textFly.text = "+" + inExp.ToString ();
 
 		Vector3 startPosition = LsUtil.CameraRayIntersectFromWorld (Camera.main, gameRoot.transform, inFrom);
@@ -830,7 +830,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 
 		N5Application.Static.Save ();
 
-		SetDigitWithScaling ((long)N5Inven.Static.haveGem, textHaveGem);
+		SetDigitWithScaling (N5Inven.Static.haveGem, textHaveGem);
 
 		EVENT_REFRESH_UI ();
 
@@ -851,15 +851,15 @@ public partial class N5GameMaster : LsState<N5GameMaster.GameState>
 			LsEventListener.Broadcast ("EVENT_END_OF_GAME");
 		}
 
-		GameObject temp = LsObjectPool.Static.Take ("DIGIT_EFFECT_RED");
-		temp.SetActive(true);
+		GameObject digitObject = LsObjectPool.Static.Take ("DIGIT_EFFECT_RED");
+		digitObject.SetActive(true);
 
-		temp.transform.SetParent (textPricessHP.transform, false);
-		temp.transform.localPosition = Vector3.zero;
+		digitObject.transform.SetParent (textPricessHP.transform, false);
+		digitObject.transform.localPosition = Vector3.zero;
 
-		N5UIDigitEffect digitEffect = temp.GetComponent<N5UIDigitEffect> ();
+		N5UIDigitEffect digitEffect = digitObject.GetComponent<N5UIDigitEffect> ();
 
-		SetDigitWithScaling ((long)inDamage, digitEffect.textDigit);
+		SetDigitWithScaling (inDamage, digitEffect.textDigit);
 
 		digitEffect.textDigit.text = digitEffect.textDigit.text.Insert (0, "-");
 		digitEffect.StartEffect (false);
